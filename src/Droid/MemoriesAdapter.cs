@@ -1,0 +1,65 @@
+using System;
+using System.Collections.Generic;
+using Android.Support.V7.Widget;
+using Android.Content;
+using Android.Views;
+using Android.Webkit;
+using Android.Widget;
+using Android.Graphics.Drawables.Shapes;
+using Android.Graphics.Drawables;
+using Android.Support.V4.Content;
+using Android.Graphics;
+using FFImageLoading;
+
+namespace Zallabex.Droid
+{
+	/// <summary>
+	/// RecyclerView adapter for gallery images; the list is held by reference and ItemCount follows
+	/// its size.
+	/// </summary>
+	public class MemoriesAdapter : RecyclerView.Adapter
+	{
+		List<SEventGalleryImage> imagesList;
+		Context context;
+		public event EventHandler<int> ItemClick;
+
+		public MemoriesAdapter(List<SEventGalleryImage> images, Context context) {
+			this.imagesList = images;
+			this.context = context;
+		}
+
+		public override RecyclerView.ViewHolder OnCreateViewHolder (ViewGroup parent, int viewType)
+		{
+			return new MemoriesCellHolder(LayoutInflater.From(parent.Context).Inflate(Resource.Layout.MemoriesCell, parent, false), OnClick);
+		}
+
+		public override void OnBindViewHolder (RecyclerView.ViewHolder holder, int position)
+		{
+			var item = imagesList [position];
+			var holder_cast = holder as MemoriesCellHolder;
+			// Gallery cells never show the video button, so it is hidden on every bind, including
+			// recycled holders.
+			holder_cast.videoButton.Visibility = ViewStates.Gone;
+			// Only one retry on image load failure, 200 ms later.
+			ImageService.Instance.LoadUrl(CTKernel.imageStringURL(item.image_name)).Retry(1,200).Into (holder_cast.imageView);
+			// Passing charset in the MIME type with a null encoding makes the WebView read the
+			// description as UTF-8 text.
+			holder_cast.descriptionWebView.LoadData (item.description, "text/html; charset=utf-8", null);
+		}
+
+		void OnClick (int position)
+		{
+			if (ItemClick != null) {
+				ItemClick (this, position);
+			}
+		}
+
+		public override int ItemCount
+		{
+			get
+			{
+				return imagesList.Count;
+			}
+		}
+	}
+}

@@ -1,0 +1,135 @@
+using System;
+
+using Android.Graphics;
+using Android.OS;
+using Android.Runtime;
+using Android.Support.V4.Content.Res;
+using Android.Views;
+using Android.Widget;
+using FFImageLoading;
+using FFImageLoading.Transformations;
+using FFImageLoading.Views;
+using FFImageLoading.Work;
+
+namespace Zallabex.Droid
+{
+    /// <summary>
+    /// Messages from the shared view model. Other users' messages use the left layout and the
+    /// user's own messages use the right layout.
+    /// </summary>
+    public class NetworkingChatAdapter : BaseAdapter
+    {
+        Android.App.Activity Context;
+        public NetworkingViewModel model = NetworkingViewModel.sharedInstance();
+
+
+        public NetworkingChatAdapter(Android.App.Activity _context)
+        {
+            Context = _context;
+        }
+
+        /// <summary>
+        /// Follows model.chatMessages directly. Callers must call NotifyDataSetChanged after it
+        /// changes.
+        /// </summary>
+        public override int Count => model.chatMessages.Count;
+
+        public override Java.Lang.Object GetItem(int position)
+        {
+            return null;
+        }
+
+        public override long GetItemId(int position)
+        {
+            return position;
+        }
+
+
+        public override View GetView(int position, View convertView, ViewGroup parent)
+        {
+            View view = convertView;
+
+            ChatMessage msg = model.chatMessages[position];
+            // Side is chosen by comparing the sender with myUserID.
+            if (msg.userID != model.myUserID)
+            {
+
+                if (view == null)
+                {
+                    view = Context.LayoutInflater.Inflate(Resource.Layout.ChatMessageLeftLayout, parent, false);
+                }
+
+                else if (!view.Equals(Resource.Layout.ChatMessageLeftLayout))
+                {
+                    view = Context.LayoutInflater.Inflate(Resource.Layout.ChatMessageLeftLayout, parent, false);
+                }
+
+                TextView chatText = view.FindViewById<TextView>(Resource.Id.textMessage);
+
+                chatText.Text = msg.message;
+
+                ImageViewAsync imageimageview = view.FindViewById<ImageViewAsync>(Resource.Id.imageView);
+
+                var data = CTKernel.imageStringURL(msg.imageName);
+
+                // A null URL falls back to the default user image. Found images are circle-cropped
+                // and retried 3 times, 200 ms apart.
+                if (data != null)
+                {
+                    ImageService.Instance.LoadUrl(data)
+                        .Transform(new CircleTransformation())
+                        .Retry(3, 200)
+                        .Into(imageimageview);
+                }
+                else
+                {
+                    imageimageview.SetImageResource(Resource.Drawable.userDefaultImage);
+                }
+            }
+            else
+            {
+                if (view == null)
+                {
+                    view = Context.LayoutInflater.Inflate(Resource.Layout.ChatMessageRightLayout, parent, false);
+                }
+
+                else if (!view.Equals(Resource.Layout.ChatMessageRightLayout))
+                {
+                    view = Context.LayoutInflater.Inflate(Resource.Layout.ChatMessageRightLayout, parent, false);
+                }
+
+                var message = view.FindViewById<RelativeLayout>(Resource.Id.layout);
+                message.SetBackgroundColor(Colors.mainColor());
+                // The bubble drawable replaces the plain color set above. SrcAtop tints only its
+                // opaque shape with the theme color.
+                var drawable = ResourcesCompat.GetDrawable(message.Resources, Resource.Drawable.chat_left_message, null);
+                drawable.SetColorFilter(Colors.mainColor(), PorterDuff.Mode.SrcAtop);
+                message.SetBackgroundDrawable(drawable);
+
+                TextView chatText = view.FindViewById<TextView>(Resource.Id.textMessage);
+
+                chatText.Text = msg.message;
+
+
+                ImageViewAsync imageimageview = view.FindViewById<ImageViewAsync>(Resource.Id.imageView);
+
+                var data = CTKernel.imageStringURL(msg.imageName);
+
+                // A null URL shows the default user image, as on the left side.
+                if (data != null)
+                {
+                    ImageService.Instance.LoadUrl(data)
+                        .Transform(new CircleTransformation())
+                        .Retry(3, 200)
+                        .Into(imageimageview);
+                }
+                else
+                {
+                    imageimageview.SetImageResource(Resource.Drawable.userDefaultImage);
+                }
+            }
+
+            return view;
+        }
+    }
+}

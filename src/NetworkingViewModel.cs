@@ -1,0 +1,552 @@
+using System;
+using System.Collections.Generic;
+using System.Timers;
+using System.Linq;
+
+
+namespace Zallabex
+{
+	/// <summary>
+	/// Holds the attendee list, the chat list and the single open chat for the whole app through
+	/// one shared instance.
+	/// </summary>
+	public class NetworkingViewModel
+	{
+		/// <summary>
+		/// These start as no-op delegates so raising them never hits null. closeChat sets
+		/// chatQueryFetch to null, so a new handler must be assigned before the next fetch.
+		/// </summary>
+		public EventHandler membersQueryFetch = ((sender, e) => {
+		});
+		public EventHandler chatQueryFetch = ((sender, e) => {
+		});
+		public Dictionary<string,List<SChat>> userGroups;
+
+		//Datos del perfil actual
+		public string chatID { get;set;}
+		public SChat chatRow {get;set;}
+		public string chatFrom{get;set;}
+		public int chatKind{get;set;}
+
+		public string myUserID{ get; set;}
+		public SUser myUserRow{get;set;}
+
+		public List<ChatMessage> chatMessages = new List<ChatMessage> ();
+		public Func<object, EventArgs, object> queryFetch{ get; internal set;}
+
+		//Rutina de refresh.
+		private Timer refreshTimer;
+		private bool chatStarted = false;
+		private long lastUpdatedID = 0;
+		private static NetworkingViewModel instance;
+
+
+		/// <summary>
+		/// Lazy creation is not locked, so two threads calling this first at the same time could
+		/// each create an instance.
+		/// </summary>
+		public static NetworkingViewModel sharedInstance(){
+			if (instance == null) {
+				instance = new NetworkingViewModel ();	
+			}
+			return instance;
+		}
+
+		//Networking
+		public SUser getUserAt(string id){
+			if (id != null) {
+				return IXSQLDataAccess.sharedInstance ().getObjectAt<SUser> (id) as SUser;
+			}
+			return null;
+		}
+
+		public bool getMyUser(){
+			myUserID = IXWSDataAccess.sharedInstance ().userID;
+			if (myUserID == null) {
+				return false;
+			}
+			// Reloads the cached user only when the logged-in id changes. int.Parse throws if
+			// userID is not numeric.
+			if (myUserRow == null || myUserRow.id != int.Parse(myUserID)) {
+				myUserRow = IXSQLDataAccess.sharedInstance ().getObjectAt<SUser> (myUserID) as SUser;	
+			}
+			return true;
+		}
+
+		/// <summary>
+		/// Closes any open chat first, so its refresh timer stops before the list is rebuilt. The
+		/// list is then shown from local data and refreshed again after a background sync.
+		/// </summary>
+		public bool listChatUsers(){
+			if (chatID != null) {
+				this.closeChat ();
+			}
+			this.getMyUser ();
+			this.fetchChatRows ();
+			this.threadedListChatUsers ();
+			return true;
+		}
+
+
+		public List<SUser> fetchChatUsers(){
+			List<SUser> users = (List<SUser>)IXSQLDataAccess.sharedInstance ().getObjects<SUser> (
+				"SELECT a.id, a.first_name, a.last_name, a.image_name FROM suser as a LEFT JOIN suserevent as ae ON a.id = ae.user_id WHERE ae.event_id = ? AND a.id != ? ORDER BY a.id ASC",
+				new string[]{ IXWSDataAccess.eventID ,IXWSDataAccess.sharedInstance().userID });
+			return users;
+		}
+
+		/// <summary>
+		/// Builds one "?" placeholder per excluded id so the ids are bound as parameters, for
+		/// example three ids give "?, ?, ?". An empty array gives "not in ()".
+		/// </summary>
+		public List<SUser> fetchGroupChatUsers(string[] users){
+			List<string> queryParams = new List<string>{ IXWSDataAccess.eventID ,IXWSDataAccess.sharedInstance().userID };
+			string string_users = "";
+			for (int i = 0; i < users.Length; i++) {
+				if (i == users.Length - 1) {
+					string_users = string_users + "?";
+				} else {
+					string_users = string_users + "?, ";
+				}
+				queryParams.Add (users [i]);
+			}
+
+			List<SUser> users_no_added = (List<SUser>)IXSQLDataAccess.sharedInstance ().getObjects<SUser> (
+				"SELECT a.id, a.first_name, a.last_name, a.image_name FROM suser as a LEFT JOIN suserevent as ae ON a.id = ae.user_id WHERE ae.event_id = ? AND a.id != ? AND a.id not in ("+string_users+") ORDER BY a.id ASC",
+				queryParams.ToArray ());
+			return users_no_added;
+		}
+
+		/// <summary>
+		/// Kind 3 rows are group chats and kind 1 rows are one-to-one chats. An empty list gets a
+		/// single title-only placeholder row, so the UI shows a message instead of a blank section.
+		/// </summary>
+		public void fetchChatRows(){
+			Dictionary<string,List<SChat>> groups = new Dictionary<string,List<SChat>> ();
+			string fetchChatRowsQuery = "SELECT * FROM SChat WHERE event_id = ? AND kind = 3 ORDER BY id ASC";
+
+			var groupConvs = (List<SChat>)IXSQLDataAccess.sharedInstance ().getObjects<SChat> (fetchChatRowsQuery,
+				new string[]{ IXWSDataAccess.eventID } );
+			if (groupConvs != null) {
+				if (groupConvs.Count == 0) {
+					SChat nginguno = new SChat ();
+					nginguno.title = "No se ha iniciado ninguna conversación grupal";
+					groupConvs.Add (nginguno);
+				}
+				groups.Add ("group", groupConvs);
+			}
+
+			fetchChatRowsQuery = "SELECT * FROM SChat WHERE event_id = ? AND kind = 1 ORDER BY id ASC";
+			var res = (List<SChat>) IXSQLDataAccess.sharedInstance ().getObjects<SChat> (fetchChatRowsQuery,
+				new string[]{ IXWSDataAccess.eventID } );
+			if (res != null) {
+				if (res.Count == 0) {
+					SChat nacony = new SChat ();
+					nacony.title = "No hay conversaciones para mostrar";
+					res.Add (nacony);
+				}
+				groups.Add ("chat", res);
+			}
+			userGroups = null;
+			userGroups = groups;
+			// This can run on the sync thread started by threadedListChatUsers, so
+			// membersQueryFetch handlers may be called off the UI thread.
+			if (userGroups.Count () > 0) {
+				membersQueryFetch(this,EventArgs.Empty);
+			}
+		}
+
+		public void threadedListChatUsers(){
+			new System.Threading.Thread (new System.Threading.ThreadStart (() => {
+				IXWSDataAccess.sharedInstance ().syncronizeEntity (typeof(SChat), "chat", false);
+				this.fetchChatRows ();
+			})).Start();
+		}
+
+		public List<SChat> getChatGroupAtSection(int section){
+			if (userGroups.Keys.Count > section) {
+				string groupKey = userGroups.Keys.ToArray () [section];
+				List<SChat> group = userGroups [groupKey];
+				return group;	
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// Falls back to the server when the chat is not stored locally. It loads messages once,
+		/// then starts polling. Any exception is logged and reported as false.
+		/// </summary>
+		public bool startChat(string _chatID){
+			try{
+				this.chatID = _chatID;
+				this.chatRow = (SChat) IXSQLDataAccess.sharedInstance ().getObjectAt<SChat> (chatID);
+				if (chatRow == null) {
+					chatRow = this.fetchChatRow (_chatID);
+				}
+				if (chatRow != null) {
+					getMyUser ();
+					if (chatRow.kind == 3) {
+						// Group chats label the sender as "<first name> a <title>". Direct chats
+						// use the full name.
+						chatFrom = myUserRow.first_name + " a " + chatRow.title;
+					} else {
+						chatFrom = myUserRow.first_name + " " + myUserRow.last_name;
+					}
+					this.chatStarted = true;
+					this.fetchNewMessages ();
+					this.finishChatConnection ();
+
+					return true;
+				}
+			}catch(Exception e){
+				Console.WriteLine(string.Format("Exception occurred(startChat) {0} {1}", e.Message, e.InnerException));
+			}
+			return false;
+		}
+
+		public SChat fetchChatRow(string _chatID){
+			Dictionary<string, object> jsonObject = new Dictionary<string, object> { 
+				{ "id", _chatID } 
+			};
+			string jsonDataString = CTKernel.jsonSerialize (jsonObject);
+			Console.WriteLine (jsonDataString);
+			var response = IXWSDataAccess.sharedInstance ().postJSONRequest ("api/chat/find", jsonDataString);
+			if (response != null) {
+				if (response.ContainsKey ("result")) {
+					 bool result = (bool) response ["result"];
+					if (result != false) {
+						SChat.processFromServer (response ["response"]);
+						// Reads back through the chatID field rather than the _chatID argument, so
+						// callers must set chatID first, as startChat does.
+						return (SChat) IXSQLDataAccess.sharedInstance().getObjectAt<SChat>(chatID);
+					}
+				}
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// Polls every 8 seconds, and only one timer exists at a time. Elapsed fires on a pool
+		/// thread, so fetches can overlap with sends.
+		/// </summary>
+		public void finishChatConnection(){
+			if (refreshTimer == null) {
+				refreshTimer = new System.Timers.Timer (8000);
+				refreshTimer.Elapsed += (sender, e) => {
+					fetchNewMessages ();	
+				};
+				refreshTimer.Start ();	
+			}
+		}
+
+		/// <summary>
+		/// Creates the chat on the server, stores the returned row locally, and returns the new
+		/// chat id. It returns null on failure.
+		/// </summary>
+		public string startChatWithUsers(List<SUser> users, string title, string clientID){
+			try{
+				List<int> usersIDs = new List<int>();
+				foreach(SUser user in users){
+					usersIDs.Add(user.id);
+				}
+
+				Dictionary<string, object> jsonObject = new Dictionary<string, object> {
+					{"users", usersIDs},
+					{"title",title},
+					{"client_id",clientID}
+				};
+				string jsonDataString = CTKernel.jsonSerialize (jsonObject);
+				Console.WriteLine (jsonDataString);
+				var response = IXWSDataAccess.sharedInstance ().postJSONRequest ("api/chat/create", jsonDataString);
+				if (response != null) {
+					if (response.ContainsKey ("result")) {
+						bool result = (bool) response ["result"];
+						if (result != false) {
+							SChat.processFromServer (response ["response"]);
+							var inserted_id = (string)response["response"]["id"];
+							return inserted_id;
+						}
+					}
+				}  
+			}catch(Exception e){
+				Console.WriteLine(string.Format("Exception occurred(startChatWithUsers){0} {1}", e.Message, e.InnerException));
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// The member list is read from the "result" key itself, not from "response".
+		/// </summary>
+		public List<string> getChatGroupMembers(string chatID){
+			try{
+				Dictionary<string, object> jsonObject = new Dictionary<string, object> { 
+					{ "id", chatID } 
+				};
+				string jsonDataString = CTKernel.jsonSerialize (jsonObject);
+				var response = IXWSDataAccess.sharedInstance ().postJSONRequest ("api/chat/chat_members", jsonDataString);
+				if (response != null) {
+					if (response.ContainsKey ("result")) {			
+						List<System.Json.JsonObject> members = new List<System.Json.JsonObject> ();
+						var results = response ["result"];
+						List<string> data = new List<string> ();
+						for (int i = 0; i < results.Count; i++) {
+							// The cast throws if an entry is not an object. The exception is
+							// caught and null is returned.
+							System.Json.JsonObject item = (System.Json.JsonObject)results [i];
+							data.Add((string)item["first_name"]+" "+(string)item["last_name"]);
+						}
+						return data;
+					}
+				}
+			}catch(Exception e){
+				Console.WriteLine(string.Format("Exception occurred(getChatGroupMembers){0} {1}", e.Message, e.InnerException));
+			}
+			return null;
+		}
+
+		public List<string> getChatGroupMembersName(string chatID){
+			try{
+				Dictionary<string, object> jsonObject = new Dictionary<string, object> { 
+					{ "id", chatID } 
+				};
+				string jsonDataString = CTKernel.jsonSerialize (jsonObject);
+				var response = IXWSDataAccess.sharedInstance ().postJSONRequest ("api/chat/chat_members", jsonDataString);
+				if (response != null) {
+					if (response.ContainsKey ("result")) {			
+						List<System.Json.JsonObject> members = new List<System.Json.JsonObject> ();
+						var results = response ["result"];
+						List<string> data = new List<string> ();
+						for (int i = 0; i < results.Count; i++) {
+							System.Json.JsonObject item = (System.Json.JsonObject)results [i];
+							data.Add(item["first_name"]);
+						}
+						return data;
+					}
+				}
+			}catch(Exception e){
+				Console.WriteLine(string.Format("Exception occurred(getChatGroupMembers){0} {1}", e.Message, e.InnerException));
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// Returns member ids in server order. The result fits fetchGroupChatUsers, which excludes
+		/// these ids.
+		/// </summary>
+		public string[] getUsersID(string chatID){
+			try{
+				Dictionary<string, object> jsonObject = new Dictionary<string, object> { 
+					{ "id", chatID } 
+				};
+				string jsonDataString = CTKernel.jsonSerialize (jsonObject);
+				var response = IXWSDataAccess.sharedInstance ().postJSONRequest ("api/chat/chat_members", jsonDataString);
+				if (response != null) {
+					if (response.ContainsKey ("result")) {			
+						List<System.Json.JsonObject> members = new List<System.Json.JsonObject> ();
+						var results = response ["result"];
+						string[] data = new string[results.Count];
+						for (int i = 0; i < results.Count; i++) {
+							System.Json.JsonObject item = (System.Json.JsonObject)results [i];
+							data[i] = item["id"];
+						}
+						return data;
+					}
+				}
+			}catch(Exception e){
+				Console.WriteLine(string.Format("Exception occurred(getChatGroupMembers){0} {1}", e.Message, e.InnerException));
+			}
+			return null;
+		}
+
+		public bool addMember(SUser user, string chatID, string clientID){
+		  	try{
+				int userID = user.id;
+				Dictionary<string, object> jsonObject = new Dictionary<string, object> { 
+					{ "user_id", userID } ,
+					{"chat_id",chatID},
+					{ "client_id", clientID }
+				};
+				string jsonDataString = CTKernel.jsonSerialize (jsonObject);
+				var response = IXWSDataAccess.sharedInstance ().postJSONRequest ("api/chat/add_member", jsonDataString);
+				if (response != null) {
+					if (response.ContainsKey ("result")) {			
+						if (response ["result"] != null) {
+							return (bool)response ["result"];	
+						}
+					}
+				}
+			}catch(Exception e){
+				Console.WriteLine(string.Format("Exception occurred adding member", e.Message, e.InnerException));
+			}
+			return false;
+		}
+
+		/// <summary>
+		/// Removes the current user from the chat on the server. The local chat row is deleted only
+		/// after the server confirms.
+		/// </summary>
+		public bool deleteMember(string chatID){
+			try{
+				Dictionary<string, object> jsonObject = new Dictionary<string, object> { 
+					{"chat_id",chatID}
+				};
+				string jsonDataString = CTKernel.jsonSerialize (jsonObject);
+				var response = IXWSDataAccess.sharedInstance ().postJSONRequest ("api/chat/delete_member/", jsonDataString);
+				if (response != null) {
+					if (response.ContainsKey ("result")) {			
+						if (response ["result"] != null) {
+							System.Json.JsonValue res = response["result"];
+							if ((bool)res) {
+								IXSQLDataAccess.sharedInstance().deleteObjectAt<SChat>(chatID);
+							}
+							return (bool)res;
+						}
+					}
+				}
+			}catch(Exception e){
+				Console.WriteLine(string.Format("Exception occurred deleting member", e.Message, e.InnerException));
+			}
+			return false;
+		}
+		//End Networking
+
+		//Chat
+		public void closeChat(){
+			if (refreshTimer != null) 
+				refreshTimer.Stop ();
+			refreshTimer = null;
+			chatMessages =null;
+			chatMessages = new List<ChatMessage>();
+			chatStarted = false;
+			lastUpdatedID = 0;
+			chatID = null;
+			this.chatRow = null;
+			this.chatFrom = null;
+			chatQueryFetch = null;
+		}
+
+		public bool sendMessage(string message){
+			if (chatStarted == true && chatID != null) {
+				threadedSendMessage (message);
+				return true;
+			}
+
+			return false;
+		}
+
+		/// <summary>
+		/// Runs off the UI thread. chatMessages is also changed by the polling timer, so adding
+		/// here is not synchronized with it.
+		/// </summary>
+		private void threadedSendMessage(string message){
+			new System.Threading.Thread (new System.Threading.ThreadStart (() => {
+				Dictionary<string, object> jsonObject = new Dictionary<string, object> { 
+					{ "chat_id", chatID } ,
+					{"message",message},
+					{"chat_from",chatFrom}
+				};
+				string jsonDataString = CTKernel.jsonSerialize (jsonObject);
+				var response = IXWSDataAccess.sharedInstance ().postJSONRequest ("api/chat/send/", jsonDataString);
+				if (response != null) {
+					if (response.ContainsKey ("result") && (bool)response ["result"]) {
+						
+						System.Json.JsonValue result = response ["response"];
+						ChatMessage messageRow = new ChatMessage (result);
+						// Skips the message if polling already added it under the same id.
+						if (chatMessages.Where (kvp => kvp.id == messageRow.id ).Count() == 0) {
+							chatMessages.Add (messageRow);
+							lastUpdatedID = messageRow.id;
+						}
+						chatQueryFetch (this,EventArgs.Empty);
+					}
+				}
+			})).Start();
+		}
+
+		/// <summary>
+		/// Asks only for messages newer than lastUpdatedID. On any failure it still raises
+		/// chatQueryFetch so the view can refresh.
+		/// </summary>
+		public void fetchNewMessages(){
+			Dictionary<string, object> jsonObject = new Dictionary<string, object> { 
+				{ "chat_id", chatID } ,
+				{"last_id",lastUpdatedID}
+			};
+			string jsonDataString = CTKernel.jsonSerialize (jsonObject);
+			var response = IXWSDataAccess.sharedInstance ().postJSONRequest ("api/chat/messages/", jsonDataString);
+			if (response != null && response.ContainsKey ("result") && (bool)response ["result"]) {
+				System.Json.JsonValue result = response ["response"];
+				processMessages (result);
+			}else{
+				chatQueryFetch (this,EventArgs.Empty);
+			}
+		}
+
+		private void processMessages(System.Json.JsonValue messages){
+			if (messages.Count > 0) {
+				foreach (var mesg in messages) {
+					ChatMessage message = new ChatMessage ((System.Json.JsonValue)mesg);
+					ChatMessage messageRow = null;
+					if (chatMessages.Count > 0) {
+						messageRow = chatMessages [chatMessages.Count - 1];
+					}
+					// Duplicates are detected by comparing text with the last held message, not by
+					// id. A repeat of the same text in a row is dropped.
+					if (messageRow == null || !message.message.Equals (messageRow.message)) {
+						chatMessages.Add (message);
+					}
+					// Advances even for skipped messages, so they are not fetched again.
+					lastUpdatedID = message.id;
+				}
+			}
+			chatQueryFetch (this,EventArgs.Empty);
+		}
+		//End Chat
+
+		//Group
+		public bool updateGroup(Dictionary<string,string> groupData,SChat localChat,string chatID,string title){
+			Dictionary<string, object> jsonObject = new Dictionary<string, object> { 
+				{ "chat_id", chatID } ,
+				{ "title", title}
+			};
+			string jsonDataString = CTKernel.jsonSerialize (jsonObject);
+			var response = IXWSDataAccess.sharedInstance ().postJSONRequest ("api/chat/update_group/", jsonDataString);
+			if(response != null){
+				if(response.ContainsKey ("result")){
+					bool resultBase = (bool) response ["result"];
+					if (resultBase == true) {
+						localChat.updateFromLocal (groupData);
+						return true;
+					}
+				}
+			}
+			return false;
+		}
+
+		public bool uploadGroupImage(byte[] imageData, string chatID){
+			Dictionary<string, object> jsonObject = new Dictionary<string, object> ();
+			jsonObject.Add ("avatar_image", imageData);
+			// The chat id is appended to the URL path, not sent in the body. The "result" value is
+			// taken as the new image name.
+			var response = IXWSDataAccess.sharedInstance ().postImageRequest ("api/chat/upload_group_avatar/chat_id/"+chatID, jsonObject);
+			if(response != null){
+				if(response.ContainsKey ("result")){
+					SChat.updateImageGroupName ((string)response ["result"],chatID);
+					return true;
+				}
+			}
+			return false;
+		}
+
+		//End Group
+
+
+		public bool updateNetworkData(){
+			IXWSDataAccess.sharedInstance ().syncronizeEntity (typeof(SUser), "user", true);
+			IXWSDataAccess.sharedInstance ().syncronizeEntity (typeof(SUserEvent), "user_event", true);
+			IXWSDataAccess.sharedInstance ().syncronizeEntity (typeof(SChat), "chat", true);
+			this.fetchChatRows ();
+			return true;
+		}
+	}
+}

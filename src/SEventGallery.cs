@@ -1,0 +1,89 @@
+using System;
+using System.Json;
+
+using SQLite;
+
+namespace Zallabex
+{
+	public class SEventGallery : SEntity
+	{
+		[PrimaryKey]
+		public int id{ get; set; }
+		public string gallery_name{ get; set; }
+		public string image_name{ get; set; }
+		public string url{ get; set; }
+		public string video_url{ get; set; }
+		public int event_id{ get; set; }
+
+		/// <summary>
+		/// Same status rule: 1 keeps the gallery in sync, anything else deletes it if present.
+		/// </summary>
+		public static void processFromServer(JsonValue row)
+		{
+			try{
+				SEventGallery g = IXSQLDataAccess.sharedInstance ().getObjectAt<SEventGallery> ((string)row ["id"]);
+				int status = int.Parse ((string)row ["status"]);
+
+				if (g == null && status == 1) {
+					newFromServer (row);
+				} else if (g != null && status == 1) {
+					g.updateFromServer (row);
+				}else if (g != null && status != 1) {
+					g.deleteFromServer<SEventGallery>(g.id.ToString());
+				}
+			}catch(Exception ex){
+				Console.WriteLine (string.Format("Exception occurred(processFromServer:SEventGallery) {0} {1}", ex.Message, ex.InnerException));
+			}
+		}
+
+		public static bool newFromServer(JsonValue row)
+		{
+			SEventGallery g = new SEventGallery ();
+			g.id = int.Parse ((string)row ["id"]);
+			g.gallery_name = (string)row ["gallery_name"];
+
+			// image_name, url and video_url may be missing in the row; missing ones stay null
+			// instead of failing the cast.
+			if (row ["image_name"] != null) {
+				g.image_name = (string)row ["image_name"];
+			}
+
+			if (row ["url"] != null) {
+				g.url = (string)row ["url"];
+			}
+
+			if (row ["video_url"] != null) {
+				g.video_url = (string)row ["video_url"];
+			}
+			g.event_id = int.Parse ((string)row ["event_id"]);
+
+			return IXSQLDataAccess.sharedInstance ().addNewObject (g);
+		}
+
+		public bool updateFromServer(JsonValue row)
+		{
+
+			int updatedRows = 0;
+			updatedRows += updateField (this.gallery_name, (string)row ["gallery_name"], result => this.gallery_name = (string)result);
+
+			// A missing field keeps the stored value instead of clearing it.
+			if (row ["image_name"] != null) {
+				updatedRows += updateField (this.image_name, (string)row ["image_name"], result => this.image_name = (string)result);
+			}
+
+			if (row ["url"] != null) {
+				updatedRows += updateField (this.url, (string)row ["url"], result => this.url = (string)result);
+			}
+
+			if (row ["video_url"] != null) {
+				updatedRows += updateField (this.video_url, (string)row ["video_url"], result => this.video_url = (string)result);
+			}
+
+			if (updatedRows > 0) {
+				IXSQLDataAccess.sharedInstance ().updateObject (this);
+			}
+
+			return true;
+		}
+	}
+}

@@ -1,0 +1,131 @@
+using SQLite;
+using System;
+using System.Json;
+
+namespace Zallabex
+{
+    /// <summary>
+    /// Media item of an event: a title with an optional image name and video link.
+    /// </summary>
+    public class SMedia : SEntity
+    {
+
+        [PrimaryKey]
+        public int id
+        {
+            get;
+            set;
+        }
+
+        public string title_name
+        {
+            get;
+            set;
+        }
+
+        public string image_name
+        {
+            get;
+            set;
+        }
+
+        public string video_url
+        {
+            get;
+            set;
+        }
+
+        public int event_id
+        {
+            get;
+            set;
+        }
+
+        /// <summary>
+        /// Same status rule as the other synced entities: 1 inserts or updates, anything else
+        /// deletes an existing row.
+        /// </summary>
+        public static void processFromServer(JsonValue row)
+        {
+            try
+            {
+                SMedia objectAt = IXSQLDataAccess.sharedInstance().getObjectAt<SMedia>((string)row["id"]);
+                int num = int.Parse((string)row["status"]);
+                if (objectAt == null && num == 1)
+                {
+                    newFromServer(row);
+                }
+                else if (objectAt != null && num == 1)
+                {
+                    objectAt.updateFromServer(row);
+                }
+                else if (objectAt != null && num != 1)
+                {
+                    objectAt.deleteFromServer<SMedia>(Convert.ToString(objectAt.id));
+                }
+            }
+            catch (Exception ex)
+            {
+                string str = $"Exception occurred(processFromServer:SMedia) {ex.Message} {ex.InnerException}";
+                Console.WriteLine(str);
+            }
+        }
+
+        public static bool newFromServer(JsonValue row)
+        {
+            SMedia obj = new SMedia();
+            obj.id = int.Parse((string)row["id"]);
+            obj.title_name = (string)row["title_name"];
+            // Image and video are optional in the payload; when absent the property stays null.
+            if (row["image_name"] != null)
+            {
+                obj.image_name = (string)row["image_name"];
+            }
+            if (row["video_url"] != null)
+            {
+                obj.video_url = (string)row["video_url"];
+            }
+            obj.event_id = int.Parse((string)row["event_id"]);
+            return IXSQLDataAccess.sharedInstance().addNewObject(obj);
+        }
+
+        public bool updateFromServer(JsonValue row)
+        {
+            int num = 0;
+            num += updateField(title_name, (string)row["title_name"], delegate (object result)
+            {
+                title_name = (string)result;
+            });
+            // An absent key leaves the stored value as it is; it is never cleared to null here.
+            if (row["image_name"] != null)
+            {
+                num += updateField(image_name, (string)row["image_name"], delegate (object result)
+                {
+                    image_name = (string)result;
+                });
+            }
+            if (row["video_url"] != null)
+            {
+                num += updateField(video_url, (string)row["video_url"], delegate (object result)
+                {
+                    video_url = (string)result;
+                });
+            }
+            if (row["event_id"] != null)
+            {
+                // Read as a JSON number here, while newFromServer parses event_id from a string; a
+                // payload of the other kind makes this cast throw, and processFromServer only logs
+                // it.
+                num += updateField(event_id, (int)row["event_id"], delegate (object result)
+                {
+                    event_id = (int)result;
+                });
+            }
+            if (num > 0)
+            {
+                IXSQLDataAccess.sharedInstance().updateObject(this);
+            }
+            return true;
+        }
+    }
+}

@@ -1,0 +1,75 @@
+using System;
+
+
+using SQLite;
+using System.Json;
+
+namespace Zallabex
+{
+	public class SPaymentMethod : SEntity
+	{
+		[PrimaryKey]
+		public int id{ get; set; }
+		public string name{ get; set; }
+		public string api_user{ get; set; }
+		public string api_password{ get; set; }
+		public int payment_kind_id{ get; set; }
+		public int event_id{ get; set; }
+
+		/// <summary>
+		/// Status 1 inserts or updates; any other status removes a known method. Errors are logged
+		/// and the row skipped.
+		/// </summary>
+		public static void processFromServer(JsonValue row)
+		{
+			try{
+				SPaymentMethod m = IXSQLDataAccess.sharedInstance ().getObjectAt<SPaymentMethod> ((string)row ["id"]);
+				int status = int.Parse ((string)row ["status"]);
+
+				if (m == null && status == 1) {
+					newFromServer (row);
+				} else if (m != null && status == 1) {
+					m.updateFromServer (row);
+				}else if (m != null && status != 1) {
+					m.deleteFromServer<SPaymentMethod>(m.id.ToString());
+				}
+			}catch(Exception ex){
+				Console.WriteLine (string.Format("Exception occurred(processFromServer:SPaymentMethod) {0} {1}", ex.Message, ex.InnerException));
+			}
+		}
+
+		public static bool newFromServer(JsonValue row)
+		{
+			SPaymentMethod m = new SPaymentMethod ();
+			m.id = int.Parse ((string)row ["id"]);
+			m.name = (string)row ["name"];
+			m.payment_kind_id = int.Parse ((string)row ["payment_kind_id"]);
+			m.event_id = int.Parse ((string)row ["event_id"]);
+			m.api_user = (string)row ["api_user"];
+			// api_user and api_password are stored locally as given by the server.
+			m.api_password = (string)row ["api_password"];
+
+			return IXSQLDataAccess.sharedInstance ().addNewObject (m);
+		}
+
+		/// <summary>
+		/// event_id is fixed at insert; only name, kind and credentials are refreshed.
+		/// </summary>
+		public bool updateFromServer(JsonValue row)
+		{
+			int updatedRows = 0;
+
+			updatedRows += updateField (this.name, (string)row ["name"], result => this.name = (string)result);
+			updatedRows += updateField (this.payment_kind_id, int.Parse ((string)row ["payment_kind_id"]), result => this.payment_kind_id = (int)result);
+			updatedRows += updateField (this.api_user, (string)row ["api_user"], result => this.api_user = (string)result);
+			updatedRows += updateField (this.api_password, (string)row ["api_password"], result => this.api_password = (string)result);
+
+			if (updatedRows > 0) {
+				IXSQLDataAccess.sharedInstance ().updateObject (this);
+			}
+
+
+			return true;
+		}
+	}
+}

@@ -1,0 +1,89 @@
+using System;
+
+
+using SQLite;
+using System.Json;
+
+namespace Zallabex
+{
+	public class SPoll : SEntity
+	{
+		[PrimaryKey]
+		public int id{ get; set; }
+		public string title{ get; set; }
+		public DateTime start_time{ get; set; }
+		public DateTime end_time{ get; set; }
+		public int hidden{ get; set; }
+		public int event_id{ get; set; }
+		public int kind_id{ get; set; }
+
+		/// <summary>
+		/// Status 1 means the row is live: insert if unknown, update if known. Any other status
+		/// deletes a known row; an unknown row with a non-1 status is ignored.
+		/// </summary>
+		public static void processFromServer(JsonValue row)
+		{
+			try{
+				SPoll q = IXSQLDataAccess.sharedInstance ().getObjectAt<SPoll> ((string)row ["id"]);
+				int status = int.Parse ((string)row ["status"]);
+
+				if (q == null && status == 1) {
+					newFromServer (row);
+				} else if (q != null && status == 1) {
+					q.updateFromServer (row);
+				}else if (q != null && status != 1) {
+					q.deleteFromServer<SPoll>(q.id.ToString());
+				}
+			}catch(Exception ex){
+				Console.WriteLine (string.Format("Exception occurred(processFromServer:SPoll) {0} {1}", ex.Message, ex.InnerException));
+			}
+		}
+
+		public static bool newFromServer(JsonValue row)
+		{
+			SPoll q = new SPoll ();
+			q.id = int.Parse ((string)row ["id"]);
+			q.title = (string)row ["title"];
+			// " +0000" is appended so the server time is read as UTC.
+			q.start_time = CTKernel.timestampFromString(((string)row ["start_time"])+" +0000");
+			q.end_time = CTKernel.timestampFromString(((string)row ["end_time"])+" +0000");
+			q.hidden = int.Parse ((string)row ["hidden"]);
+			q.kind_id = int.Parse ((string)row ["kind_id"]);
+			q.event_id = int.Parse ((string)row ["event_id"]);
+
+			return IXSQLDataAccess.sharedInstance ().addNewObject (q);
+		}
+
+		public bool updateFromServer(JsonValue row)
+		{
+			// updateField returns how many fields changed; the row is written back only when at
+			// least one did.
+			int updatedRows = 0;
+
+			updatedRows += updateField (this.title, (string)row ["title"], result => this.title = (string)result);
+			updatedRows += updateField (this.start_time, CTKernel.timestampFromString(((string)row ["start_time"])+" +0000"), result => this.start_time = (DateTime)result);
+			updatedRows += updateField (this.end_time, CTKernel.timestampFromString(((string)row ["end_time"])+" +0000"), result => this.end_time = (DateTime)result);
+			updatedRows += updateField (this.hidden, int.Parse ((string)row ["hidden"]), result => this.hidden = (int)result);
+			// event_id is set on insert only and is never updated here.
+			updatedRows += updateField (this.kind_id, int.Parse ((string)row ["kind_id"]), result => this.kind_id = (int)result);
+
+			if (updatedRows > 0) {
+				IXSQLDataAccess.sharedInstance ().updateObject (this);
+			}
+
+			return true;
+		}
+
+		public string getPollName(){
+			// Rereads the stored row, so the title reflects the database, not this instance; a
+			// deleted poll yields a single space.
+			SPoll p = IXSQLDataAccess.sharedInstance ().getObjectAt<SPoll> (this.id);
+			if (p != null) {
+				return p.title;
+			} else {
+				return " ";
+			}
+		}
+	}
+
+}

@@ -1,0 +1,103 @@
+using System;
+
+
+namespace Zallabex
+{
+	public class SSponsor : SEntity
+	{
+		[SQLite.PrimaryKey]
+		public int id {
+			get; set;
+		}
+		public string sponsor_name{
+			get; set;
+		}
+		public int kind_id{
+			get; set;
+		}
+		public string image_name{
+			get; set;
+		}
+		public string description{
+			get; set;
+		}
+		public string sponsor_url{
+			get; set;
+		}
+		public string kind_name{
+			get; set;
+		}
+		public int priority{
+			get; set;
+		}
+		public int event_id{
+			get; set;
+		}
+
+		/// <summary>
+		/// Same status rule as SEvent, but a missing status makes int.Parse throw, and the
+		/// exception is logged.
+		/// </summary>
+		public static void processFromServer(System.Json.JsonValue row){
+			try{
+				SSponsor messageRow = (SSponsor)IXSQLDataAccess.sharedInstance ().getObjectAt<SSponsor> ((string)row ["id"]);
+				int status = int.Parse ((string)row ["status"]);
+				if (messageRow == null && status == 1) {
+					SSponsor.newFromServer (row);
+				}else if(messageRow != null && status == 1){
+					messageRow.updateFromServer (row);
+				}else if(messageRow != null && status != 1){
+					messageRow.deleteFromServer<SSponsor> (messageRow.id.ToString());
+				}
+			}catch(Exception e){
+				Console.WriteLine(string.Format("Exception occurred(processFromServer:SSponsor) {0} {1}", e.Message, e.InnerException));
+			}
+		}
+
+		/// <summary>
+		/// A missing priority becomes 0. Missing kind_id or event_id makes int.Parse throw.
+		/// </summary>
+		public static bool newFromServer(System.Json.JsonValue row){
+			SSponsor messageRow = new SSponsor();
+
+			messageRow.id = int.Parse ((string)row ["id"]);
+			messageRow.sponsor_name = (string)row ["sponsor_name"];
+			messageRow.kind_id = int.Parse ((string)row ["kind_id"]);
+			messageRow.image_name = (string)row ["image_name"];
+			messageRow.description = (string)row ["description"];
+			messageRow.sponsor_url = (string)row ["sponsor_url"];
+			messageRow.kind_name = (string)row ["kind_name"];
+
+			if (row ["priority"] == null) {
+				messageRow.priority = 0;
+			} else {
+				messageRow.priority = int.Parse ((string)row ["priority"]);
+			}
+
+			messageRow.event_id = int.Parse ((string)row ["event_id"]);
+
+			return IXSQLDataAccess.sharedInstance ().addNewObject (messageRow);
+		}
+
+		/// <summary>
+		/// event_id is not refreshed on update. Only the listed fields can change after the first
+		/// insert.
+		/// </summary>
+		public bool updateFromServer(System.Json.JsonValue row){
+			int updatesPerformed = 0;
+
+			updatesPerformed += this.updateField(this.sponsor_name,(string) row["sponsor_name"],(object result) => this.sponsor_name = (string) result);
+			updatesPerformed += this.updateField(this.kind_id,int.Parse((string) row["kind_id"]),(object result) => this.kind_id = (int) result);
+			updatesPerformed += this.updateField(this.image_name,(string) row["image_name"],(object result) => this.image_name = (string) result);
+			updatesPerformed += this.updateField(this.sponsor_url,(string) row["sponsor_url"],(object result) => this.sponsor_url = (string) result);
+			updatesPerformed += this.updateField(this.description,(string) row["description"],(object result) => this.description = (string) result);
+			updatesPerformed += this.updateField(this.kind_name,(string) row["kind_name"],(object result) => this.kind_name = (string) result);
+			updatesPerformed += this.updateField(this.priority,row["priority"] == null ? 0 : int.Parse((string) row["priority"]),(object result) => this.priority = (int) result);
+
+			if (updatesPerformed > 0) {
+				IXSQLDataAccess.sharedInstance ().updateObject (this);
+			}
+			return true;
+		}
+	}
+}
