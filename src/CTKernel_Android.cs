@@ -145,14 +145,14 @@ namespace Zallabex {
             // null.
             if (imageName == null || imageName.Length < 2)
                 return null;
-            return "http://img.media-host.example/media/" + imageName;
+            return (Environment.GetEnvironmentVariable("ZALLABEX_SERVER") ?? "http://img.media-host.example/") + "media/" + imageName;
         }
 
         public static string chatImageStringURL(string imageName)
         {
             if (imageName == null || imageName.Length < 2)
                 return null;
-            return "http://img.media-host.example/media/chat_avatar/" + imageName;
+            return (Environment.GetEnvironmentVariable("ZALLABEX_SERVER") ?? "http://img.media-host.example/") + "media/chat_avatar/" + imageName;
         }
     }
     public class IXDataAccess {

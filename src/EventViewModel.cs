@@ -24,7 +24,7 @@ namespace Zallabex
 
 		public bool listEvents(){
 			// Lists every event regardless of the current eventID, earliest first.
-			eventRows = IXSQLDataAccess.sharedInstance ().getObjects<SEvent> ("SELECT * FROM SEvent  ORDER BY start_date ASC", null);
+			eventRows = IXSQLDataAccess.sharedInstance ().getObjects<SEvent> ("SELECT * FROM SEvent  ORDER BY start_date ASC");
 			if(eventRows != null && eventRows.Count > 0){
 				return true;
 			}
@@ -35,7 +35,7 @@ namespace Zallabex
 		}
 
 		public List<SEvent> getEvent(){
-			return IXSQLDataAccess.sharedInstance ().getObjects<SEvent> ("select * from SEvent ",  null);
+			return IXSQLDataAccess.sharedInstance ().getObjects<SEvent> ("select * from SEvent ");
 		}
 
 		public bool updateEventData(){

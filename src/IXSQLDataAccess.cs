@@ -12,7 +12,7 @@ namespace Zallabex
     /// </summary>
     public class IXSQLDataAccess
     {
-        private string _pathToDatabase;
+        private SQLiteConnectionString _pathToDatabase;
 
         // Update the version to update the database
         // Change the constant inside control to update a database
@@ -59,7 +59,7 @@ namespace Zallabex
         public IXSQLDataAccess()
         {
             string folderPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
-            this._pathToDatabase = Path.Combine(folderPath, "ix_zallabex.db");
+            this._pathToDatabase = new SQLiteConnectionString(Path.Combine(folderPath, "ix_zallabex.db"), SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create | SQLiteOpenFlags.FullMutex, false, dateTimeStringFormat: "yyyy-MM-dd HH:mm:ss");
             this.initDB();
         }
 
@@ -338,7 +338,8 @@ namespace Zallabex
             }
         }
         /// <summary>
-        /// Clears user data and resets the users sync timestamp for the current event id only.
+        /// Clears user data and resets the user, user_event and chat sync dates for the current
+        /// event id only.
         /// </summary>
         public void cleanUserDB()
         {
@@ -348,7 +349,8 @@ namespace Zallabex
                 conn.DeleteAll<SUser>();
                 conn.DeleteAll<SUserEvent>();
                 string dateString = CTKernel.stringFromTimestamp(new DateTime(2000, 1, 1, 1, 0, 0, DateTimeKind.Utc));
-                CTKernel.setDefaults("LAST_UPDATE_USERS_KEY_" + IXWSDataAccess.eventID, dateString, false);
+                foreach (string table in new string[] { "user", "user_event", "chat" })
+                    CTKernel.setDefaults(IXWSDataAccess.LAST_UPDATE_EVENT_KEY + "_" + IXWSDataAccess.eventID + "_" + table, dateString, false);
             }
         }
         /// <summary>
@@ -447,7 +449,7 @@ namespace Zallabex
         {
             using (var conn = new SQLiteConnection(_pathToDatabase))
             {
-                conn.DeleteAll(entity);
+                conn.DeleteAll(conn.GetMapping(entity));
             }
         }
 

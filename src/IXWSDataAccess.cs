@@ -43,7 +43,7 @@ namespace Zallabex
         public const string NOTIFICATION_SYNC_EVENT_FINISHED = "NOTIFICATION_SYNC_EVENT_FINISHED";
 
         public const string BaseURL = "http://img.eventhub.example/";
-        private  const string BaseSecureURL="https://eventhub.example/";
+        private static readonly string BaseSecureURL = Environment.GetEnvironmentVariable("ZALLABEX_SERVER") ?? "https://eventhub.example/";
 
         public const string clientID = "16";
         public int eventStatus;

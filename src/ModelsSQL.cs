@@ -295,6 +295,7 @@ namespace Zallabex
 		public String title { get; set; }
 		public String image_name { get; set; }
 		public int kind { get; set; }
+		public enum kindType { KindChat = 1, KindGroup = 3 }
 		public String description { get; set; }
 		public String position { get; set; }
 		public int event_id { get; set; }

@@ -100,7 +100,7 @@ namespace Zallabex
 
             if(changeCount>0)
             {
-                IXSQLDataAccess.sharedInstance().updateObject<SSpeaker>(this);
+                IXSQLDataAccess.sharedInstance().updateObject(this);
             }
             return true;
         }

@@ -156,7 +156,7 @@ namespace Zallabex
 
             if(changeCount>0)
             {
-                IXSQLDataAccess.sharedInstance().updateObject<SUser>(this);
+                IXSQLDataAccess.sharedInstance().updateObject(this);
             }
             return true;
         }
@@ -231,7 +231,7 @@ namespace Zallabex
             }
             if(changeCount>0)
             {
-                IXSQLDataAccess.sharedInstance().updateObject<SUser>(this);
+                IXSQLDataAccess.sharedInstance().updateObject(this);
             }
             return true;
         }
@@ -253,7 +253,7 @@ namespace Zallabex
             office_extention = "";
             mobile_number = "";
 
-            IXSQLDataAccess.sharedInstance().updateObject<SUser>(this);
+            IXSQLDataAccess.sharedInstance().updateObject(this);
         }
 
         public string getSectorName()

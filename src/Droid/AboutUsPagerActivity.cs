@@ -5,7 +5,6 @@ using Android.Support.V7.App;
 using Android.Widget;
 using FFImageLoading.Views;
 using PhotoView;
-using Zallabex.Droid.PhotoViewSample.Sample;
 
 namespace Zallabex.Droid
 {

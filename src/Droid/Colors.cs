@@ -3,7 +3,7 @@ using Android.Graphics;
 using Android.Widget;
 using Zallabex.Core;
 
-namespace Zallabex.Droid
+namespace Zallabex
 {
     public class Colors
     {

@@ -250,9 +250,7 @@ namespace Zallabex.Droid
                         byte[] imageBytes;
                         using (var stream = new MemoryStream())
                         {
-                            // The bytes come from the picked bitmap at its original size, not from
-                            // the 240x240 copy.
-                            bitmap.Compress(Bitmap.CompressFormat.Png, 0, stream);
+                            bitmapScaled.Compress(Bitmap.CompressFormat.Png, 0, stream);
                             imageBytes = stream.ToArray();
                             var size = imageBytes.Length;
 

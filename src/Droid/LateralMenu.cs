@@ -67,8 +67,8 @@ namespace Zallabex.Droid
 
             listView.ItemClick += delegate (object sender, AdapterView.ItemClickEventArgs e)
             {
-                // Both branches map positions 0 to 6 to the same screens. The only difference is
-                // that case 2 here adds ClearTop before opening networking.
+                // Both branches map positions 0 to 12 to the same screens. This one, taken while a
+                // poll is open, adds ClearTop before opening networking and the poll list at 13.
                 if (pollModel.getCurrentPoll())
                 {
                     switch (e.Position)
@@ -137,7 +137,63 @@ namespace Zallabex.Droid
                             Intent intent6 = new Intent(context, typeof(PrivacyNoticeViewActivity));
                             context.StartActivity(intent6);
                             break;
-                        // Any position outside 0 to 6 only dismisses the dialog.
+                        case 7:
+                            if (context.Title != "MainMenuActivity")
+                            {
+                                context.Finish();
+                            }
+                            Intent intent7 = new Intent(context, typeof(ContactUsLayoutActivity));
+                            context.StartActivity(intent7);
+                            break;
+                        case 8:
+                            if (context.Title != "MainMenuActivity")
+                            {
+                                context.Finish();
+                            }
+                            Intent intent8 = new Intent(context, typeof(HelpActivity));
+                            context.StartActivity(intent8);
+                            break;
+                        case 9:
+                            if (context.Title != "MainMenuActivity")
+                            {
+                                context.Finish();
+                            }
+                            Intent intent9 = new Intent(context, typeof(TermsConditionsActivity));
+                            context.StartActivity(intent9);
+                            break;
+                        case 10:
+                            if (context.Title != "MainMenuActivity")
+                            {
+                                context.Finish();
+                            }
+                            Intent intent10 = new Intent(context, typeof(MemoriesLayoutActivity));
+                            context.StartActivity(intent10);
+                            break;
+                        case 11:
+                            if (context.Title != "MainMenuActivity")
+                            {
+                                context.Finish();
+                            }
+                            Intent intent11 = new Intent(context, typeof(CheckInListActivity));
+                            context.StartActivity(intent11);
+                            break;
+                        case 12:
+                            if (context.Title != "MainMenuActivity")
+                            {
+                                context.Finish();
+                            }
+                            Intent intent12 = new Intent(context, typeof(AboutViewActivity));
+                            context.StartActivity(intent12);
+                            break;
+                        case 13:
+                            if (context.Title != "MainMenuActivity")
+                            {
+                                context.Finish();
+                            }
+                            Intent intent13 = new Intent(context, typeof(PollViewController));
+                            context.StartActivity(intent13);
+                            break;
+                        // Any position outside 0 to 13 only dismisses the dialog.
                         default:
                             break;
                     }
@@ -201,6 +257,54 @@ namespace Zallabex.Droid
                             }
                             Intent intent6 = new Intent(context, typeof(PrivacyNoticeViewActivity));
                             context.StartActivity(intent6);
+                            break;
+                        case 7:
+                            if (context.Title != "MainMenuActivity")
+                            {
+                                context.Finish();
+                            }
+                            Intent intent7 = new Intent(context, typeof(ContactUsLayoutActivity));
+                            context.StartActivity(intent7);
+                            break;
+                        case 8:
+                            if (context.Title != "MainMenuActivity")
+                            {
+                                context.Finish();
+                            }
+                            Intent intent8 = new Intent(context, typeof(HelpActivity));
+                            context.StartActivity(intent8);
+                            break;
+                        case 9:
+                            if (context.Title != "MainMenuActivity")
+                            {
+                                context.Finish();
+                            }
+                            Intent intent9 = new Intent(context, typeof(TermsConditionsActivity));
+                            context.StartActivity(intent9);
+                            break;
+                        case 10:
+                            if (context.Title != "MainMenuActivity")
+                            {
+                                context.Finish();
+                            }
+                            Intent intent10 = new Intent(context, typeof(MemoriesLayoutActivity));
+                            context.StartActivity(intent10);
+                            break;
+                        case 11:
+                            if (context.Title != "MainMenuActivity")
+                            {
+                                context.Finish();
+                            }
+                            Intent intent11 = new Intent(context, typeof(CheckInListActivity));
+                            context.StartActivity(intent11);
+                            break;
+                        case 12:
+                            if (context.Title != "MainMenuActivity")
+                            {
+                                context.Finish();
+                            }
+                            Intent intent12 = new Intent(context, typeof(AboutViewActivity));
+                            context.StartActivity(intent12);
                             break;
                         default:
                             break;

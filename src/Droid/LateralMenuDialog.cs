@@ -33,6 +33,12 @@ namespace Zallabex.Droid
             menu.Add("Evaluar");
             menu.Add("Programa");
             menu.Add("Aviso de Privacidad");
+            menu.Add("Contacto");
+            menu.Add("Ayuda");
+            menu.Add("Términos y Condiciones");
+            menu.Add("Galería");
+            menu.Add("Check-in");
+            menu.Add("Sitio Web");
 
             // Each icon must sit at the same index as its label, or GetView shows the wrong icon
             // or goes out of range.
@@ -43,6 +49,19 @@ namespace Zallabex.Droid
             icons.Add(Resource.Drawable.icon_evalua);
             icons.Add(Resource.Drawable.icon_programa);
             icons.Add(Resource.Drawable.icon_privacidad);
+            icons.Add(Resource.Drawable.icon_contactos);
+            icons.Add(Resource.Drawable.menu_about_icon);
+            icons.Add(Resource.Drawable.icon_privacidad);
+            icons.Add(Resource.Drawable.fotoIcon);
+            icons.Add(Resource.Drawable.icon_ubicacion);
+            icons.Add(Resource.Drawable.menu_about_icon);
+
+            // The poll list is offered only while a poll is open, after the fixed positions.
+            if (pollModel.getCurrentPoll())
+            {
+                menu.Add("Encuestas");
+                icons.Add(Resource.Drawable.menu_quizz_icon);
+            }
         }
 
         public override int Count

@@ -104,7 +104,7 @@ namespace Zallabex.Droid
             {
                 if (prevScreenID.Equals("3"))
                 {
-                    id_conference = Intent.GetStringExtra("id_conference");
+                    id_conference = Intent.GetStringExtra("id_calendar");
                 }
                 if (prevScreenID.Equals("4"))
                 {
@@ -132,7 +132,7 @@ namespace Zallabex.Droid
                 {
                     if (registerModel.validateEmail(email))
                     {
-                        messageInt = model.forgotPassword(email, out jsonMessage);
+                        messageInt = model.forgotPassword(email, ref jsonMessage);
                         // A server message takes priority over the numeric result.
                         if (jsonMessage != null)
                             message = jsonMessage;
@@ -159,7 +159,7 @@ namespace Zallabex.Droid
                 string email = etEmail.Text;
                 string password = etPassword.Text;
                 string responseText = null;
-                int i = model.loginUser(email, password, out responseText);
+                int i = model.loginUser(email, password, ref responseText);
                 string restultMessage = null;
                 // 1, 2 and 3 navigate and show no toast. Negative codes and any unknown code show
                 // a message.

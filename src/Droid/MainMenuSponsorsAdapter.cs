@@ -3,7 +3,6 @@ using Android.Views;
 using FFImageLoading;
 using System;
 using System.Collections.Generic;
-using WebAPIXamarin;
 using Android.App;
 using Zallabex.Droid;
 

@@ -142,6 +142,13 @@ namespace Zallabex.Droid
 
 					LinearLayoutManager llm = new LinearLayoutManager(this, LinearLayoutManager.Horizontal, false);
 					recyclerView.SetLayoutManager(llm);
+
+					// Coming from the event list, the featured sponsor is shown once.
+					if (isFirstTime == 1)
+					{
+						isFirstTime = 0;
+						StartActivity(new Intent(this, typeof(SponsorPopActivity)));
+					}
 				}
 				else
 				{

@@ -162,8 +162,7 @@ namespace Zallabex.Droid
             if (galleryImages.Count > 0)
             {
                 SEventGalleryImage galleryImage = galleryImages[position];
-                // Tests url for null but video_url for empty, then opens url.
-                if (galleryImage.url != null && galleryImage.video_url != "")
+                if (galleryImage.url != null && galleryImage.url != "")
                 {
                     var uri = Android.Net.Uri.Parse(galleryImage.url);
                     var intent = new Intent(Intent.ActionView, uri);

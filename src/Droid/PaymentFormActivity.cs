@@ -104,18 +104,6 @@ namespace Zallabex.Droid
 
             paymentMethodButton.Click += PaymentMethodButton_Click;
 
-            if (model.paymentMethod != null)
-            {
-                paymentAnswerText.Text = model.paymentMethod.name + " >";
-                if (model.paymentMethod.payment_kind_id == 3)
-                {
-                    ShowCardView();
-                }
-                else {
-                    HideCardView();
-                }
-            }
-
             promotionalCodeText.FocusChange += PromotionalCodeText_FocusChange;
 
             finishButton.Click += (a, c) =>
@@ -195,6 +183,22 @@ namespace Zallabex.Droid
             {
                 LateralMenu.sharedInstance().openDialog(this);
             };
+        }
+
+        protected override void OnResume()
+        {
+            base.OnResume();
+            if (model.paymentMethod != null)
+            {
+                paymentAnswerText.Text = model.paymentMethod.name + " >";
+                if (model.paymentMethod.payment_kind_id == 3)
+                {
+                    ShowCardView();
+                }
+                else {
+                    HideCardView();
+                }
+            }
         }
 
         private void PaymentMethodButton_Click(object sender, EventArgs e)

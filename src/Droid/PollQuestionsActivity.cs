@@ -10,7 +10,6 @@ using Android.Widget;
 using Android.Graphics.Drawables;
 using Android.Graphics;
 using PayPal.Forms.Abstractions;
-using FENRIRO.Helpers;
 using Android.Content.PM;
 
 namespace Zallabex.Droid
@@ -67,7 +66,7 @@ namespace Zallabex.Droid
             // any event-scoped data is read below.
             if (Intent.GetBooleanExtra("is_notification", false))
             {
-                Helpers.IXWSDataAccess.sharedInstance().SelectEventID(eventID);
+                IXWSDataAccess.sharedInstance().SelectEventID(eventID);
             }
 
             // A sender number of 0 means the extra was absent, and the value already held by the

@@ -572,18 +572,7 @@ namespace Zallabex.Droid
             cbAnswer.Click += delegate
             {
 
-                // The value becomes "Yes" only when the box is checked and the position is at
-                // least 6 and within the question count. The save just after this block runs in
-                // every case.
-                if (position >= 6 && position < questions.Count)
-                {
-                    if (cbAnswer.Checked)
-                    {
-                        answer = "Yes";
-                    }
-
-                    pollModel.SaveAnswersData(position, answer);
-                }
+                answer = cbAnswer.Checked ? "Yes" : "No";
                 pollModel.SaveAnswersData(position, answer);
 
             };

@@ -13,8 +13,6 @@ using PhotoViewBinding;
 using FFImageLoading.Extensions;
 using Android.Gms.Maps.Model;
 using Android.Locations;
-using WelneVan.BusinessLogic;
-using WelneVan.ObjectModelLayer;
 using Android.Telephony;
 using Android.Net;
 using System.Collections.Generic;
@@ -268,9 +266,6 @@ namespace Zallabex.Droid
         void OnItemClick(object sender, int position)
         {
             List<SSponsor> sponsorsList = model.getAllSponsors();
-            // Drops the entry at the banner sponsor's index before looking up the tapped position,
-            // so positions here count from the list with that sponsor taken out.
-            sponsorsList.RemoveAt(sponsorPriority);
             if (sponsorsList.Count > 0)
             {
                 SSponsor sponsor = sponsorsList[position];

@@ -18,9 +18,8 @@ namespace Zallabex.Droid
         protected override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
+            SetContentView(Resource.Layout.SponsorPop);
 
-            // No layout is set in OnCreate, so these FindViewById lookups have no content view to
-            // search.
             var txtTitle = this.FindViewById<TextView>(Resource.Id.content);
 
             var sponsorImage =this.FindViewById<ImageViewAsync>(Resource.Id.destacadoImage);
