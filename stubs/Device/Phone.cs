@@ -72,6 +72,15 @@ namespace ZallabexDevice
                 throw new InvalidOperationException("the app has no [Activity(MainLauncher = true)]");
             }
             recent.Clear();
+            // A launch starts the app anew: the activities and dialogs of an earlier launch are gone.
+            UiThread.Main.Invoke(() =>
+            {
+                ActivityManager.Reset();
+                lock (Os.Dialogs)
+                {
+                    Os.Dialogs.Clear();
+                }
+            }, SettleLimit);
             UiThread.Main.Post(() => Application.Context.StartActivity(new Intent(Application.Context, launcher)));
             Settle();
             return Screen();

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text.RegularExpressions;
 using Xunit;
 using ZallabexDevice;
 using ZallabexServer;
@@ -10,10 +11,14 @@ namespace Zallabex.Tests
 {
     /// <summary>
     /// One server replacement on a free loopback port and one phone for the whole run: the app
-    /// keeps process-wide singletons, so every test drives the same app.
+    /// keeps process-wide singletons, so every test drives the same app. A test starts with
+    /// OpenEvent or Launch, and one that logs in logs out again before it ends.
     /// </summary>
     public sealed class AppFixture : IDisposable
     {
+        public const string MainEvent = "Cumbre de Innovación Zallabex";
+        public const string SecondEvent = "Foro de Logística Verde";
+
         public BackendServer Server { get; }
         public Phone Phone { get; }
 
@@ -22,6 +27,64 @@ namespace Zallabex.Tests
             Server = BackendServer.Start("http://127.0.0.1:0");
             Environment.SetEnvironmentVariable("ZALLABEX_SERVER", Server.BaseUrl);
             Phone = new Phone(Path.Combine(Path.GetTempPath(), "zallabex-tests-" + Guid.NewGuid().ToString("N")));
+        }
+
+        public string Run(string command)
+        {
+            return Phone.Run(command);
+        }
+
+        /// <summary>
+        /// Starts the app anew at its launcher.
+        /// </summary>
+        public string Launch()
+        {
+            return Phone.Start();
+        }
+
+        /// <summary>
+        /// Launches the app and taps the event in the list, which opens its main menu (after the
+        /// featured sponsor, which is closed).
+        /// </summary>
+        public string OpenEvent(string name = MainEvent)
+        {
+            string screen = Run("tap eventlistview " + Row(Launch(), name));
+            return screen.Contains("activity: SponsorPopActivity") ? Run("back") : screen;
+        }
+
+        /// <summary>
+        /// Logs in from the main menu of the open event and returns the screen after it.
+        /// </summary>
+        public string LogIn(string email, string password)
+        {
+            Run("tap menuListView " + Row(Phone.Screen(), "Login"));
+            Run("type etUsuario " + email);
+            Run("type etContraseña " + password);
+            return Run("tap btnIniciarSesion");
+        }
+
+        /// <summary>
+        /// Ends the open event's session the way the profile's logout does.
+        /// </summary>
+        public void LogOut()
+        {
+            new ProfileViewModel().logoutUser();
+        }
+
+        /// <summary>
+        /// The number of the first row of a list on the screen whose text holds the given text.
+        /// </summary>
+        public static string Row(string screen, string text)
+        {
+            foreach (string line in screen.Split('\n'))
+            {
+                Match row = Regex.Match(line, @"^\s*\[([0-9.]+)\]");
+                if (row.Success && line.Contains(text))
+                {
+                    return row.Groups[1].Value;
+                }
+            }
+            throw new InvalidOperationException("no row with \"" + text + "\" on the screen:\n" + screen);
         }
 
         public void Dispose()
