@@ -9,8 +9,8 @@ using Android.Webkit;
 namespace Zallabex.Droid
 {
 	/// <summary>
-	/// Holds the image, description web view and video button of one gallery cell; the listener
-	/// argument is accepted but not wired to any view here.
+	/// Holds the image, description web view and video button of one gallery cell; a tap on the
+	/// cell is passed to the listener with the holder's position.
 	/// </summary>
 	public class MemoriesCellHolder : RecyclerView.ViewHolder
 	{
@@ -23,6 +23,7 @@ namespace Zallabex.Droid
 			imageView = itemView.FindViewById<FFImageLoading.Views.ImageViewAsync>(Resource.Id.memoriesImageView);
 			descriptionWebView = itemView.FindViewById<WebView>(Resource.Id.memoriesDescriptionWebView);
 			videoButton = itemView.FindViewById<ImageButton>(Resource.Id.videoButtonMemories);
+			itemView.Click += (sender, e) => listener(base.LayoutPosition);
 		}
 	}
 }
