@@ -57,6 +57,11 @@ namespace Zallabex.Droid
             {
                 sponsorImage.SetScaleType(ImageView.ScaleType.FitCenter);
             }
+
+            btnAbout.Click += delegate
+            {
+                this.Finish();
+            };
         }
     }
 }
