@@ -66,6 +66,13 @@ namespace ZallabexDevice
         // Starts the activity marked [Activity(MainLauncher = true)], settles and returns the screen.
         public string Start()
         {
+            return Start(null);
+        }
+
+        // The same with extras on the launcher's intent, as Android starts the app when a notification
+        // is tapped while the app is not running (its data keys become the extras).
+        public string Start(IDictionary<string, string> extras)
+        {
             var launcher = app.GetTypes().FirstOrDefault(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
             if (launcher == null)
             {
@@ -81,7 +88,12 @@ namespace ZallabexDevice
                     Os.Dialogs.Clear();
                 }
             }, SettleLimit);
-            UiThread.Main.Post(() => Application.Context.StartActivity(new Intent(Application.Context, launcher)));
+            var intent = new Intent(Application.Context, launcher);
+            foreach (var extra in extras ?? new Dictionary<string, string>())
+            {
+                intent.PutExtra(extra.Key, extra.Value);
+            }
+            UiThread.Main.Post(() => Application.Context.StartActivity(intent));
             Settle();
             return Screen();
         }
