@@ -154,19 +154,16 @@ namespace Zallabex.Droid
             if (pollModel.senderActivity == 1)
             {
                 answersArray = pollModel.generalAnswersDictionary;
-                this.Finish();
             }
 
             else if (pollModel.senderActivity == 2)
             {
                 answersArray = pollModel.partialAnswersDictionary;
-                this.Finish();
             }
 
             else if (pollModel.senderActivity == 3)
             {
                 answersArray = pollModel.pollAnswersDictionary;
-                this.Finish();
             }
 
             // Every question must have an entry in the chosen answers dictionary before anything
