@@ -99,6 +99,21 @@ namespace Zallabex.Tests
                 screen = app.Run("tap expandableProgram " + AppFixture.Row(screen, RunningTalk));
                 Assert.Contains("buttonQuestion (Button): Hacer una pregunta bg=green_parrallelogram disabled", screen);
                 app.Run("check Question");
+
+                // A talk that has not started yet: attending shows the button, but disabled.
+                app.Run("back");
+                string panel = "Panel: financiamiento para PyMEs";
+                screen = app.Run("tap expandableProgram " + AppFixture.Row(app.Phone.Screen(), panel));
+                if (screen.Contains("Question (CheckBox): [ ]"))
+                {
+                    app.Run("check Question");
+                    app.Run("button Aceptar");
+                }
+                app.Run("back");
+                screen = app.Run("tap expandableProgram " + AppFixture.Row(app.Phone.Screen(), panel));
+                Assert.Contains("buttonQuestion (Button): Hacer una pregunta bg=green_parrallelogram disabled", screen);
+                app.Run("check Question");
+                Assert.False(app.Server.Attends(Carla, 4));
             }
             finally
             {
