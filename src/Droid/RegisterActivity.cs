@@ -65,18 +65,6 @@ namespace Zallabex.Droid
             registerQuestions = pollModel.getRegisterPoll();
 
 
-            // The personal-detail rows appear only when no user is logged in. A logged-in user
-            // sees only the questionnaire and is sent through completeLoggedAtendant.
-            if (IXWSDataAccess.sharedInstance().userID == null)
-            {
-                AddStaticRows();
-            }
-
-            if (questions != null)
-            {
-                AddDynamicRows();
-            }
-
             sendButton.SetTextColor(Colors.mainColor());
             sendButton.Click += SendButton_Click;
 
@@ -89,6 +77,26 @@ namespace Zallabex.Droid
             };
 
 
+        }
+
+        protected override void OnResume()
+        {
+            base.OnResume();
+            // The rows are rebuilt from the saved answers each time the form shows, so an option
+            // chosen in a picker screen appears on return.
+            contentlayout.RemoveAllViews();
+
+            // The personal-detail rows appear only when no user is logged in. A logged-in user
+            // sees only the questionnaire and is sent through completeLoggedAtendant.
+            if (IXWSDataAccess.sharedInstance().userID == null)
+            {
+                AddStaticRows();
+            }
+
+            if (questions != null)
+            {
+                AddDynamicRows();
+            }
         }
 
         private void SendButton_Click(object sender, EventArgs e)
@@ -440,13 +448,15 @@ namespace Zallabex.Droid
         {
             EditText answerEditText = row.FindViewById<EditText>(Resource.Id.questionEditText);
             EditText confirmEditText = row.FindViewById<EditText>(Resource.Id.questionConfirmEditText);
+            // The password row (section 1) is kept in extras, a confirmed question in answers.
+            Dictionary<int, string> savedValues = section == 1 ? pollModel.extrasDictionary : pollModel.answersDictionary;
 
             // When the form is rebuilt, for example after returning from a picker screen, both
             // fields are refilled with the saved value.
-            if (pollModel.extrasDictionary.ContainsKey(position))
+            if (savedValues.ContainsKey(position))
             {
-                answerEditText.Text = pollModel.extrasDictionary[position];
-                confirmEditText.Text = pollModel.extrasDictionary[position];
+                answerEditText.Text = savedValues[position];
+                confirmEditText.Text = savedValues[position];
             }
 
             answerEditText.FocusChange += delegate (object sender, View.FocusChangeEventArgs e)
@@ -479,7 +489,7 @@ namespace Zallabex.Droid
                     }
                     else
                     {
-                        pollModel.SaveExtrasData(position, answerEditText.Text);
+                        savedValues[position] = answerEditText.Text;
                     }
                 }
                 else
@@ -542,8 +552,8 @@ namespace Zallabex.Droid
         }
 
         /// <summary>
-        /// "No" is saved right away, so an untouched checkbox still counts as answered in
-        /// FillDataArrays and validateAnswers.
+        /// The box's state is saved right away ("No" when untouched), so it still counts as
+        /// answered in FillDataArrays and validateAnswers.
         /// </summary>
         public void CheckBoxAction(View row, int position)
         {
@@ -577,7 +587,7 @@ namespace Zallabex.Droid
 
             };
 
-            pollModel.SaveAnswersData(position, answer);
+            pollModel.SaveAnswersData(position, cbAnswer.Checked ? "Yes" : "No");
         }
 
         /// <summary>
