@@ -38,7 +38,8 @@ public sealed partial class BackendServer
         Row ev = Event(r.S("event_id"));
         Account a = FindAccount(r.S("username"));
         if (ev == null) return Fail("Evento no encontrado.");
-        if (a == null) return new { status = -1, message = "Usuario o contraseña incorrectos." };
+        // No account with this e-mail: "not registered" without a key, which opens the app's form for new attendees.
+        if (a == null) return new { status = 1, message = "Regístrese para continuar.", info = new Dictionary<string, string> { ["event_status"] = "-2" } };
         if (a.Failures >= MaxAttempts && DateTime.UtcNow - a.LastFailure > LockTime) a.Failures = 0;
         if (a.Failures >= MaxAttempts) return new { status = -3, message = "Ha excedido el numero de intentos permitidos." };
         if (!a.Check(r.S("password")))
