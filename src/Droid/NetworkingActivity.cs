@@ -42,6 +42,11 @@ namespace Zallabex.Droid
                     loadListSpeakers();
                 networkingSwipeRefreshLayout.Refreshing = false;
             };
+            newChatButton.Click += delegate 
+			{ 
+				Intent intent = new Intent(this, typeof(NewChatActivity));
+				StartActivity(intent); 
+			};
 
         }
 
@@ -116,11 +121,6 @@ namespace Zallabex.Droid
             model.listChatUsers();
            
             listAdapter.NotifyDataSetChanged();
-            newChatButton.Click += delegate 
-			{ 
-				Intent intent = new Intent(this, typeof(NewChatActivity));
-				StartActivity(intent); 
-			};
         }
 
 		void ExpListView_ChildClick (object sender, ExpandableListView.ChildClickEventArgs e)
