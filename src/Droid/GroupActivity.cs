@@ -102,6 +102,7 @@ namespace Zallabex.Droid
                 {
                     Finish();
                     Intent AccountActIntent = new Intent(this, typeof(NetworkingActivity));
+                    AccountActIntent.AddFlags(ActivityFlags.ClearTop);
                     StartActivity(AccountActIntent);
 
                 }
