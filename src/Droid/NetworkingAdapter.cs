@@ -159,7 +159,8 @@ namespace Zallabex.Droid
 
         public override bool IsChildSelectable(int groupPosition, int childPosition)
         {
-            return true;
+            // Placeholder rows (id 0) only say that the list is empty and open no chat.
+            return model.getChatGroupAtSection(groupPosition)[childPosition].id != 0;
         }
     }
 }
