@@ -15,7 +15,6 @@ public sealed partial class BackendServer
     {
         Session s = sessions.FirstOrDefault(x => x.UserId == a.Id && x.EventId == eventId);
         if (s == null) sessions.Add(s = new Session { Key = RandomNumberGenerator.GetHexString(32, true), UserId = a.Id, EventId = eventId });
-        s.LoginAt = DateTime.UtcNow;
         Dictionary<string, string> info = UserRow(a, true);
         info["event_status"] = StatusOf(a.Id, eventId).ToString();
         if (setup) info["userId"] = info["id"];

@@ -78,7 +78,7 @@ public sealed partial class BackendServer
     }
 
     sealed class Registration { public int Id, UserId, EventId, State; public DateTime Modified; }
-    sealed class Session { public string Key; public int UserId, EventId; public DateTime LoginAt; }
+    sealed class Session { public string Key; public int UserId, EventId; }
     sealed class Member { public int UserId; public bool Active = true; public DateTime Modified; }
     sealed class Promo { public string Code; public int EventId; public decimal Percent, Amount; }
 

@@ -18,16 +18,6 @@ public sealed partial class BackendServer
         return at;
     }
 
-    /// <summary>
-    /// For user-scoped tables: a last_update older than this session's login comes from another
-    /// session on the device (the app wipes users and chats at logout), so everything is sent again.
-    /// </summary>
-    static DateTime Since(Session s, Req r)
-    {
-        DateTime since = Since(r.S("last_update"));
-        return since < s.LoginAt.AddTicks(-(s.LoginAt.Ticks % TimeSpan.TicksPerSecond)) ? DateTime.MinValue : since;
-    }
-
     static Dictionary<string, string> Project(string table, Row row) => Schema[table].ToDictionary(c => c, c => row[c]);
 
     object SyncEvents(Req r)
@@ -50,7 +40,7 @@ public sealed partial class BackendServer
     {
         Session s = Auth(r);
         if (s == null) return Fail("Sesión no válida.");
-        DateTime since = Since(s, r);
+        DateTime since = Since(r.S("last_update"));
         var listed = registrations.Where(g => g.EventId == s.EventId && g.State == 1).ToDictionary(g => g.UserId, g => g.Modified);
         listed.TryAdd(s.UserId, DateTime.MinValue);
         var rows = accounts.Where(a => listed.ContainsKey(a.Id) && (a.Modified >= since || listed[a.Id] >= since)).OrderBy(a => a.Id).Select(a => UserRow(a, a.Id == s.UserId));
@@ -62,7 +52,7 @@ public sealed partial class BackendServer
     {
         Session s = Auth(r);
         if (s == null) return Fail("Sesión no válida.");
-        DateTime since = Since(s, r);
+        DateTime since = Since(r.S("last_update"));
         var rows = registrations.Where(g => g.EventId == s.EventId && g.Modified >= since).Select(g => new Dictionary<string, string>
         {
             ["id"] = g.Id.ToString(), ["status"] = g.State == 1 ? "1" : "0", ["user_id"] = g.UserId.ToString(), ["event_id"] = g.EventId.ToString(),
@@ -74,7 +64,7 @@ public sealed partial class BackendServer
     {
         Session s = Auth(r);
         if (s == null) return Fail("Sesión no válida.");
-        DateTime since = Since(s, r);
+        DateTime since = Since(r.S("last_update"));
         var rows = chats.Where(c => c.EventId == s.EventId && c.MemberOf(s.UserId) != null && ChatModified(c, s.UserId) >= since).OrderBy(c => c.Id);
         return new { status = 1, response = rows.Select(c => ChatRow(c, s.UserId)).ToList() };
     }
