@@ -143,8 +143,8 @@ namespace Zallabex.Droid
             var listView = FindViewById<ListView>(Resource.Id.eventlistview);
             eventsAdapter = new EventAdapter(this, events);
             listView.Adapter = eventsAdapter;
-            // The handler is added again on every call, so repeated loads attach it more than
-            // once.
+            // Unsubscribing first keeps one handler when a refresh loads the list again.
+            listView.ItemClick -= eventsList_ItemClick;
             listView.ItemClick += eventsList_ItemClick;
         }
 

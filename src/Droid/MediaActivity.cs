@@ -57,9 +57,8 @@ namespace Zallabex.Droid
 				emptyListTextView.Visibility = ViewStates.Visible;
 			}
 
-			// The refresh only reloads rows when updateMediaData returns true. The adapter keeps
-			// its own list reference and is never notified, so visible rows change only if
-			// mediaRows is the same list and is updated in place.
+			// The refresh only reloads rows when updateMediaData returns true. The adapter is
+			// given the reloaded list, so the rows shown are the ones a tap indexes.
 			mediaSwipeRefreshLayout.Refresh += delegate
 			{
 				if (model.updateMediaData() == true)
@@ -68,6 +67,7 @@ namespace Zallabex.Droid
 				}
 
 				mediaItem = model.mediaRows;
+				mediaList.Adapter = new MediaAdapter(this, mediaItem);
 				// Stopping the spinner here means the refresh is synchronous on the UI thread.
 				mediaSwipeRefreshLayout.Refreshing = false;
 			};

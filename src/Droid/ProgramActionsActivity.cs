@@ -89,14 +89,19 @@ namespace Zallabex.Droid
                     expListView.ExpandGroup(i);
                 }
 
-                // Maps the tapped row back to its conference with the same section lookup the
-                // adapter uses.
-                expListView.ChildClick += (sender, e) => {
-                    SConference currentConference = model.getGroupAtSection(e.GroupPosition)[e.ChildPosition];
-                    openCalendarInfo(currentConference.id.ToString());
-
-                };
+                // Unsubscribing first keeps one handler when a refresh loads the list again.
+                expListView.ChildClick -= ExpListView_ChildClick;
+                expListView.ChildClick += ExpListView_ChildClick;
             });
+        }
+
+        void ExpListView_ChildClick(object sender, ExpandableListView.ChildClickEventArgs e)
+        {
+            // Maps the tapped row back to its conference with the same section lookup the
+            // adapter uses.
+            SConference currentConference = model.getGroupAtSection(e.GroupPosition)[e.ChildPosition];
+            openCalendarInfo(currentConference.id.ToString());
+
         }
 
         public void openCalendarInfo(string id)

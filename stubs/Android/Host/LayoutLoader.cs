@@ -75,6 +75,11 @@ namespace Android.Host
             {
                 checkBox.Checked = true;
             }
+            int background = ResourceTable.Reference(Attribute(element, "background"), "Drawable", "@drawable/");
+            if (background != 0)
+            {
+                view.SetBackgroundResource(background);
+            }
             int source = ResourceTable.Reference(Attribute(element, "src"), "Drawable", "@drawable/");
             if (view is ImageView imageView && source != 0)
             {
