@@ -43,13 +43,29 @@ namespace Zallabex.Tests
         }
 
         /// <summary>
-        /// Launches the app and taps the event in the list, which opens its main menu (after the
-        /// featured sponsor, which is closed).
+        /// Launches the app and taps the event in the list, which opens its main menu after the
+        /// featured sponsor (both seed events have sponsors); the sponsor is closed.
         /// </summary>
         public string OpenEvent(string name = MainEvent)
         {
-            string screen = Run("tap eventlistview " + Row(Launch(), name));
-            return screen.Contains("activity: SponsorPopActivity") ? Run("back") : screen;
+            Run("tap eventlistview " + Row(Launch(), name));
+            WaitFor("activity: SponsorPopActivity");
+            return Run("back");
+        }
+
+        /// <summary>
+        /// The screen once it shows the text: the app fills some screens from threads of its own,
+        /// which the device cannot see while it settles.
+        /// </summary>
+        public string WaitFor(string text)
+        {
+            string screen = Phone.Screen();
+            for (int i = 0; i < 100 && !screen.Contains(text); i++)
+            {
+                System.Threading.Thread.Sleep(200);
+                screen = Phone.Screen();
+            }
+            return screen;
         }
 
         /// <summary>
