@@ -272,8 +272,10 @@ namespace Zallabex
         /// <summary>
         /// Incremental sync. It requests only rows changed since the stored date and then records
         /// the time taken just before the request, so that rows changed while it runs are fetched
-        /// again next time.
+        /// again next time. One sync runs at a time, so a clean resync on the UI thread cannot
+        /// take the date that a background sync of the same table stores meanwhile.
         /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
         public void syncronizeEntity(Type entity, String table, bool cleanDB)
         {
             try
