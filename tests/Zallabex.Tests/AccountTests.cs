@@ -163,6 +163,13 @@ namespace Zallabex.Tests
                 Assert.Equal(Elena, answers[4]);
                 Assert.Equal("4", answers[91]);
                 Assert.Equal("[\"IA\",\"Finanzas\"]", answers[92]);
+
+                // The billing stand-in approves this one payment, so the PayPal result completes it.
+                app.Run("tap list " + AppFixture.Row(app.Run("tap paymentMethodButton"), "PayPal"));
+                Com.Paypal.Android.Sdk.Payments.PaymentActivity.ApproveNextPaymentForTest("PAY-105");
+                Assert.Contains("txtTitle (TextView): Registro finalizado", app.Run("tap finishButton"));
+                Assert.Equal(1, app.Server.EventStatus(Elena, 1));
+                Assert.Contains(app.Server.Payments, p => p.UserId == 105 && p.ValidationCode == "PAY-105" && p.Paid && p.Total == 1500m);
             }
             finally
             {
