@@ -25,7 +25,7 @@ namespace Zallabex.Droid
         public LateralMenuDialog(Activity _context)
         {
             context = _context;
-            // Menu positions 0 to 6 are fixed; whoever handles the clicks depends on this order.
+            // Menu positions 0 to 12 are fixed; whoever handles the clicks depends on this order.
             menu.Add("Menú Principal");
             menu.Add("Perfil");
             menu.Add("Networking");
