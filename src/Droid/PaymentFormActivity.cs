@@ -134,11 +134,12 @@ namespace Zallabex.Droid
                             {"total",finalPrice },
                             {"method_id", model.paymentMethod.id },
                             {"promotion_code", promotionalCodeText.Text },
-                            {"participants", 1 }
+                            {"participants", 1 },
+                            {"card", cards }
                         };
                         string result = registerModel.completeLoggedPayment(model.paymentMethod.payment_kind_id, paymentParam);
-                        userModel.logoutUser();
                         showResultActivity(result);
+                        userModel.logoutUser();
                     }
                 }
                 else {

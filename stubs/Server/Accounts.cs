@@ -1,6 +1,7 @@
 // Stands in for the event backend: accounts and sessions (login, registration, questionnaire,
 // password reset, profile, avatar, push devices), payments and promo codes, and the mails the app
-// asks the backend to send.
+// asks the backend to send. Charging a card is a billing stand-in: it declines ("Tarjeta rechazada.")
+// unless a test has called ApproveNextCardChargeForTest, and then charges the card data the app sent.
 using System.Globalization;
 using System.Security.Cryptography;
 using System.Text.Json.Nodes;
@@ -198,7 +199,8 @@ public sealed partial class BackendServer
         return new { status = 1, result = new { code = promo.Code, percent = Num(promo.Percent), amount = Num(promo.Amount) } };
     }
 
-    /// <summary>PayPal (7) and card (3) pay at once; any other kind is offline and stays pending (-1).</summary>
+    /// <summary>PayPal (7) and an approved card (3) pay at once; a declined card records nothing; any other
+    /// kind is offline and stays pending (-1).</summary>
     object CompletePayment(Req r)
     {
         Session s = Auth(r);
@@ -220,8 +222,13 @@ public sealed partial class BackendServer
         decimal? total = Dec(data["total"]);
         if (total == null || Math.Abs(total.Value - expected) >= 0.01m) return Fail("El total no coincide con la tarifa vigente.");
         if (kind == 7 && string.IsNullOrWhiteSpace(validation)) return Fail("Falta la confirmación de PayPal.");
+        string card = kind == 3 ? Regex.Replace(Text((data["card"] as JsonObject)?["num"]) ?? "", "[^0-9]", "") : null;
+        bool approved = cardChargeApproved;
+        if (kind == 3) cardChargeApproved = false;
+        if (kind == 3 && (!approved || card.Length < 4)) return new { status = 0, event_status = reg.State, message = "Tarjeta rechazada." };
         bool paid = kind == 7 || kind == 3;
-        var payment = new Payment(payments.Count + 1, s.UserId, s.EventId, int.Parse(method["id"]), kind, total.Value, code, validation, paid, DateTime.UtcNow);
+        string lastFour = card?.Substring(card.Length - 4);
+        var payment = new Payment(payments.Count + 1, s.UserId, s.EventId, int.Parse(method["id"]), kind, total.Value, code, validation, lastFour, paid, DateTime.UtcNow);
         payments.Add(payment);
         Account a = AccountById(s.UserId);
         Row ev = Event(s.EventId.ToString());
@@ -230,7 +237,7 @@ public sealed partial class BackendServer
         {
             reg.State = 1;
             reg.Modified = DateTime.UtcNow;
-            Send(a.Email, "Registro confirmado: " + ev["name"], "Hola " + a.P["first_name"] + ",\n\nRecibimos su pago de " + amount + " con " + method["name"] + " (folio " + payment.Id + ").\nSu registro a " + ev["name"] + " está confirmado.");
+            Send(a.Email, "Registro confirmado: " + ev["name"], "Hola " + a.P["first_name"] + ",\n\nRecibimos su pago de " + amount + " con " + method["name"] + (lastFour == null ? "" : " terminada en " + lastFour) + " (folio " + payment.Id + ").\nSu registro a " + ev["name"] + " está confirmado.");
         }
         else
         {

@@ -143,6 +143,9 @@ public sealed partial class BackendServer
     public IReadOnlyList<PushDevice> Devices { get { lock (gate) return devices.ToList(); } }
     public IReadOnlyList<Evaluation> Evaluations { get { lock (gate) return evaluations.ToList(); } }
 
+    /// <summary>The card billing stand-in approves the next charge (it declines every other one).</summary>
+    public void ApproveNextCardChargeForTest() { lock (gate) cardChargeApproved = true; }
+
     /// <summary>The moment the seed's relative dates were anchored to (local time).</summary>
     public DateTime StartedAt => startedAt;
 

@@ -10,7 +10,7 @@ namespace ZallabexServer;
 public sealed record Mail(string To, string Subject, string Body, DateTime SentAt);
 public sealed record PollAnswer(int UserId, int EventId, int PollId, int? TargetId, int? QuestionId, string Question, string Answer, DateTime At);
 public sealed record TalkQuestion(int UserId, int EventId, int ConferenceId, int? SpeakerId, string Text, DateTime At);
-public sealed record Payment(int Id, int UserId, int EventId, int MethodId, int PaymentKind, decimal Total, string PromotionCode, string ValidationCode, bool Paid, DateTime At);
+public sealed record Payment(int Id, int UserId, int EventId, int MethodId, int PaymentKind, decimal Total, string PromotionCode, string ValidationCode, string CardLastFour, bool Paid, DateTime At);
 public sealed record ChatLine(long Id, int ChatId, int UserId, string Text, string From, DateTime At);
 public sealed record PushDevice(string Token, int EventId, string BundleId, string OsKind, int? UserId, DateTime At);
 public sealed record Evaluation(int UserId, int EventId, IReadOnlyDictionary<string, string> Fields, DateTime At);
@@ -105,6 +105,7 @@ public sealed partial class BackendServer
     readonly List<PollAnswer> answers = new List<PollAnswer>();
     readonly List<TalkQuestion> questions = new List<TalkQuestion>();
     readonly List<Payment> payments = new List<Payment>();
+    bool cardChargeApproved;
     readonly List<PushDevice> devices = new List<PushDevice>();
     readonly List<Evaluation> evaluations = new List<Evaluation>();
     readonly HashSet<(int User, int Conference)> attendance = new HashSet<(int, int)>();

@@ -221,9 +221,20 @@ namespace Zallabex.Tests
                 Assert.Contains("dialog: Verifica la fecha de expiración", app.Run("tap finishButton"));
                 app.Run("button Ok");
                 app.Run("type expirationAnswerText 12/30");
-                Assert.Contains("activity: ResponseViewActivity", app.Run("tap finishButton"));
+                Assert.Contains("content (TextView): Tarjeta rechazada.", app.Run("tap finishButton"));
+                Assert.Equal(-1, app.Server.EventStatus(Diego, 1));
+
+                // The card billing stand-in approves this one charge.
+                LogInTo(AppFixture.MainEvent, Diego, "diego123");
+                app.Run("tap list " + AppFixture.Row(app.Run("tap paymentMethodButton"), "Tarjeta"));
+                app.Run("type cardNumberAnswerText 4111111111111234");
+                app.Run("type cardNameAnswerText Diego Soto");
+                app.Run("type cvvAnswerText 123");
+                app.Run("type expirationAnswerText 12/30");
+                app.Server.ApproveNextCardChargeForTest();
+                Assert.Contains("txtTitle (TextView): Registro finalizado", app.Run("tap finishButton"));
                 Assert.Equal(1, app.Server.EventStatus(Diego, 1));
-                Assert.Contains(app.Server.Payments, p => p.UserId == 104 && p.MethodId == 2 && p.Paid && p.Total == 1500m);
+                Assert.Contains(app.Server.Payments, p => p.UserId == 104 && p.MethodId == 2 && p.Paid && p.CardLastFour == "1234" && p.Total == 1500m);
             }
             finally
             {
