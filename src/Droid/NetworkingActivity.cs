@@ -48,6 +48,12 @@ namespace Zallabex.Droid
 				StartActivity(intent); 
 			};
 
+            ImageButton lateralMenu = (ImageButton)FindViewById(Resource.Id.lateralMenu);
+            lateralMenu.Click += delegate
+            {
+                LateralMenu.sharedInstance().openDialog(this);
+            };
+
         }
 
         protected override void OnResume()
@@ -77,12 +83,6 @@ namespace Zallabex.Droid
                 }
 
                 loadListSpeakers();
-
-                ImageButton lateralMenu = (ImageButton)FindViewById(Resource.Id.lateralMenu);
-                lateralMenu.Click += delegate
-                {
-                    LateralMenu.sharedInstance().openDialog(this);
-                };
             }
             catch (Exception e)
             {

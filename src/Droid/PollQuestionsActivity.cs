@@ -547,8 +547,8 @@ namespace Zallabex.Droid
             };
 
             // Runs for every checkbox row while the list is built, so the question always has an
-            // entry and never trips the unanswered check on send.
-            pollModel.SaveAnswers(position, answer);
+            // entry (the box's own state) and never trips the unanswered check on send.
+            pollModel.SaveAnswers(position, cbAnswer.Checked ? "Yes" : "No");
         }
 
         /// <summary>

@@ -215,8 +215,8 @@ namespace Zallabex.Droid
              {
                  imgSpeakerPhoto.SetImageResource(Resource.Drawable.avatar);
              }
-             // The header must be added for the -1 shift in the click handler to hold.
-             lvConferences.AddHeaderView(header);
+             // The header must be added, not selectable, for the -1 shift in the click handler to hold.
+             lvConferences.AddHeaderView(header, null, false);
 
             var lblHeader = FindViewById<RelativeLayout> (Resource.Id.lytHeaderDialog);
             lblHeader.SetBackgroundColor (Zallabex.Colors.mainColor ());

@@ -59,6 +59,8 @@ namespace Zallabex.Tests
                 Assert.Contains("Ana Ruiz", screen);
                 Assert.Contains("Carla Méndez", screen);
                 Assert.Contains("activity: NetworkingActivity", app.Run("back"));
+                app.Run("tap lateralMenu");
+                Assert.DoesNotContain("dialog:", app.Run("back"));
             }
             finally
             {

@@ -148,6 +148,7 @@ namespace Zallabex.Tests
             Assert.Contains("txtSpeakerName: LUCÍA ORTEGA | lblSectors: Sectores: | txtSectors: Finanzas | lblEnterprise: Empresa: | txtEnterprise: Banco Meridiano", screen);
             Assert.Contains("web_about: Especialista en financiamiento para pequeñas empresas.", screen);
             Assert.Contains("lvEventSpeaker (ListView): 2 rows", screen);
+            Assert.DoesNotContain("crash:", app.Run("tap lvEventSpeaker 0"));
 
             screen = app.Run("tap lvEventSpeaker " + AppFixture.Row(screen, "Panel: financiamiento"));
             Assert.Contains("activity: CalendarDetailViewActivity", screen);

@@ -200,6 +200,12 @@ namespace Zallabex.Tests
                 screen = app.Run("tap polllist 0");
                 Assert.Contains("chk (CheckBox): [ ]", screen);
 
+                // A refused send keeps the answers; the poll opened again restores the ticked box, still "Yes".
+                app.Run("check chk");
+                app.Run("tap sendButton");
+                app.Run("button Ok");
+                app.Run("tap listViewPopUp " + AppFixture.Row(app.Run("tap titlebarbutton"), "Encuestas"));
+                app.Run("tap polllist 0");
                 app.Run("tap multipleOptionsButton");
                 app.Run("tap Listview 0");
                 app.Run("tap Listview 2");
@@ -207,7 +213,6 @@ namespace Zallabex.Tests
                 app.Run("tap multipleOptionsButton#2");
                 app.Run("tap Listview 1");
                 app.Run("tap continuarBtn");
-                app.Run("check chk");
                 app.Run("type answerEditText Más talleres");
                 screen = app.Run("tap sendButton");
                 Assert.Contains("txtTitle (TextView): GRACIAS", screen);

@@ -131,6 +131,7 @@ namespace Android.Widget
     public class ListView : AbsListView
     {
         readonly List<View> headers = new List<View>();
+        readonly HashSet<View> unselectableHeaders = new HashSet<View>();
         IListAdapter adapter;
 
         public ListView(Context context) : base(context)
@@ -163,8 +164,27 @@ namespace Android.Widget
 
         public void AddHeaderView(View v)
         {
+            AddHeaderView(v, null, true);
+        }
+
+        // A header that is not selectable takes no taps.
+        public void AddHeaderView(View v, Java.Lang.Object data, bool isSelectable)
+        {
             headers.Add(v);
+            if (!isSelectable)
+            {
+                unselectableHeaders.Add(v);
+            }
             RequestLayout();
+        }
+
+        internal override void TapRow(int index)
+        {
+            if (index < headers.Count && unselectableHeaders.Contains(headers[index]))
+            {
+                return;
+            }
+            base.TapRow(index);
         }
 
         internal override void Layout()
