@@ -222,12 +222,16 @@ public sealed partial class BackendServer
         decimal? total = Dec(data["total"]);
         if (total == null || Math.Abs(total.Value - expected) >= 0.01m) return Fail("El total no coincide con la tarifa vigente.");
         if (kind == 7 && string.IsNullOrWhiteSpace(validation)) return Fail("Falta la confirmación de PayPal.");
-        string card = kind == 3 ? Regex.Replace(Text((data["card"] as JsonObject)?["num"]) ?? "", "[^0-9]", "") : null;
-        bool approved = cardChargeApproved;
-        if (kind == 3) cardChargeApproved = false;
-        if (kind == 3 && (!approved || card.Length < 4)) return new { status = 0, event_status = reg.State, message = "Tarjeta rechazada." };
+        string lastFour = null;
+        if (kind == 3)
+        {
+            string card = Regex.Replace(Text((data["card"] as JsonObject)?["num"]) ?? "", "[^0-9]", "");
+            bool approved = cardChargeApproved;
+            cardChargeApproved = false;
+            if (!approved || card.Length < 4) return new { status = 0, event_status = reg.State, message = "Tarjeta rechazada." };
+            lastFour = card.Substring(card.Length - 4);
+        }
         bool paid = kind == 7 || kind == 3;
-        string lastFour = card?.Substring(card.Length - 4);
         var payment = new Payment(payments.Count + 1, s.UserId, s.EventId, int.Parse(method["id"]), kind, total.Value, code, validation, lastFour, paid, DateTime.UtcNow);
         payments.Add(payment);
         Account a = AccountById(s.UserId);
