@@ -91,9 +91,9 @@ namespace Zallabex
 			string jsonDataString = CTKernel.jsonSerialize (jsonObject);
 
 			// Any response that has a "result" key counts as success, whatever its value. The
-			// local row is then marked as asked and saved.
+			// local row is then marked as asked and saved. No response (a failed request) is false.
 			var response = IXWSDataAccess.sharedInstance ().postJSONRequest ("api/conferences/submit_question/", jsonDataString);
-			if (response.ContainsKey ("result")) {
+			if (response != null && response.ContainsKey ("result")) {
 				conference.asked_question = 1;
 				IXSQLDataAccess.sharedInstance ().updateObject (conference);
 				return true;

@@ -277,8 +277,7 @@ namespace Zallabex
                 conn.Insert(dbControl);
             }
             else {
-                // The existing row is updated in place, keeping its key; user_event_version is not
-                // refreshed here.
+                // The existing row is updated in place, keeping its key.
                 dbControl.version = dbVersion;
                 dbControl.schema_version = this.schema_version;
                 dbControl.event_version = this.event_version;
@@ -288,6 +287,7 @@ namespace Zallabex
                 dbControl.sector_version = this.sector_version;
                 dbControl.speaker_version = this.speaker_version;
                 dbControl.user_version = this.user_version;
+                dbControl.user_event_version = this.user_event_version;
                 dbControl.sponsor_version = this.sponsor_version;
                 dbControl.poll_version = this.poll_version;
                 dbControl.poll_question_version = this.poll_question_version;

@@ -21,8 +21,8 @@ namespace Zallabex
         public string userID;
 
         /// <summary>
-        /// A push token received before it could be registered waits here, and loadMetadata retries
-        /// it.
+        /// The last push token received waits here, and loadMetadata registers it again once the
+        /// session's user or event changes.
         /// </summary>
         private string deviceToken;
         private string deviceEventID;
@@ -100,7 +100,7 @@ namespace Zallabex
                 }
             }
 
-            // Retries a token deferred by an earlier registerPushToken call, now that the session
+            // Registers the token of an earlier registerPushToken call again, now that the session
             // may have changed.
             if(deviceToken!=null)
             {
@@ -149,6 +149,7 @@ namespace Zallabex
                 // retried for the same user and event.
                 deviceUserID = userID;
                 deviceEventID = eventID;
+                this.deviceToken = pushToken;
 
                 string parameters="";
 
@@ -273,20 +274,23 @@ namespace Zallabex
         /// Incremental sync. It requests only rows changed since the stored date and then records
         /// the time taken just before the request, so that rows changed while it runs are fetched
         /// again next time. One sync runs at a time, so a clean resync on the UI thread cannot
-        /// take the date that a background sync of the same table stores meanwhile.
+        /// take the date that a background sync of the same table stores meanwhile. The event is
+        /// read once, so a sync still running when another event is selected stores its date
+        /// under the event it fetched.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
         public void syncronizeEntity(Type entity, String table, bool cleanDB)
         {
             try
             {
+                String syncEventID = eventID;
                 if(cleanDB)
                 {
                     IXSQLDataAccess.sharedInstance().cleanEntity(entity);
-                    setLastSyncronizationDate(table, null);
+                    setLastSyncronizationDate(table, syncEventID, null);
                 }
 
-                String last_update = getLastSyncronizationDate(table);
+                String last_update = getLastSyncronizationDate(table, syncEventID);
                 // Local time is used here, while the fallback date is UTC, so the two stored
                 // formats may differ in offset.
                 string requestSyncDate = CTKernel.stringFromTimestamp(DateTime.Now);
@@ -297,7 +301,7 @@ namespace Zallabex
                     new Dictionary<string,Object>()
                     {
                         {"last_update", last_update},
-                        {"event_id",eventID},
+                        {"event_id",syncEventID},
                         {"client_id",clientID},
                     }
                 );
@@ -338,7 +342,7 @@ namespace Zallabex
                     }
                     // The date advances only when "response" is present, so a failed request
                     // refetches from the old date next time.
-                    setLastSyncronizationDate(table, requestSyncDate);
+                    setLastSyncronizationDate(table, syncEventID, requestSyncDate);
                 }
             }
             catch(Exception ex)
@@ -347,7 +351,7 @@ namespace Zallabex
             }
         }
 
-        string getLastSyncronizationDate(String table)
+        string getLastSyncronizationDate(String table, String syncEventID)
         {
             object date;
 
@@ -360,7 +364,7 @@ namespace Zallabex
                 // Keys other than event are scoped per event, for example
                 // LAST_UPDATE_EVENT_KEY_7_speaker for event 7, so switching events does not reuse
                 // another event's progress.
-                date = CTKernel.getDefaults(LAST_UPDATE_EVENT_KEY+"_"+eventID+"_"+table,false);
+                date = CTKernel.getDefaults(LAST_UPDATE_EVENT_KEY+"_"+syncEventID+"_"+table,false);
             }
 
             // With no stored date, the sync starts from 2000-01-01 01:00 UTC, which requests
@@ -371,7 +375,7 @@ namespace Zallabex
                 return date.ToString();
         }
 
-        void setLastSyncronizationDate(String table, String requestSyncDate)
+        void setLastSyncronizationDate(String table, String syncEventID, String requestSyncDate)
         {
             // A null date resets the table to the full-sync baseline; cleanDB uses this.
             if(requestSyncDate == null)
@@ -383,7 +387,7 @@ namespace Zallabex
             }
             else
             {
-                CTKernel.setDefaults(LAST_UPDATE_EVENT_KEY+"_"+eventID+"_"+table, requestSyncDate,false);
+                CTKernel.setDefaults(LAST_UPDATE_EVENT_KEY+"_"+syncEventID+"_"+table, requestSyncDate,false);
             }
         }
 
@@ -564,6 +568,11 @@ namespace Zallabex
 
                 return str;
             } catch(System.Exception ex){
+                // An HTTP error status comes with its response, which is closed to free the connection.
+                if(ex is WebException && ((WebException)ex).Response != null)
+                {
+                    ((WebException)ex).Response.Close();
+                }
                 System.Console.WriteLine(string.Format("Exception occurred{0} {1}",ex.Message,ex.InnerException));
             }
             return null;
@@ -593,6 +602,11 @@ namespace Zallabex
                 {
                     System.Console.WriteLine(reader.ReadToEnd());
                     reader.Close();
+                }
+                // An HTTP error status comes with its response, which is closed to free the connection.
+                if(ex is WebException && ((WebException)ex).Response != null)
+                {
+                    ((WebException)ex).Response.Close();
                 }
                 System.Console.WriteLine(string.Format("Exception occurred{0} {1}",ex.Message,ex.InnerException));
             }

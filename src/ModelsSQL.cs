@@ -147,16 +147,16 @@ namespace Zallabex
 		{
 			SConference conference = new SConference();
 			conference.id = int.Parse(row["id"]);
-			if (row["speaker_id"]!=null) conference.speaker_id = int.Parse(row["speaker_id"]);
-			if (row["kind_id"]!=null) conference.kind_id = int.Parse(row["kind_id"]);
+			if (row.ContainsKey("speaker_id") && row["speaker_id"]!=null) conference.speaker_id = int.Parse(row["speaker_id"]);
+			if (row.ContainsKey("kind_id") && row["kind_id"]!=null) conference.kind_id = int.Parse(row["kind_id"]);
 			conference.no_review = int.Parse(row["no_review"]);
 			conference.title = row["title"];
 			conference.place = row["place"];
 			conference.summary = row["summary"];
-			if (row["image_name"] !=null) conference.image_name = row["image_name"];
+			if (row.ContainsKey("image_name") && row["image_name"]!=null) conference.image_name = row["image_name"];
 			conference.start_time = CTKernel.timestampFromString(row["start_time"]+" +0000");
 			conference.end_time = CTKernel.timestampFromString(row["end_time"]+" +0000");
-			if (row["event_id"]!=null) conference.event_id = int.Parse(row["event_id"]);
+			if (row.ContainsKey("event_id") && row["event_id"]!=null) conference.event_id = int.Parse(row["event_id"]);
 			return IXSQLDataAccess.sharedInstance().addNewObject(conference);
 		}
 
@@ -169,13 +169,13 @@ namespace Zallabex
 		public Boolean updateFromServer(JsonValue row)
 		{
 			int updateCount = 0;
-			if (row["speaker_id"]!=null) updateCount += updateField(this.speaker_id, int.Parse(row["speaker_id"]), (result)=>{ this.speaker_id = (int)result;});
-			if (row["kind_id"]!=null) updateCount += updateField(this.kind_id, int.Parse(row["kind_id"]), (result)=>{ this.kind_id = (int)result;});
+			if (row.ContainsKey("speaker_id") && row["speaker_id"]!=null) updateCount += updateField(this.speaker_id, int.Parse(row["speaker_id"]), (result)=>{ this.speaker_id = (int)result;});
+			if (row.ContainsKey("kind_id") && row["kind_id"]!=null) updateCount += updateField(this.kind_id, int.Parse(row["kind_id"]), (result)=>{ this.kind_id = (int)result;});
 			updateCount += updateField(this.no_review, int.Parse(row["no_review"]), (result)=>{ this.no_review = (int)result;});
 			updateCount += updateField(this.title, (String)row["title"], (result)=>{ this.title = (String)result;});
 			updateCount += updateField(this.place, (String)row["place"], (result)=>{ this.place = (String)result;});
 			updateCount += updateField(this.summary, (String)row["summary"], (result)=>{ this.summary = (String)result;});
-			if (row["image_name"] !=null) updateCount += updateField(this.image_name, (String)row["image_name"], (result)=>{ this.image_name = (String)result;});
+			if (row.ContainsKey("image_name") && row["image_name"]!=null) updateCount += updateField(this.image_name, (String)row["image_name"], (result)=>{ this.image_name = (String)result;});
 			updateCount += updateField(this.start_time, CTKernel.timestampFromString(row["start_time"]+" +0000"), (result)=>{ this.start_time = (DateTime)result;});
 			updateCount += updateField(this.end_time, CTKernel.timestampFromString(row["end_time"]+" +0000"), (result)=>{ this.end_time = (DateTime)result;});
 			if (updateCount > 0)
@@ -340,14 +340,13 @@ namespace Zallabex
 		}
 
 		/// <summary>
-		/// title is compared even when absent from the row, so a missing title would clear it. The
-		/// other text fields change only when their key is present.
+		/// title and the other text fields change only when their key is present.
 		/// </summary>
 		public Boolean updateFromServer(JsonValue row)
 		{
 			int updateCount = 0;
 			updateCount += updateField(this.kind, int.Parse(row["kind"]), (result)=>{ this.kind = (int)result;});
-			updateCount += updateField(this.title, (String)row["title"], (result)=>{ this.title = (String)result;});
+			if (row.ContainsKey("title")) updateCount += updateField(this.title, (String)row["title"], (result)=>{ this.title = (String)result;});
 			if (row.ContainsKey("description")) updateCount += updateField(this.description, (String)row["description"], (result)=>{ this.description = (String)result;});
 			if (row.ContainsKey("position")) updateCount += updateField(this.position, (String)row["position"], (result)=>{ this.position = (String)result;});
 			if (row.ContainsKey("image_name")) updateCount += updateField(this.image_name, (String)row["image_name"], (result)=>{ this.image_name = (String)result;});

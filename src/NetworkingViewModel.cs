@@ -14,7 +14,7 @@ namespace Zallabex
 	{
 		/// <summary>
 		/// These start as no-op delegates so raising them never hits null. closeChat sets
-		/// chatQueryFetch to null, so a new handler must be assigned before the next fetch.
+		/// chatQueryFetch back to a no-op, so a new handler must be assigned before the next fetch.
 		/// </summary>
 		public EventHandler membersQueryFetch = ((sender, e) => {
 		});
@@ -422,7 +422,8 @@ namespace Zallabex
 			chatID = null;
 			this.chatRow = null;
 			this.chatFrom = null;
-			chatQueryFetch = null;
+			chatQueryFetch = ((sender, e) => {
+			});
 		}
 
 		public bool sendMessage(string message){
@@ -486,13 +487,9 @@ namespace Zallabex
 			if (messages.Count > 0) {
 				foreach (var mesg in messages) {
 					ChatMessage message = new ChatMessage ((System.Json.JsonValue)mesg);
-					ChatMessage messageRow = null;
-					if (chatMessages.Count > 0) {
-						messageRow = chatMessages [chatMessages.Count - 1];
-					}
-					// Duplicates are detected by comparing text with the last held message, not by
-					// id. A repeat of the same text in a row is dropped.
-					if (messageRow == null || !message.message.Equals (messageRow.message)) {
+					// Duplicates are detected by id, so a message already added by the send is not
+					// added again, while a repeat of the same text is kept.
+					if (chatMessages.Where (kvp => kvp.id == message.id ).Count() == 0) {
 						chatMessages.Add (message);
 					}
 					// Advances even for skipped messages, so they are not fetched again.

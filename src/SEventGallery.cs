@@ -44,15 +44,15 @@ namespace Zallabex
 
 			// image_name, url and video_url may be missing in the row; missing ones stay null
 			// instead of failing the cast.
-			if (row ["image_name"] != null) {
+			if (row.ContainsKey ("image_name") && row ["image_name"] != null) {
 				g.image_name = (string)row ["image_name"];
 			}
 
-			if (row ["url"] != null) {
+			if (row.ContainsKey ("url") && row ["url"] != null) {
 				g.url = (string)row ["url"];
 			}
 
-			if (row ["video_url"] != null) {
+			if (row.ContainsKey ("video_url") && row ["video_url"] != null) {
 				g.video_url = (string)row ["video_url"];
 			}
 			g.event_id = int.Parse ((string)row ["event_id"]);
@@ -67,15 +67,15 @@ namespace Zallabex
 			updatedRows += updateField (this.gallery_name, (string)row ["gallery_name"], result => this.gallery_name = (string)result);
 
 			// A missing field keeps the stored value instead of clearing it.
-			if (row ["image_name"] != null) {
+			if (row.ContainsKey ("image_name") && row ["image_name"] != null) {
 				updatedRows += updateField (this.image_name, (string)row ["image_name"], result => this.image_name = (string)result);
 			}
 
-			if (row ["url"] != null) {
+			if (row.ContainsKey ("url") && row ["url"] != null) {
 				updatedRows += updateField (this.url, (string)row ["url"], result => this.url = (string)result);
 			}
 
-			if (row ["video_url"] != null) {
+			if (row.ContainsKey ("video_url") && row ["video_url"] != null) {
 				updatedRows += updateField (this.video_url, (string)row ["video_url"], result => this.video_url = (string)result);
 			}
 

@@ -77,11 +77,11 @@ namespace Zallabex
             obj.id = int.Parse((string)row["id"]);
             obj.title_name = (string)row["title_name"];
             // Image and video are optional in the payload; when absent the property stays null.
-            if (row["image_name"] != null)
+            if (row.ContainsKey("image_name") && row["image_name"] != null)
             {
                 obj.image_name = (string)row["image_name"];
             }
-            if (row["video_url"] != null)
+            if (row.ContainsKey("video_url") && row["video_url"] != null)
             {
                 obj.video_url = (string)row["video_url"];
             }
@@ -97,21 +97,21 @@ namespace Zallabex
                 title_name = (string)result;
             });
             // An absent key leaves the stored value as it is; it is never cleared to null here.
-            if (row["image_name"] != null)
+            if (row.ContainsKey("image_name") && row["image_name"] != null)
             {
                 num += updateField(image_name, (string)row["image_name"], delegate (object result)
                 {
                     image_name = (string)result;
                 });
             }
-            if (row["video_url"] != null)
+            if (row.ContainsKey("video_url") && row["video_url"] != null)
             {
                 num += updateField(video_url, (string)row["video_url"], delegate (object result)
                 {
                     video_url = (string)result;
                 });
             }
-            if (row["event_id"] != null)
+            if (row.ContainsKey("event_id") && row["event_id"] != null)
             {
                 // Read as a JSON number here, while newFromServer parses event_id from a string; a
                 // payload of the other kind makes this cast throw, and processFromServer only logs

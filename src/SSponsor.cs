@@ -68,7 +68,7 @@ namespace Zallabex
 			messageRow.sponsor_url = (string)row ["sponsor_url"];
 			messageRow.kind_name = (string)row ["kind_name"];
 
-			if (row ["priority"] == null) {
+			if (!row.ContainsKey ("priority") || row ["priority"] == null) {
 				messageRow.priority = 0;
 			} else {
 				messageRow.priority = int.Parse ((string)row ["priority"]);
@@ -92,7 +92,7 @@ namespace Zallabex
 			updatesPerformed += this.updateField(this.sponsor_url,(string) row["sponsor_url"],(object result) => this.sponsor_url = (string) result);
 			updatesPerformed += this.updateField(this.description,(string) row["description"],(object result) => this.description = (string) result);
 			updatesPerformed += this.updateField(this.kind_name,(string) row["kind_name"],(object result) => this.kind_name = (string) result);
-			updatesPerformed += this.updateField(this.priority,row["priority"] == null ? 0 : int.Parse((string) row["priority"]),(object result) => this.priority = (int) result);
+			updatesPerformed += this.updateField(this.priority,!row.ContainsKey("priority") || row["priority"] == null ? 0 : int.Parse((string) row["priority"]),(object result) => this.priority = (int) result);
 
 			if (updatesPerformed > 0) {
 				IXSQLDataAccess.sharedInstance ().updateObject (this);

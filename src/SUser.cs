@@ -244,6 +244,7 @@ namespace Zallabex
             email = "";
             company = "";
             position = "";
+            sector_id = "";
 
             country = "";
             state = "";

@@ -16,13 +16,13 @@ namespace FCMClient
         const string TAG = "MyFirebaseMsgService";
 
         // Every incoming message is turned into a local notification here; the notification body
-        // and the data payload are both forwarded, so a message needs both parts to be shown.
+        // (none for a data-only message) and the data payload are both forwarded.
         public override void OnMessageReceived(RemoteMessage message)
         {
 
             RemoteMessage.Notification notification = message.GetNotification();
             IDictionary<string, string> data = message.Data;
-            SendNotification(notification.Body, data);
+            SendNotification(notification != null ? notification.Body : null, data);
         }
 
         void SendNotification(string messageBody, IDictionary<string, string> messageData)

@@ -5,6 +5,7 @@ using System.Net.Http;
 using System.Text;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
+using System.Threading;
 using SkiaSharp;
 using Xunit;
 
@@ -126,9 +127,19 @@ namespace Zallabex.Tests
                 networking = LogInAndOpenNetworking(Bruno, "bruno123");
                 screen = app.Run("tap expandableUsers " + AppFixture.Row(networking, "Logística y operaciones"));
                 Assert.Matches(@"\] imageView: \S+ana_ruiz.png \| textMessage: " + mine, screen);
+                // carla says the same as ana just did: both messages are shown.
+                Api("carla.mendez@example.com", "carla123", "api/chat/send/", new JsonObject { ["chat_id"] = "1", ["message"] = mine });
                 Api(Ana, "ana123", "api/chat/send/", new JsonObject { ["chat_id"] = "1", ["message"] = reply });
-                Assert.Contains("textMessage: " + reply, app.Run("wait 9"));
-                app.Run("back");
+                screen = app.Run("wait 9");
+                Assert.Contains("textMessage: " + reply, screen);
+                Assert.Equal(2, Regex.Matches(screen, "textMessage: " + mine).Count);
+
+                // The chat is closed while a sent message is still on its way.
+                NetworkingViewModel.sharedInstance().sendMessage("Hasta luego " + Tag());
+                SpinWait.SpinUntil(() => ZallabexDevice.HttpMonitor.InFlight > 0, 5000);
+                NetworkingViewModel.sharedInstance().closeChat();
+                Assert.DoesNotContain("crash:", app.Run("back"));
+                Assert.Contains(app.Server.Messages, m => m.Text.StartsWith("Hasta luego "));
             }
             finally
             {

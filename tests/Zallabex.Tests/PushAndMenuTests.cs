@@ -35,6 +35,16 @@ namespace Zallabex.Tests
             app.OpenEvent();
             Assert.Equal(1, Device().EventId);
             Assert.Equal("2", Device().OsKind);
+            // A login registers the token again, now for the user.
+            app.LogIn("ana.ruiz@example.com", "ana123");
+            try
+            {
+                Assert.Equal(101, Device().UserId);
+            }
+            finally
+            {
+                app.LogOut();
+            }
         }
 
         [Fact]
@@ -55,6 +65,12 @@ namespace Zallabex.Tests
 
             screen = app.Run("push body=Aviso sin destino kind=9 event_id=1 action_id=1");
             Assert.DoesNotContain("Aviso sin destino", screen);
+
+            // A data-only message (no notification part) is shown as well.
+            app.OpenEvent();
+            screen = app.Run("push kind=4 event_id=1 action_id=4");
+            Assert.DoesNotContain("crash:", screen);
+            Assert.Contains("activity: PollQuestionsActivity", app.Run("notification 0"));
         }
 
         [Fact]

@@ -92,6 +92,19 @@ namespace Zallabex.Tests
 
                 app.Run("tap buttonQuestion");
                 app.Run("type questionEditText ¿Qué riesgos conviene priorizar?");
+                // With the network down the send fails and the question stays to be sent again.
+                System.Net.IWebProxy proxy = System.Net.WebRequest.DefaultWebProxy;
+                System.Net.WebRequest.DefaultWebProxy = new System.Net.WebProxy("http://127.0.0.1:9");
+                try
+                {
+                    screen = app.Run("tap sendQuestionButton");
+                }
+                finally
+                {
+                    System.Net.WebRequest.DefaultWebProxy = proxy;
+                }
+                Assert.Contains("toast: Ha ocurrido un error al enviar la pregunta, intentelo de nuevo", screen);
+                Assert.Contains("questionEditText (EditText): ¿Qué riesgos conviene priorizar?", screen);
                 screen = app.Run("tap sendQuestionButton");
                 Assert.Contains("toast: Su pregunta ha sido enviada correctamente", screen);
                 Assert.Contains(app.Server.Questions, q => q.UserId == 103 && q.ConferenceId == 3 && q.Text == "¿Qué riesgos conviene priorizar?");
