@@ -5,7 +5,6 @@ using System.Net.Http;
 using System.Text;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
-using System.Threading;
 using SkiaSharp;
 using Xunit;
 
@@ -136,7 +135,9 @@ namespace Zallabex.Tests
 
                 // The chat is closed while a sent message is still on its way.
                 NetworkingViewModel.sharedInstance().sendMessage("Hasta luego " + Tag());
-                SpinWait.SpinUntil(() => ZallabexDevice.HttpMonitor.InFlight > 0, 5000);
+                for (var clock = System.Diagnostics.Stopwatch.StartNew(); ZallabexDevice.HttpMonitor.InFlight == 0 && clock.ElapsedMilliseconds < 5000; )
+                {
+                }
                 NetworkingViewModel.sharedInstance().closeChat();
                 Assert.DoesNotContain("crash:", app.Run("back"));
                 Assert.Contains(app.Server.Messages, m => m.Text.StartsWith("Hasta luego "));
