@@ -190,7 +190,7 @@ namespace Zallabex.Droid
                             conferenceRow.summary +
                             "</body></html>";
 
-                Summary_.LoadData(dataHTML, "text/html", "utf-8");
+                Summary_.LoadDataWithBaseURL(null, dataHTML, "text/html", "utf-8", null);
 
                 // An empty summary hides the heading, but the WebView still loads the empty body.
                 if ((conferenceRow.summary == "") || (conferenceRow.summary == null))
@@ -277,6 +277,12 @@ namespace Zallabex.Droid
                                     Drawable buttonBackground = ResourcesCompat.GetDrawable(buttonQuestion.Resources, Resource.Drawable.green_parrallelogram, null);
                                     buttonBackground.SetColorFilter(Colors.mainColor(), PorterDuff.Mode.SrcAtop);
                                     buttonQuestion.SetBackgroundDrawable(buttonBackground);
+                                    // During the session the button is enabled at once, as on a reopened screen.
+                                    if (DateTime.Now >= conferenceRow.start_time && DateTime.Now <= conferenceRow.end_time)
+                                    {
+                                        buttonQuestion.Enabled = true;
+                                        buttonQuestion.SetTextColor(Color.ParseColor("#fff2f2f2"));
+                                    }
                                 }
                             });
                             alert.SetNegativeButton("Cancelar", (sender_, args) =>

@@ -50,14 +50,14 @@ namespace Zallabex.Droid
 
             List<SConference> conferences;
 
-            // With no selected key, position picks both the section and the item within it. For
-            // example, row 2 shows item 2 of section 2.
+            // With no selected key, position picks the section and the row shows its first item.
+            // For example, row 2 shows item 0 of section 2.
             if (selectedKey == null)
                 conferences = model.getGroupAtSection(position);
             else
                 conferences = model.conferenceGroups[selectedKey];
 
-            SConference currentConference = conferences[position];
+            SConference currentConference = conferences[selectedKey == null ? 0 : position];
 
             // "D" is the current culture's long date pattern.
             view.FindViewById<TextView>(Resource.Id.txtDayCalendar).Text = currentConference.start_time.ToString("D");

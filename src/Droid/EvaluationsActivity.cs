@@ -114,9 +114,8 @@ namespace Zallabex.Droid
             Button btnEvaluationQuestions = (Button)FindViewById(Resource.Id.RLbtnEvaluationQuestions);
             btnEvaluationQuestions.Click += (object a, EventArgs c) => {
                 sender_number = 1;
-                // Only the end is checked here, so the button opens the general evaluation even
-                // before the event starts although the label shows it as unavailable.
-                if (minToFinish >= 0)
+                // The same window as the label: from the event start until 12 hours after its end.
+                if (minToFinish >= 0 && minToStart <= 0)
                 {
                     this.openeEvaluationQuestions();
                 }

@@ -113,8 +113,8 @@ namespace Zallabex.Droid
                 // seconds in all.
                 if (this.tryNumber < 15)
                 {
-                    // Wait() blocks the calling thread until the delay ends and the continuation
-                    // has been posted to the UI thread.
+                    // The delay runs off the UI thread, which stays free meanwhile; the retry is
+                    // then posted to the UI thread.
                     Task.Run(async () =>
                     {
                         await Task.Delay(TimeSpan.FromSeconds(10));
@@ -123,7 +123,7 @@ namespace Zallabex.Droid
                             this.tryNumber = this.tryNumber + 1;
                             this.loadEvents();
                         });
-                    }).Wait();
+                    });
                 }
             }
         }

@@ -62,27 +62,26 @@ namespace Zallabex.Droid
             if (convertView == null)
             { 
                    imageView = new ImageView(context);
-				// Size is set only on newly created views, and a recycled view keeps the size of
-				// the sponsor it was made for. Kind 19 gets 200 px, kind 20 gets 100 px, and any
-				// other kind gets 70 px.
-				if (currentSponsor.kind_id == 19)
-				{
-					imageView.LayoutParameters = new AbsListView.LayoutParams(200, 200);
-				}
-				else if (currentSponsor.kind_id == 20)
-				{
-					imageView.LayoutParameters = new AbsListView.LayoutParams(100, 100);
-				}
-				else {
-					imageView.LayoutParameters = new AbsListView.LayoutParams(70, 70);
-				}
-				imageView.SetScaleType(ImageView.ScaleType.FitCenter);
-                imageView.SetPadding(5, 5, 5, 5);
-			
             }
             else
                 imageView = (ImageView)convertView;
-            
+            // Size is set on every call, so a recycled view takes the size of the sponsor it
+            // now shows. Kind 19 gets 200 px, kind 20 gets 100 px, and any other kind gets
+            // 70 px.
+            if (currentSponsor.kind_id == 19)
+            {
+                imageView.LayoutParameters = new AbsListView.LayoutParams(200, 200);
+            }
+            else if (currentSponsor.kind_id == 20)
+            {
+                imageView.LayoutParameters = new AbsListView.LayoutParams(100, 100);
+            }
+            else {
+                imageView.LayoutParameters = new AbsListView.LayoutParams(70, 70);
+            }
+            imageView.SetScaleType(ImageView.ScaleType.FitCenter);
+            imageView.SetPadding(5, 5, 5, 5);
+
             // The picture comes from imagesArray by position, not from the sponsor.
             imageView.SetImageResource(imagesArray[position]);
 

@@ -58,7 +58,7 @@ namespace Zallabex.Droid
 		}
 		/// <summary>
 		/// When the view model has no event, eventRow keeps its previous value, which is null on a
-		/// fresh activity; loadDatas then dereferences it.
+		/// fresh activity; loadDatas then shows no ad image.
 		/// </summary>
 		public void loadEvent()
 		{
@@ -97,7 +97,7 @@ namespace Zallabex.Droid
                 // touch views.
                 welcomeMenuLayout.SetBackgroundColor(Colors.mainColor());
 
-                string imageUrlString = CTKernel.imageStringURL(eventRow.ad_image_name);
+                string imageUrlString = CTKernel.imageStringURL(eventRow?.ad_image_name);
 				if (!String.IsNullOrEmpty(imageUrlString))
 				{
 					adImageView.SetScaleType(ImageView.ScaleType.CenterCrop);
@@ -215,9 +215,9 @@ namespace Zallabex.Droid
             if (sponsors.Count() > 0)
             {
                 SSponsor sponsor = sponsors[position];
-                // The sponsor_url check only runs when the first two conditions hold, and a
-                // non-empty URL shorter than four characters makes Substring throw.
-                if ((sponsor.sponsor_url != null) && (sponsor.sponsor_url != "") && (sponsor.sponsor_url.Substring(0, 4) == "http"))
+                // The sponsor_url check only runs when the first two conditions hold; a URL
+                // shorter than four characters does not start with "http" and opens nothing.
+                if ((sponsor.sponsor_url != null) && (sponsor.sponsor_url != "") && (sponsor.sponsor_url.StartsWith("http", StringComparison.Ordinal)))
                 {
                     Intent intent = new Intent(this, typeof(SponsorDetailActivity));
                     intent.PutExtra("sponsor_id", sponsor.id.ToString());

@@ -28,7 +28,7 @@ namespace Zallabex.Droid{
 			base.OnCreate (savedInstanceState);
 
             // Read before the views are set up; a null event leaves the map hidden state untouched
-            // and the menu button unbound.
+            // (the menu button is bound first).
             var event_row = model.getEvent();
 
             this.SetContentView(Resource.Layout.activity_event_location);
@@ -37,6 +37,13 @@ namespace Zallabex.Droid{
 
             message = this.FindViewById<TextView>(Resource.Id.content);
             imageView = this.FindViewById<ImageView>(Resource.Id.photoView);
+
+            //Conexión con menú
+            var menu = this.FindViewById<ImageButton>(Resource.Id.menuButton);
+            menu.Click += (object sender, System.EventArgs e) =>
+            {
+                LateralMenu.sharedInstance().openDialog(this);
+            };
 
             if (event_row == null)
             {
@@ -67,13 +74,6 @@ namespace Zallabex.Droid{
                 imageView.Visibility = ViewStates.Gone;
                 message.Visibility = ViewStates.Visible;
             }
-
-            //Conexión con menú
-            var menu = this.FindViewById<ImageButton>(Resource.Id.menuButton);
-            menu.Click += (object sender, System.EventArgs e) =>
-            {
-                LateralMenu.sharedInstance().openDialog(this);
-            };
 
          }
 

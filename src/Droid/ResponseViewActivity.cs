@@ -47,8 +47,17 @@ namespace Zallabex.Droid
             buttonDrawable.SetColorFilter(Colors.mainColor(), PorterDuff.Mode.SrcAtop);
             btn.SetBackgroundDrawable(buttonDrawable);
 
-            // With no current event the text, icon and button handler stay unset, and Back does
-            // nothing, so the screen cannot be closed.
+            // The button only finishes this screen; the intent built here is never started.
+            btn.Click += (object sender, EventArgs e) =>
+            {
+                // create new intent
+                Intent intent = new Intent(this, typeof(ResponseViewActivity));
+                intent.AddFlags(ActivityFlags.ClearTop);
+                this.Finish();
+            };
+
+            // With no current event the text and icon stay unset; the button still closes the
+            // screen.
             if (this.model.getEvent() == null)
             {
                 return;
@@ -108,15 +117,6 @@ namespace Zallabex.Droid
 
                     break;
             }
-
-            // The button only finishes this screen; the intent built here is never started.
-            btn.Click += (object sender, EventArgs e) =>
-            {
-                // create new intent
-                Intent intent = new Intent(this, typeof(ResponseViewActivity));
-                intent.AddFlags(ActivityFlags.ClearTop);
-                this.Finish();
-            };
         }
 
         /// <summary>

@@ -117,7 +117,7 @@ namespace Zallabex.Droid
                 
                 // A link opens only when it is non-empty and starts with "http"; any other value
                 // makes the tap do nothing.
-                if (this.eventRow.contact_facebook != null && this.eventRow.contact_facebook != "" && this.eventRow.contact_facebook.Substring(0, 4) == "http")
+                if (this.eventRow.contact_facebook != null && this.eventRow.contact_facebook != "" && this.eventRow.contact_facebook.StartsWith("http", StringComparison.Ordinal))
                 {
                     
                         var uri = Android.Net.Uri.Parse(this.eventRow.contact_facebook);
@@ -128,7 +128,7 @@ namespace Zallabex.Droid
 
             linkinButton.Click += (a, c) =>
             {
-                if (this.eventRow.contact_linkedin != null && this.eventRow.contact_linkedin != "" && this.eventRow.contact_linkedin.Substring(0, 4) == "http")
+                if (this.eventRow.contact_linkedin != null && this.eventRow.contact_linkedin != "" && this.eventRow.contact_linkedin.StartsWith("http", StringComparison.Ordinal))
                 {
                     var uri = Android.Net.Uri.Parse(this.eventRow.contact_linkedin);
                     var intent = new Intent(Intent.ActionView, uri);
@@ -138,7 +138,7 @@ namespace Zallabex.Droid
             };
             xButton.Click += (a, c) =>
             {
-                if (this.eventRow.contact_twitter != null && this.eventRow.contact_twitter != "" && this.eventRow.contact_twitter.Substring(0, 4) == "http")
+                if (this.eventRow.contact_twitter != null && this.eventRow.contact_twitter != "" && this.eventRow.contact_twitter.StartsWith("http", StringComparison.Ordinal))
                 {
                     var uri = Android.Net.Uri.Parse(this.eventRow.contact_twitter);
                     var intent = new Intent(Intent.ActionView, uri);
@@ -147,7 +147,7 @@ namespace Zallabex.Droid
             };
             webButton.Click += (a, c) =>
             {
-                if (this.eventRow.web_page_url != null && this.eventRow.web_page_url != "" && this.eventRow.web_page_url.Substring(0, 4) == "http")
+                if (this.eventRow.web_page_url != null && this.eventRow.web_page_url != "" && this.eventRow.web_page_url.StartsWith("http", StringComparison.Ordinal))
                 {
                     var uri = Android.Net.Uri.Parse(this.eventRow.web_page_url);
                     var intent = new Intent(Intent.ActionView, uri);
@@ -216,7 +216,7 @@ namespace Zallabex.Droid
                 {
                     // The same "http" check gates the detail page, although only the sponsor id is
                     // passed on and the URL itself is not used here.
-                    if (sponsorRow.sponsor_url != null && sponsorRow.sponsor_url != "" && sponsorRow.sponsor_url.Substring(0, 4) == "http")
+                    if (sponsorRow.sponsor_url != null && sponsorRow.sponsor_url != "" && sponsorRow.sponsor_url.StartsWith("http", StringComparison.Ordinal))
                     {
                         var intent = new Intent(context, (typeof(SponsorDetailActivity)));
                         // Passed as a string, so the detail activity has to read this extra as a
@@ -229,7 +229,7 @@ namespace Zallabex.Droid
                 moreInfoButton.Click += (a, c) =>
                 {
                     // Opens the event's web page, with the same "http" rule as the first page.
-                    if (this.eventRow.web_page_url != null && this.eventRow.web_page_url != "" && this.eventRow.web_page_url.Substring(0, 4) == "http")
+                    if (this.eventRow.web_page_url != null && this.eventRow.web_page_url != "" && this.eventRow.web_page_url.StartsWith("http", StringComparison.Ordinal))
                     {
                         var uri = Android.Net.Uri.Parse(this.eventRow.web_page_url);
                         var intent = new Intent(Intent.ActionView, uri);
@@ -270,7 +270,7 @@ namespace Zallabex.Droid
             {
                 SSponsor sponsor = sponsorsList[position];
               
-                if (sponsor.sponsor_url != null && sponsor.sponsor_url != "" && sponsor.sponsor_url.Substring(0, 4) == "http")
+                if (sponsor.sponsor_url != null && sponsor.sponsor_url != "" && sponsor.sponsor_url.StartsWith("http", StringComparison.Ordinal))
                 {
                     var intent = new Intent(context, (typeof(SponsorDetailActivity)));
                     intent.PutExtra("sponsor_id",

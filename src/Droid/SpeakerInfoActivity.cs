@@ -167,7 +167,7 @@ namespace Zallabex.Droid
                 String info = "<html><body style='text-align:justify; color:#65686D'>"
                              + speakerRow.known_by +
                              "</body></html>";
-                web_about.LoadData(info, "text/html", "utf-8");
+                web_about.LoadDataWithBaseURL(null, info, "text/html", "utf-8", null);
 
 
                 // A single space counts as empty for the sector, but not for company or position.

@@ -82,8 +82,8 @@ namespace Zallabex.Droid
             lblCompany.SetTextColor(Zallabex.Colors.mainColor());
             //Datos
             lblName.Text = speakerRow.name; //Title = nombre de cada row
-            // With || this holds for any value, so the company label is always shown here.
-            if (speakerRow.getSectorName() != "" || speakerRow.getSectorName() != null)
+            // The company label shows only when the sector name is neither empty nor null.
+            if (speakerRow.getSectorName() != "" && speakerRow.getSectorName() != null)
             {
                 lblCompany.Visibility = ViewStates.Visible;
                 lblCompany.Text = speakerRow.company;

@@ -20,6 +20,25 @@ namespace Zallabex.Tests
             Assert.Contains("activity: EventsActivity", screen);
             Assert.Contains("Cumbre de Innovación Zallabex", screen);
             Assert.Contains("Foro de Logística Verde", screen);
+
+            // With no events stored the launcher stays responsive while it waits to retry, and the
+            // retry shows the events once they are back.
+            app.Server.Delete("event", "1");
+            app.Server.Delete("event", "2");
+            new EventViewModel().updateEventData();
+            try
+            {
+                screen = app.Phone.Start();
+                Assert.Contains("eventlistview (ListView): 0 rows", screen);
+                Assert.DoesNotContain("the UI thread is busy", app.Run("screen"));
+            }
+            finally
+            {
+                app.Server.Upsert("event", new Dictionary<string, string> { ["id"] = "1", ["status"] = "1" });
+                app.Server.Upsert("event", new Dictionary<string, string> { ["id"] = "2", ["status"] = "1" });
+                new EventViewModel().updateEventData();
+            }
+            Assert.Contains("eventlistview (ListView): 2 rows", app.Run("wait 11"));
         }
 
         [Fact]
