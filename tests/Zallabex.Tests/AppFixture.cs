@@ -27,6 +27,9 @@ namespace Zallabex.Tests
             Server = BackendServer.Start("http://127.0.0.1:0");
             Environment.SetEnvironmentVariable("ZALLABEX_SERVER", Server.BaseUrl);
             Phone = new Phone(Path.Combine(Path.GetTempPath(), "zallabex-tests-" + Guid.NewGuid().ToString("N")));
+            // The first launch syncs the events in the background; the launcher's retry lists them.
+            Phone.Start();
+            WaitFor("eventNameTextView");
         }
 
         public string Run(string command)

@@ -55,6 +55,30 @@ namespace Zallabex.Tests
 
             screen = app.Run("push body=Aviso sin destino kind=9 event_id=1 action_id=1");
             Assert.DoesNotContain("Aviso sin destino", screen);
+
+            // A new event announced before the app has stored it: its menu opens, and the result
+            // screen of a form sent there closes with its button.
+            app.Server.Upsert("event", new Dictionary<string, string> { ["id"] = "4", ["client_id"] = "16", ["name"] = "Expo Norte" });
+            try
+            {
+                app.Run("push body=Nuevo evento kind=2 event_id=4 action_id=0");
+                screen = app.Run("notification 0");
+                Assert.DoesNotContain("crash:", screen);
+                Assert.Contains("eventNameTextView: Acerca de", screen);
+                app.Run("tap listViewPopUp " + AppFixture.Row(app.Run("tap menuButton"), "Contacto"));
+                foreach (string field in new[] { "nameEditText Luis", "lastNameEditText Pérez", "emailEditText luis@example.com",
+                    "emailConEditText luis@example.com", "phoneEditText 5551234", "companyEditText Acme", "positionEditText Gerente",
+                    "countryEditText México", "textViewMessage Quiero información", "questionLabel Por un amigo" })
+                {
+                    app.Run("type " + field);
+                }
+                Assert.Contains("activity: ResponseViewActivity", app.Run("tap sendButton"));
+                Assert.Contains("activity: MainMenuViewActivity", app.Run("tap botonAceptar"));
+            }
+            finally
+            {
+                app.Server.Delete("event", "4");
+            }
         }
 
         [Fact]
