@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Android.App;
 using Android.Content;
 using Android.OS;
@@ -149,21 +150,21 @@ namespace Zallabex.Droid
             if (ValidateString() && ValidateEmail())
             {
                 errorLabel.Text = "";
-                // Values are joined in without escaping, so a quote or backslash typed in any
-                // field produces invalid JSON.
-                string json =
-                    "{\"first_name\":\"" + name + "\", " +
-                    "\"last_name\":\"" + lastName + "\", " +
-                    "\"email\":\"" + email + "\", " +
-                    "\"phone\":\"" + phone + "\", " +
-                    "\"event_id\":" + IXWSDataAccess.eventID + ", " +
-                    "\"company\":\"" + company + "\", " +
-                    "\"position\":\"" + position + "\", " +
-                    "\"country\":\"" + country + "\", " +
-                    "\"message\":\"" + message + "\", " +
-                    "\"aboutus\":\"" + aboutUs + "\", " +
-                    "\"contactby\":\"" + contactBy + "\"" +
-                    "}";
+                // The values go through the JSON serializer, so a quote or backslash typed in any
+                // field stays inside its own string. The event id is sent as a number.
+                string json = CTKernel.jsonSerialize(new Dictionary<string, object> {
+                    { "first_name", name },
+                    { "last_name", lastName },
+                    { "email", email },
+                    { "phone", phone },
+                    { "event_id", Convert.ToInt64(IXWSDataAccess.eventID) },
+                    { "company", company },
+                    { "position", position },
+                    { "country", country },
+                    { "message", message },
+                    { "aboutus", aboutUs },
+                    { "contactby", contactBy }
+                });
 
                 // A non-null reply shows the result screen with code 0, and null shows it with
                 // code 2. The form closes in both cases, so what was typed is lost.

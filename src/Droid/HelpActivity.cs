@@ -31,9 +31,9 @@ namespace Zallabex.Droid
 
 			phoneButton.Click += delegate {
 				var uri = Android.Net.Uri.Parse ("tel:+xxxxxxx");
-				// ACTION_CALL dials directly and needs the CALL_PHONE permission; without it
-				// StartActivity throws.
-				var intent = new Intent (Intent.ActionCall);
+				// ACTION_DIAL opens the dialer with the number and needs no CALL_PHONE permission,
+				// so the user places the call.
+				var intent = new Intent (Intent.ActionDial);
 				intent.SetData (uri);
 				StartActivity (intent);
 			};

@@ -75,12 +75,11 @@ namespace Zallabex.Droid
             
 		private void MediaList_ItemClick(object sender, AdapterView.ItemClickEventArgs e)
 		{
-			// Position indexes mediaItem, which after a refresh may be a different list than the
-			// one the adapter shows.
+			// Position indexes mediaItem, the list the adapter shows (a refresh gives the adapter
+			// the reloaded list).
 			SMedia eventRow = mediaItem[e.Position];
-			// Only URLs starting with "http" are opened; a non-empty value shorter than four
-			// characters makes Substring throw.
-			if ((eventRow.video_url != null) && (eventRow.video_url != "") && (eventRow.video_url.Substring(0, 4) == "http"))
+			// Only URLs starting with "http" are opened; anything else, however short, is ignored.
+			if ((eventRow.video_url != null) && (eventRow.video_url != "") && eventRow.video_url.StartsWith("http", StringComparison.Ordinal))
 			{
 				Android.Net.Uri uri = Android.Net.Uri.Parse(eventRow.video_url);
 				Intent intent = new Intent(Intent.ActionView, uri);

@@ -42,9 +42,9 @@ namespace Zallabex.Droid
 			holder_cast.videoButton.Visibility = ViewStates.Gone;
 			// Only one retry on image load failure, 200 ms later.
 			ImageService.Instance.LoadUrl(CTKernel.imageStringURL(item.image_name)).Retry(1,200).Into (holder_cast.imageView);
-			// Passing charset in the MIME type with a null encoding makes the WebView read the
-			// description as UTF-8 text.
-			holder_cast.descriptionWebView.LoadData (item.description, "text/html; charset=utf-8", null);
+			// Loaded with a base URL, so the description is read as UTF-8 HTML as it is, not as
+			// URL-encoded data where a "%" or "#" would garble or cut it.
+			holder_cast.descriptionWebView.LoadDataWithBaseURL (null, item.description, "text/html", "utf-8", null);
 		}
 
 		void OnClick (int position)

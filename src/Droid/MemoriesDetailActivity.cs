@@ -36,10 +36,9 @@ namespace Zallabex.Droid
         ImageButton highlightsButton;
         ImageButton btnVideo;
         /// <summary>
-        /// Static, so it holds the most recent detail screen's manager and is replaced each time
-        /// loadView runs.
+        /// This screen's manager, set each time loadView runs.
         /// </summary>
-        public static Android.Support.V7.Widget.LinearLayoutManager layoutManager;
+        public Android.Support.V7.Widget.LinearLayoutManager layoutManager;
         /// <summary>
         /// A no-op action. Posting it on scroll performs no work.
         /// </summary>
@@ -144,9 +143,9 @@ namespace Zallabex.Droid
 
         private void HighlightsButton_Click(object sender, System.EventArgs e)
         {
-            // Substring(0,4) needs at least four characters. A non-empty URL shorter than that
-            // throws here, unlike the StartsWith check used for the video button.
-            if (eventGallery.url != null && eventGallery.url != "" && eventGallery.url.Substring(0,4) == "http")
+            // Only URLs starting with "http" are opened, as for the video button. Anything else,
+            // however short, is ignored.
+            if (eventGallery.url != null && eventGallery.url != "" && eventGallery.url.StartsWith("http", StringComparison.Ordinal))
             {
                 var uri = Android.Net.Uri.Parse(eventGallery.url);
                 var intent = new Intent(Intent.ActionView, uri);

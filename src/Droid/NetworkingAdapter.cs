@@ -70,20 +70,28 @@ namespace Zallabex.Droid
             TextView positionOrganizer = view.FindViewById<TextView>(Resource.Id.txtOrganizer);
 
             // A row with id 0 and no image shows only its title. The photo and message views are
-            // hidden.
+            // hidden and the position line emptied; other rows show them again, since a recycled
+            // view may come from a title-only row.
             if (chat.id.Equals(0) && chat.image_name == null)
             {
                 imageImageView.Visibility = Android.Views.ViewStates.Gone;
                 txtMessage.Visibility = Android.Views.ViewStates.Gone;
+                positionOrganizer.Text = "";
                 txtTitle.Text = chat.title;
             }
             else
             {
+                imageImageView.Visibility = Android.Views.ViewStates.Visible;
+                txtMessage.Visibility = Android.Views.ViewStates.Visible;
                 // Only kind 1 rows fill the position line, with the same two-space prefix as the
-                // description.
+                // description; other kinds empty it.
                 if (chat.kind == 1)
                 {
                     positionOrganizer.Text = "  " + chat.position;
+                }
+                else
+                {
+                    positionOrganizer.Text = "";
                 }
                 
                 txtTitle.Text = chat.title;

@@ -69,7 +69,8 @@ namespace Zallabex.Droid
             toolbar.SetBackgroundColor(Colors.mainColor());
             sendButton.SetTextColor(Colors.mainColor());
 
-            // Empty input only clears the box. After any send attempt the box is cleared.
+            // Empty input only clears the box. A sent message clears it; when the chat is not
+            // connected a notice is shown and the typed message stays.
             imbSendMessageChat.Click += delegate //Click function to send message
             {
                 string messageText = etMessageChat.Text;
@@ -79,10 +80,12 @@ namespace Zallabex.Droid
 
                     if (!model.sendMessage(messageText))
                     {
-                        etMessageChat.Text = "Desconectado.";
+                        Toast.MakeText(this, "Desconectado.", ToastLength.Short).Show();
                     }
-
-                    etMessageChat.Text = "";
+                    else
+                    {
+                        etMessageChat.Text = "";
+                    }
                 }
                 else
                 {
@@ -102,8 +105,9 @@ namespace Zallabex.Droid
             lvChatOneToOne.Adapter = listAdapter;
 
             // On each fetch the list is refreshed only when the message count has changed.
-            // numOfMessages holds the last count seen.
-            model.chatQueryFetch += (object sender, EventArgs e) =>
+            // numOfMessages holds the last count seen. Assigned rather than added, so only the
+            // newest chat screen is updated and earlier ones are not kept by the shared model.
+            model.chatQueryFetch = (object sender, EventArgs e) =>
             {
                 RunOnUiThread(() =>
                 {
@@ -133,10 +137,11 @@ namespace Zallabex.Droid
             currentChat = IXWSDataAccess.sharedInstance().getCurrentChat(chatID);
 
             isGroup = false;
-            var kind = currentChat.kind;
+            var kind = currentChat?.kind;
 
-            // Only the group kind counts as a group. Every other kind is handled as one-to-one.
-            if (currentChat.kind == (int)SChat.kindType.KindGroup)
+            // Only the group kind counts as a group. Every other kind, and a chat that could not
+            // be loaded (for example when no one is logged in), is handled as one-to-one.
+            if (currentChat != null && currentChat.kind == (int)SChat.kindType.KindGroup)
             {
                 isGroup = true;
             }

@@ -133,7 +133,7 @@ namespace Zallabex.Droid
 				{
 					this.model.chatID = response;
 					RunOnUiThread(() => {
-						progress.Hide();
+						progress.Dismiss();
 						// Finishing first keeps this picker out of the back stack behind the new
 						// chat.
 						Finish();
@@ -144,9 +144,9 @@ namespace Zallabex.Droid
 				}
 				else
 				{
-					// A null response only hides the spinner. The screen stays open with the
+					// A null response only closes the spinner. The screen stays open with the
 					// selection kept.
-					RunOnUiThread(() => progress.Hide());
+					RunOnUiThread(() => progress.Dismiss());
 				}
 			});
 			thread.Start();

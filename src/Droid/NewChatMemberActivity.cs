@@ -92,8 +92,8 @@ namespace Zallabex.Droid
 
             finishButton.Click += (sender, e) =>
             {
-                // Holds the result of the latest addMember call. In the multi-user branch each
-                // call overwrites it, so only the last user's result picks the toast.
+                // Holds the result of the addMember calls. In the multi-user branch it stays true
+                // only when every call succeeded, so one failed addition picks the error toast.
                 bool delete = false;
                 selectedUsers = getSelectedUsers(usersList.CheckedItemPositions);
                 if (selectedUsers.Count() == 1)
@@ -114,10 +114,11 @@ namespace Zallabex.Droid
                 else if(selectedUsers.Count() > 1)
                 {
 
+                    delete = true;
                     for (int x = 0; x < selectedUsers.Count(); x++)
                     {
                         SUser usr =  selectedUsers[x];
-                        delete = model.addMember(usr, chatID, "16");
+                        delete = model.addMember(usr, chatID, "16") && delete;
                     }
                     if (delete)
                     {
@@ -180,23 +181,27 @@ namespace Zallabex.Droid
             var thread = new Thread(new ThreadStart(() =>
             {
 
-                // If the result is null, the spinner is never hidden and no navigation happens.
+                // If the result is null, the spinner is closed and no navigation happens.
                 var result = model.startChatWithUsers(users, title, "16");
                 if (result != null)
                 {
                     model.chatID = result;
 
-                    // Hiding the dialog and starting the activity must happen on the UI thread,
+                    // Closing the dialog and starting the activity must happen on the UI thread,
                     // since this code runs on a worker thread.
                     RunOnUiThread(() =>
                     {
-                        progress.Hide();
+                        progress.Dismiss();
                         Finish();
                         Intent intent = new Intent(this, typeof(NetworkingChatActivity));
                         intent.PutExtra("chat_id", result);
 
                         StartActivity(intent);
                     });
+                }
+                else
+                {
+                    RunOnUiThread(() => progress.Dismiss());
                 }
 
             }));

@@ -160,8 +160,8 @@ namespace Zallabex.Droid
             currentUser = model.getCurrentUser();
             if (currentUser != null)
             {
-                // Throws when either name is null; the exception ends in the catch in OnCreate.
-                tvNamePerfil.Text = currentUser.first_name.ToUpperInvariant() + " " + currentUser.last_name.ToUpperInvariant();
+                // Joined before upper-casing, so a null first or last name reads as empty.
+                tvNamePerfil.Text = (currentUser.first_name + " " + currentUser.last_name).ToUpperInvariant();
 
                 tvCountryText.Text = currentUser.country;
 

@@ -90,21 +90,22 @@ namespace Zallabex.Droid
 
 			btnSave.Click += (object sender, EventArgs e) => {
 				Dictionary<String, String> dataArray = new Dictionary<string, string>();
-				// Only fields longer than three characters are sent, so a shorter value, including
-				// an empty one, leaves that field unchanged rather than clearing it.
-				if (etNamePerfil.Text.Length > 3) {
+				// Names, company, position and country are sent when they have text, email and
+				// phone only when longer than three characters. A field not sent is left unchanged
+				// rather than cleared.
+				if (etNamePerfil.Text.Length > 0) {
 					dataArray.Add("first_name",etNamePerfil.Text);
 				}
-				if (etLastName.Text.Length > 3) {
+				if (etLastName.Text.Length > 0) {
 					dataArray.Add("last_name",etLastName.Text);
 				}
-				if (etCompanyText.Text.Length > 3) {
+				if (etCompanyText.Text.Length > 0) {
 					dataArray.Add("company",etCompanyText.Text);
 				}
-				if (etPositionText.Text.Length > 3) {
+				if (etPositionText.Text.Length > 0) {
 					dataArray.Add("position",etPositionText.Text);
 				}
-				if (etCountryText.Text.Length > 3) {
+				if (etCountryText.Text.Length > 0) {
 					dataArray.Add("country",etCountryText.Text);
 				}
 				if (etMailText.Text.Length > 3) {

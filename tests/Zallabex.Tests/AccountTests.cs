@@ -253,6 +253,10 @@ namespace Zallabex.Tests
                 app.Run("type etContraseña diego123");
                 Assert.Contains("activity: ProfileActivity", app.Run("tap btnIniciarSesion"));
                 app.Run("back");
+                // A stored user without a last name still gets the whole profile and its logout.
+                SUser user = new ProfileViewModel().getCurrentUser();
+                user.last_name = null;
+                IXSQLDataAccess.sharedInstance().updateObject(user);
                 string screen = SideMenu("Perfil");
                 Assert.Contains("tvMailText (TextView): " + Diego, screen);
                 Assert.Contains("activity: LoginActivity", app.Run("tap btnLogOut"));
@@ -281,6 +285,15 @@ namespace Zallabex.Tests
                 Attendee account = app.Server.AccountOf(Diego);
                 Assert.Equal("Director de flota", account.Position);
                 Assert.Equal("6629998877", account.MobileNumber);
+
+                // A three-letter first name is saved too; then the name is put back.
+                app.Run("tap btnpicture");
+                app.Run("type etNamePerfil Eva");
+                Assert.Contains("tvNamePerfil (TextView): EVA SOTO", app.Run("tap btnSave"));
+                Assert.Equal("Eva", app.Server.AccountOf(Diego).FirstName);
+                app.Run("tap btnpicture");
+                app.Run("type etNamePerfil Diego");
+                app.Run("tap btnSave");
             }
             finally
             {

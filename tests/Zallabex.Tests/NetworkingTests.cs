@@ -145,6 +145,10 @@ namespace Zallabex.Tests
             try
             {
                 app.Run("tap expandableUsers " + AppFixture.Row(networking, title));
+                // Back from the group opens the chat anew; the shared model updates only that one.
+                app.Run("tap chatUser");
+                app.Run("back");
+                Assert.Single(NetworkingViewModel.sharedInstance().chatQueryFetch.GetInvocationList());
                 string screen = app.Run("tap chatUser");
                 Assert.Contains("NameGroupChat (TextView): " + title, screen);
                 Assert.Contains("GroupMembersList (ListView): 3 rows", screen);

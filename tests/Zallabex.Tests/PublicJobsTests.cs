@@ -169,10 +169,17 @@ namespace Zallabex.Tests
                 screen = app.Run("refresh mediaSwipeRefreshLayout");
                 Assert.Contains("mediaListView (ListView): 3 rows", screen);
                 Assert.Contains("opens: VIEW https://video.example/panel", app.Run("tap mediaListView " + AppFixture.Row(screen, "Panel en vivo")));
+
+                // A link too short to start with "http" opens nothing.
+                app.Server.Upsert("media", new Dictionary<string, string> { ["id"] = "91", ["title_name"] = "Entrevista corta", ["video_url"] = "tv", ["event_id"] = "1" });
+                screen = app.Run("tap mediaListView " + AppFixture.Row(app.Run("refresh mediaSwipeRefreshLayout"), "Entrevista corta"));
+                Assert.DoesNotContain("crash:", screen);
+                Assert.DoesNotContain("opens:", screen);
             }
             finally
             {
                 app.Server.Delete("media", "90");
+                app.Server.Delete("media", "91");
                 new MediaViewModel().updateMediaData();
             }
         }

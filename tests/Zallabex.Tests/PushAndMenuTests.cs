@@ -75,6 +75,16 @@ namespace Zallabex.Tests
                 app.Run("back");
                 app.LogOut();
             }
+
+            // Logged out, the chat opens empty and a message is not sent: a notice shows and the
+            // text stays.
+            app.Run("push body=Mensaje del grupo kind=1 event_id=1 action_id=1");
+            Assert.DoesNotContain("crash:", app.Run("notification 0"));
+            app.Run("type etMessageChat Hola");
+            string offline = app.Run("tap imbSendMessageChat");
+            Assert.Contains("toast: Desconectado.", offline);
+            Assert.Contains("etMessageChat (EditText): Hola", offline);
+            app.Run("back");
         }
 
         [Fact]
@@ -114,14 +124,14 @@ namespace Zallabex.Tests
             Menu("Contacto");
             foreach (string field in new[] { "nameEditText Luis", "lastNameEditText Pérez", "emailEditText luis@example.com",
                 "emailConEditText luis@example.co", "phoneEditText 5551234", "companyEditText Acme", "positionEditText Gerente",
-                "countryEditText México", "textViewMessage Quiero información", "questionLabel Por un amigo" })
+                "countryEditText México", "textViewMessage Quiero información del \"plan\"", "questionLabel Por un amigo" })
             {
                 app.Run("type " + field);
             }
             Assert.Contains("errorLabel (TextView): El email no coincide", app.Run("tap sendButton"));
             app.Run("type emailConEditText luis@example.com");
             Assert.Contains("txtTitle (TextView): Datos enviados", app.Run("tap sendButton"));
-            Assert.Contains(app.Server.Outbox, m => m.Subject.Contains("Luis Pérez") && m.Body.Contains("Quiero información"));
+            Assert.Contains(app.Server.Outbox, m => m.Subject.Contains("Luis Pérez") && m.Body.Contains("Quiero información del \"plan\""));
             app.Run("tap botonAceptar");
         }
 
@@ -129,7 +139,7 @@ namespace Zallabex.Tests
         public void HelpCallsAndMails()
         {
             Menu("Ayuda");
-            Assert.Contains("opens: CALL tel:+xxxxxxx", app.Run("tap phoneButton"));
+            Assert.Contains("opens: DIAL tel:+xxxxxxx", app.Run("tap phoneButton"));
             Assert.Contains("opens: SEND type=message/rfc822 email=example@mail", app.Run("tap mailButton"));
         }
 
@@ -144,6 +154,8 @@ namespace Zallabex.Tests
         {
             // An image with a video but an empty link opens nothing when tapped.
             app.Server.Upsert("event_gallery_image", new Dictionary<string, string> { ["id"] = "3", ["url"] = "" });
+            // A highlights link too short to start with "http" opens nothing.
+            app.Server.Upsert("event_gallery", new Dictionary<string, string> { ["id"] = "1", ["url"] = "web" });
             string screen = Menu("Galería");
             Assert.Contains("Edición anterior", screen);
             screen = app.Run("tap MemoriesListView " + AppFixture.Row(screen, "Videos de la cumbre"));
@@ -152,6 +164,11 @@ namespace Zallabex.Tests
             Assert.Contains("opens: VIEW https://video.example/cumbre-resumen", app.Run("tap btnMemoriesVideo"));
             Assert.Contains("opens: VIEW https://cumbre.example/entrevistas", app.Run("tap memoriesRecyclerView 1"));
             Assert.DoesNotContain("opens:", app.Run("tap memoriesRecyclerView 0"));
+            app.Run("back");
+            app.Run("tap MemoriesListView " + AppFixture.Row(app.Phone.Screen(), "Edición anterior"));
+            screen = app.Run("tap highlightsButton");
+            Assert.DoesNotContain("crash:", screen);
+            Assert.DoesNotContain("opens:", screen);
         }
 
         [Fact]

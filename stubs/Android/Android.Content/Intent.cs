@@ -17,6 +17,7 @@ namespace Android.Content
         public const string ActionView = "android.intent.action.VIEW";
         public const string ActionSend = "android.intent.action.SEND";
         public const string ActionCall = "android.intent.action.CALL";
+        public const string ActionDial = "android.intent.action.DIAL";
         public const string ActionPick = "android.intent.action.PICK";
         public const string ExtraEmail = "android.intent.extra.EMAIL";
         public const string ExtraCc = "android.intent.extra.CC";
