@@ -150,7 +150,11 @@ namespace Zallabex.Droid
 
                     alert.SetPositiveButton("Ok", (senderAlert, args) =>
                     {
+                        // The cleared code takes its discount with it.
                         promotionalCodeText.Text = "";
+                        pollModel.promotionalCode = null;
+                        finalPrice = model.eventTier.price;
+                        totalText.Text = "$ " + finalPrice.ToString();
                     });
 
                     Dialog dialog = alert.Create();
@@ -212,6 +216,15 @@ namespace Zallabex.Droid
         {
             string eventID = IXWSDataAccess.eventID;
 
+            // A code applied before is dropped with its discount; the code now in the field, if
+            // any, is checked again below.
+            if (!e.HasFocus && pollModel.promotionalCode != null)
+            {
+                pollModel.promotionalCode = null;
+                finalPrice = model.eventTier.price;
+                totalText.Text = "$ " + finalPrice.ToString();
+            }
+
             if (!e.HasFocus && promotionalCodeText.Text.Length > 0)
             {
                 string data = "{\"code\":\"" + promotionalCodeText.Text + "\", \"event_id\":\"" + eventID + "\"}";
@@ -242,8 +255,9 @@ namespace Zallabex.Droid
 
                     alert.SetPositiveButton("Ok", (senderAlert, args) =>
                     {
+                        // The field is empty again, and no code is a valid choice.
                         promotionalCodeText.Text = "";
-                        codeValidation = false;
+                        codeValidation = true;
                     });
 
                     Dialog dialog = alert.Create();
@@ -346,6 +360,7 @@ namespace Zallabex.Droid
                                     {"participants", 1 }
                                 };
                                 string result = registerModel.completeLoggedPayment(model.paymentMethod.payment_kind_id, paymentParam);
+                                progress.Dismiss();
 
                                 showResultActivity(result);
                             }
@@ -355,6 +370,7 @@ namespace Zallabex.Droid
                         catch (System.Exception e)
                         {
                             Console.WriteLine(e);
+                            showResultActivity("Error al guardar metadata");
                         }
                     }
                 }

@@ -123,8 +123,11 @@ namespace Zallabex.Droid
 
 
                 // This builds extras and metadata. If an answer is missing it shows an alert and
-                // returns early, and metadata then holds only the answers before the gap.
-                FillDataArrays();
+                // returns false, and nothing is sent.
+                if (!FillDataArrays())
+                {
+                    return;
+                }
 
                 string jsonExtra = SimpleJson.SerializeObject(extras);
                 string jsonMeta = SimpleJson.SerializeObject(metadata);
@@ -184,7 +187,7 @@ namespace Zallabex.Droid
         /// This maps the collected fields to the JSON sent to the server. The extras keys are the
         /// server's field names, and each metadata entry pairs a question's text with its answer.
         /// </summary>
-        public void FillDataArrays()
+        public bool FillDataArrays()
         {
             metadata = new List<Dictionary<string, string>>();
 
@@ -199,11 +202,11 @@ namespace Zallabex.Droid
                 {"mobile_number", phone}
             };
 
-            // The loop runs up to the number of stored answers, and each index x is used both as
-            // the answersDictionary key and as the index into questions. For example, with answers
-            // stored at 0, 1 and 3, the count is 3, so index 2 is found missing and the alert is
-            // shown.
-            for (int x = 0; x < pollModel.answersDictionary.Count<KeyValuePair<int, string>>(); x++)
+            // The loop runs over every question (none when the poll could not be read), and each
+            // index x is used both as the answersDictionary key and as the index into questions.
+            // For example, with four questions and answers stored at 0, 1 and 3, index 2 is found
+            // missing and the alert is shown.
+            for (int x = 0; questions != null && x < questions.Count; x++)
             {
                 if (pollModel.answersDictionary.ContainsKey(x))
                 {
@@ -222,12 +225,12 @@ namespace Zallabex.Droid
                     alert.SetPositiveButton("Ok", (senderAlert, args) => { });
                     Dialog dialog = alert.Create();
                     dialog.Show();
-                    return;
+                    return false;
 
                 }
             }
 
-
+            return true;
         }
 
         /// <summary>
@@ -441,8 +444,9 @@ namespace Zallabex.Droid
         }
 
         /// <summary>
-        /// The value is stored in extras only when both fields match. On a mismatch the
-        /// confirmation is cleared once the user closes the alert, and nothing is saved.
+        /// The value is stored (in extras for the password row, in answers for a question) only
+        /// when both fields match. On a mismatch the confirmation is cleared once the user closes
+        /// the alert, and nothing is saved.
         /// </summary>
         public void TextFieldConfirmAction(View row, int position)
         {
@@ -459,15 +463,11 @@ namespace Zallabex.Droid
                 confirmEditText.Text = savedValues[position];
             }
 
+            // The password is not taken from this field: FillVariables reads it from extras key 6,
+            // which only a matching confirmation saves.
             answerEditText.FocusChange += delegate (object sender, View.FocusChangeEventArgs e)
                 {
-                    if (!e.HasFocus)
-                    {
-                        // This only sets the field directly. FillVariables later overwrites
-                        // password with extras key 6 when a confirmed value exists.
-                        password = answerEditText.Text;
-                    }
-                    else
+                    if (e.HasFocus)
                     {
                         activeEditText = answerEditText;
                     }

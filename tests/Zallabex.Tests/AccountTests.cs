@@ -104,6 +104,9 @@ namespace Zallabex.Tests
                 app.Run("type questionEditText#7 clave1");
                 Assert.Contains("\"Registro\" La contraseña no coincide", app.Run("type questionConfirmEditText clave2"));
                 Assert.Contains("questionConfirmEditText (EditText): \n", app.Run("button Ok") + "\n");
+                // The password that was never confirmed is not taken.
+                Assert.Contains("\"Registro\" Ingrese una contraseña por favor", app.Run("tap registerButton"));
+                app.Run("button Ok");
                 app.Run("type questionConfirmEditText clave1");
                 app.Run("type questionEditText#8 9511234567");
                 Assert.Contains("Faltó responder pregunta Empresa que representa", app.Run("tap registerButton"));
@@ -146,6 +149,10 @@ namespace Zallabex.Tests
                 app.Run("type questionEditText#2 " + Elena);
                 app.Run("type questionConfirmEditText " + Elena);
                 app.Run("tap star4");
+                // A logged-in attendee skips the form checks, but an unanswered last question still stops the send.
+                screen = app.Run("tap registerButton");
+                Assert.Contains("\"Registro\" falto responder Temas de interés", screen);
+                Assert.Contains("activity: RegisterActivity", app.Run("button Ok"));
                 Assert.Contains("activity: MultipleSelectionActivity", app.Run("tap questionButton#2"));
                 app.Run("tap Listview 0");
                 app.Run("tap Listview 2");
@@ -189,6 +196,11 @@ namespace Zallabex.Tests
                 Assert.Contains("priceText (TextView): $ 1500", screen);
                 Assert.Contains("\"Registro\" Código de promoción inválido", app.Run("type promotionalCodeText NOVALE"));
                 app.Run("button Ok");
+                // After a refused code the form still pays, at the full price; a cleared code takes its discount with it.
+                app.Run("tap list " + AppFixture.Row(app.Run("tap paymentMethodButton"), "PayPal"));
+                Assert.Contains("paypal: 1500 MXN \"Cumbre de Innovación Zallabex\" not paid", app.Run("tap finishButton"));
+                Assert.Contains("totalText (TextView): $ 1200", app.Run("type promotionalCodeText ZALLA20"));
+                Assert.Contains("totalText (TextView): $ 1500", app.Run("type promotionalCodeText"));
                 Assert.Contains("totalText (TextView): $ 1200", app.Run("type promotionalCodeText MENOS300"));
 
                 screen = app.Run("tap paymentMethodButton");
