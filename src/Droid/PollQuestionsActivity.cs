@@ -362,41 +362,40 @@ namespace Zallabex.Droid
             EditText answerEditText = row.FindViewById<EditText>(Resource.Id.answerEditText);
             EditText confirmEditText = row.FindViewById<EditText>(Resource.Id.confirmEditText);
 
-            // The prefill comes from extrasDictionary, not from the per-sender answer
-            // dictionaries.
+            // Both fields are prefilled from extrasDictionary; the first field then takes the
+            // saved answer of the sender's own dictionary, when there is one.
             if (pollModel.extrasDictionary.ContainsKey(position))
             {
                 answerEditText.Text = pollModel.extrasDictionary[position];
                 confirmEditText.Text = pollModel.extrasDictionary[position];
             }
 
+            if (pollModel.senderActivity == 1)
+            {
+                if (pollModel.generalAnswersDictionary.ContainsKey(position))
+                {
+                    answerEditText.Text = pollModel.generalAnswersDictionary[position];
+                }
+            }
+            else if (pollModel.senderActivity == 2)
+            {
+                if (pollModel.partialAnswersDictionary.ContainsKey(position))
+                {
+                    answerEditText.Text = pollModel.partialAnswersDictionary[position];
+                }
+            }
+            else if (pollModel.senderActivity == 3)
+            {
+                if (pollModel.pollAnswersDictionary.ContainsKey(position))
+                {
+                    answerEditText.Text = pollModel.pollAnswersDictionary[position];
+                }
+            }
+
+            // Leaving the first field keeps what was typed; only the confirmation saves it.
             answerEditText.FocusChange += (sender, e) =>
             {
-                if (!e.HasFocus)
-                {
-                    if (pollModel.senderActivity == 1)
-                    {
-                        if (pollModel.generalAnswersDictionary.ContainsKey(position))
-                        {
-                            answerEditText.Text = pollModel.generalAnswersDictionary[position];
-                        }
-                    }
-                    else if (pollModel.senderActivity == 2)
-                    {
-                        if (pollModel.partialAnswersDictionary.ContainsKey(position))
-                        {
-                            answerEditText.Text = pollModel.partialAnswersDictionary[position];
-                        }
-                    }
-                    else if (pollModel.senderActivity == 3)
-                    {
-                        if (pollModel.pollAnswersDictionary.ContainsKey(position))
-                        {
-                            answerEditText.Text = pollModel.pollAnswersDictionary[position];
-                        }
-                    }
-                }
-                else
+                if (e.HasFocus)
                 {
                     activeEditText = answerEditText;
                 }

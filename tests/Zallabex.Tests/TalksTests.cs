@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Xunit;
 
@@ -192,6 +193,8 @@ namespace Zallabex.Tests
         [Fact]
         public void J27_AnOpenPollIsAnsweredOnceFromTheSideMenu()
         {
+            // Poll 4 gets a typed-twice question for this test.
+            app.Server.Upsert("poll_question", new Dictionary<string, string> { ["id"] = "93", ["poll_id"] = "4", ["kind_id"] = "7", ["question"] = "Correo para el boletín", ["event_id"] = "1" });
             OpenEventAsCarla();
             try
             {
@@ -214,19 +217,26 @@ namespace Zallabex.Tests
                 app.Run("tap Listview 1");
                 app.Run("tap continuarBtn");
                 app.Run("type answerEditText Más talleres");
+                // A confirmed answer typed anew keeps the new text until it is confirmed.
+                app.Run("type answerEditText#2 carla@example.com");
+                app.Run("type confirmEditText carla@example.com");
+                Assert.Contains("answerEditText#2 (EditText): " + Carla, app.Run("type answerEditText#2 " + Carla));
+                app.Run("type confirmEditText " + Carla);
                 screen = app.Run("tap sendButton");
                 Assert.Contains("txtTitle (TextView): GRACIAS", screen);
-                Assert.Equal(4, app.Server.Answers.Count(a => a.UserId == 103 && a.PollId == 4));
+                Assert.Equal(5, app.Server.Answers.Count(a => a.UserId == 103 && a.PollId == 4));
+                Assert.Contains(app.Server.Answers, a => a.UserId == 103 && a.QuestionId == 93 && a.Answer == Carla);
                 Assert.Contains(app.Server.Answers, a => a.UserId == 103 && a.QuestionId == 13 && a.Answer == "Yes");
 
                 app.Run("tap botonAceptar");
                 app.Run("tap polllist 0");
                 screen = app.Run("tap sendButton");
                 Assert.Contains("content (TextView): Usted ya ha realizado esta evaluación", screen);
-                Assert.Equal(4, app.Server.Answers.Count(a => a.UserId == 103 && a.PollId == 4));
+                Assert.Equal(5, app.Server.Answers.Count(a => a.UserId == 103 && a.PollId == 4));
             }
             finally
             {
+                app.Server.Delete("poll_question", "93");
                 app.LogOut();
             }
         }
