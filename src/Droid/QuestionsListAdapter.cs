@@ -42,10 +42,11 @@ namespace Zallabex.Droid
 
         ListView listView;
 
-        public QuestionsListAdapter(Context context, List<SPollQuestion> _questions) : base()
+        public QuestionsListAdapter(Context context, List<SPollQuestion> _questions, ListView myListView) : base()
         {
             questions = _questions;
             nContext = context;
+            listView = myListView;
 
         }
                    
@@ -156,9 +157,9 @@ namespace Zallabex.Droid
         }
 
         /// <summary>
-        /// Saves "No" right away, so each render stores a default even before the user touches the
-        /// box. The handler only ever sets "Yes" and never sets "No" again, and it writes the
-        /// shared field, which every checkbox row in this adapter uses.
+        /// A rendered row shows the saved answer again (any stored value other than "No" is
+        /// checked), and the box's state is saved right away, so an untouched box stores "No". The
+        /// handler sets the shared field from its own box before saving it.
         /// </summary>
         public void CheckBoxAction(View row, int position)
         {
@@ -166,15 +167,24 @@ namespace Zallabex.Droid
 
             CheckBox cbAnswer = row.FindViewById<CheckBox>(Resource.Id.cb_answer);
 
+            if (model.answersDictionary.ContainsKey(position))
+            {
+                cbAnswer.Checked = model.answersDictionary[position] != "No";
+            }
+
             cbAnswer.Click += (object o, EventArgs e) =>
             {
                 if (cbAnswer.Checked)
                 {
                     answer = "Yes";
                 }
+                else
+                {
+                    answer = "No";
+                }
                 SendAnswerData(position, answer);
             };
-            SendAnswerData(position, answer);
+            SendAnswerData(position, cbAnswer.Checked ? "Yes" : "No");
         }
 
         public void MultipleOptionAction(View row, int position)
@@ -250,8 +260,8 @@ namespace Zallabex.Droid
         {
             if (!itemsCanFocus)
             {
-                // listView is never assigned in this class, so this line throws when itemsCanFocus
-                // is false.
+                // listView comes from the constructor, so this needs a non-null ListView to have
+                // been passed in.
                 listView.DescendantFocusability = DescendantFocusability.BlockDescendants;
             }
         }

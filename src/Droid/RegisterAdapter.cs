@@ -37,9 +37,8 @@ namespace Zallabex.Droid
         {
             get
             {
-                // Reports 10 rows more than the questions, while only 9 fixed rows are built, so
-                // some positions match no branch in GetView.
-                return 10 +questions.Count; ;
+                // The 9 fixed rows, then one row per question.
+                return 9 +questions.Count; ;
             }
         }
 
@@ -100,7 +99,7 @@ namespace Zallabex.Droid
                 TextView question_label = row.FindViewById<TextView>(Resource.Id.question_label);
                 question_label.Text = previousQuestionLabel;
             }
-            else if(position > (9) && position < 9 + questions.Count)
+            else if(position >= (9) && position < 9 + questions.Count)
             {
                 // Question index is position minus the 9 fixed rows; position 12 maps to question
                 // 3.
@@ -172,8 +171,9 @@ namespace Zallabex.Droid
         }
 
         /// <summary>
-        /// The shared answer field starts as "No" and is set to "Yes" only on a checked click; an
-        /// uncheck afterwards still saves "Yes".
+        /// A rendered row shows the saved answer again (any stored value other than "No" is
+        /// checked), and the box's state is saved right away, so an untouched box stores "No". The
+        /// handler sets the shared field from its own box before saving it.
         /// </summary>
         public void CheckBoxAction(View row, int position)
         {
@@ -181,16 +181,25 @@ namespace Zallabex.Droid
 
             CheckBox cbAnswer = row.FindViewById<CheckBox>(Resource.Id.cb_answer);
 
+            if (model.answersDictionary.ContainsKey(position))
+            {
+                cbAnswer.Checked = model.answersDictionary[position] != "No";
+            }
+
             cbAnswer.Click += (object o, EventArgs e) =>
             {
                 if (cbAnswer.Checked)
                 {
                     answer = "Yes";
                 }
+                else
+                {
+                    answer = "No";
+                }
 
                 SendAnswerData(position, answer);
             };
-            SendAnswerData(position, answer);
+            SendAnswerData(position, cbAnswer.Checked ? "Yes" : "No");
         }
 
         public void MultipleOptionAction(View row, int position)
