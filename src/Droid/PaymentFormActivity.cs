@@ -152,9 +152,7 @@ namespace Zallabex.Droid
                     {
                         // The cleared code takes its discount with it.
                         promotionalCodeText.Text = "";
-                        pollModel.promotionalCode = null;
-                        finalPrice = model.eventTier.price;
-                        totalText.Text = "$ " + finalPrice.ToString();
+                        dropPromotionalCode();
                     });
 
                     Dialog dialog = alert.Create();
@@ -212,6 +210,16 @@ namespace Zallabex.Droid
             StartActivity(nextActivity);
         }
 
+        /// <summary>
+        /// Drops an applied promo code with its discount, so the total is the tier price again.
+        /// </summary>
+        private void dropPromotionalCode()
+        {
+            pollModel.promotionalCode = null;
+            finalPrice = model.eventTier.price;
+            totalText.Text = "$ " + finalPrice.ToString();
+        }
+
         private void PromotionalCodeText_FocusChange(object sender, View.FocusChangeEventArgs e)
         {
             string eventID = IXWSDataAccess.eventID;
@@ -220,9 +228,7 @@ namespace Zallabex.Droid
             // any, is checked again below.
             if (!e.HasFocus && pollModel.promotionalCode != null)
             {
-                pollModel.promotionalCode = null;
-                finalPrice = model.eventTier.price;
-                totalText.Text = "$ " + finalPrice.ToString();
+                dropPromotionalCode();
             }
 
             if (!e.HasFocus && promotionalCodeText.Text.Length > 0)
