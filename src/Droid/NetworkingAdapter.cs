@@ -85,7 +85,7 @@ namespace Zallabex.Droid
                 txtMessage.Visibility = Android.Views.ViewStates.Visible;
                 // Only kind 1 rows fill the position line, with the same two-space prefix as the
                 // description; other kinds empty it.
-                if (chat.kind == 1)
+                if (chat.kind == (int)SChat.kindType.KindChat)
                 {
                     positionOrganizer.Text = "  " + chat.position;
                 }
@@ -101,7 +101,7 @@ namespace Zallabex.Droid
                 string dataImage;
                 // Kind 3 chats build their image URL through the chat-image builder. All other
                 // kinds use the user-image builder.
-                if (chat.kind == 3)
+                if (chat.kind == (int)SChat.kindType.KindGroup)
                 {
                     dataImage = CTKernel.chatImageStringURL(chat.image_name);
                 }

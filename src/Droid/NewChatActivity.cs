@@ -82,7 +82,7 @@ namespace Zallabex.Droid
 				// contacts go through the naming dialog.
 				if (selectedUsers.Count() == 1)
 				{
-					this.threadedCreateConversation(selectedUsers, null, "16");
+					this.threadedCreateConversation(selectedUsers, null, IXWSDataAccess.clientID);
 				}
 				else
 				{
@@ -107,7 +107,7 @@ namespace Zallabex.Droid
 				// Names of two characters or fewer are ignored, and the dialog just closes.
 				if(input.Text.Length > 2)
 				{
-					this.threadedCreateConversation(selectedUsers, input.Text, "16");
+					this.threadedCreateConversation(selectedUsers, input.Text, IXWSDataAccess.clientID);
 				}
 			});
 

@@ -98,7 +98,7 @@ namespace Zallabex.Droid
                 selectedUsers = getSelectedUsers(usersList.CheckedItemPositions);
                 if (selectedUsers.Count() == 1)
                 {
-                    delete = model.addMember(selectedUsers[0],chatID,"16");
+                    delete = model.addMember(selectedUsers[0],chatID,IXWSDataAccess.clientID);
 
                     if (delete)
                     {
@@ -118,7 +118,7 @@ namespace Zallabex.Droid
                     for (int x = 0; x < selectedUsers.Count(); x++)
                     {
                         SUser usr =  selectedUsers[x];
-                        delete = model.addMember(usr, chatID, "16") && delete;
+                        delete = model.addMember(usr, chatID, IXWSDataAccess.clientID) && delete;
                     }
                     if (delete)
                     {
@@ -182,7 +182,7 @@ namespace Zallabex.Droid
             {
 
                 // If the result is null, the spinner is closed and no navigation happens.
-                var result = model.startChatWithUsers(users, title, "16");
+                var result = model.startChatWithUsers(users, title, IXWSDataAccess.clientID);
                 if (result != null)
                 {
                     model.chatID = result;
