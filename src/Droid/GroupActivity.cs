@@ -101,9 +101,9 @@ namespace Zallabex.Droid
                 if (model.deleteMember(chatID))
                 {
                     Finish();
-                    Intent AccountActIntent = new Intent(this, typeof(NetworkingActivity));
-                    AccountActIntent.AddFlags(ActivityFlags.ClearTop);
-                    StartActivity(AccountActIntent);
+                    Intent networkingIntent = new Intent(this, typeof(NetworkingActivity));
+                    networkingIntent.AddFlags(ActivityFlags.ClearTop);
+                    StartActivity(networkingIntent);
 
                 }
                 else

@@ -146,9 +146,9 @@ namespace Zallabex.Droid
             WindowManagerLayoutParams lp = dialog.Window.Attributes;
             lp.Title = null;
             lp.Gravity = GravityFlags.Bottom;
-            TextView PhotoGallery = dialog.FindViewById<TextView>(Resource.Id.galleryTitle);
+            TextView galleryTitle = dialog.FindViewById<TextView>(Resource.Id.galleryTitle);
             TextView orTextView = dialog.FindViewById<TextView>(Resource.Id.orText);
-            PhotoGallery.SetTextColor(Colors.mainColor());
+            galleryTitle.SetTextColor(Colors.mainColor());
             orTextView.SetTextColor(Colors.mainColor());
 
             ListView list = (ListView)dialog.FindViewById(Resource.Id.galleryList);

@@ -39,7 +39,7 @@ namespace Zallabex.Droid
             networkingSwipeRefreshLayout.Refresh += delegate
             {
                 if (model.updateNetworkData())
-                    loadListSpeakers();
+                    loadChatList();
                 networkingSwipeRefreshLayout.Refreshing = false;
             };
             newChatButton.Click += delegate 
@@ -82,7 +82,7 @@ namespace Zallabex.Droid
                     }
                 }
 
-                loadListSpeakers();
+                loadChatList();
             }
             catch (Exception e)
             {
@@ -90,7 +90,7 @@ namespace Zallabex.Droid
             }
         }
 
-        public void loadListSpeakers()
+        public void loadChatList()
         {
             expListView = FindViewById<ExpandableListView>(Resource.Id.expandableUsers);
 

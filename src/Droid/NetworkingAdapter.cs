@@ -65,7 +65,7 @@ namespace Zallabex.Droid
                 view = Context.LayoutInflater.Inflate(Resource.Layout.ExpandableListCellRow, null);
             }
             TextView txtTitle = (TextView)view.FindViewById(Resource.Id.txtTitle);
-            ImageViewAsync imageImageView = view.FindViewById<ImageViewAsync>(Resource.Id.imgPhoto);
+            ImageViewAsync photoImageView = view.FindViewById<ImageViewAsync>(Resource.Id.imgPhoto);
             TextView txtMessage = view.FindViewById<TextView>(Resource.Id.txtMessage);
             TextView positionOrganizer = view.FindViewById<TextView>(Resource.Id.txtOrganizer);
 
@@ -74,14 +74,14 @@ namespace Zallabex.Droid
             // view may come from a title-only row.
             if (chat.id.Equals(0) && chat.image_name == null)
             {
-                imageImageView.Visibility = Android.Views.ViewStates.Gone;
+                photoImageView.Visibility = Android.Views.ViewStates.Gone;
                 txtMessage.Visibility = Android.Views.ViewStates.Gone;
                 positionOrganizer.Text = "";
                 txtTitle.Text = chat.title;
             }
             else
             {
-                imageImageView.Visibility = Android.Views.ViewStates.Visible;
+                photoImageView.Visibility = Android.Views.ViewStates.Visible;
                 txtMessage.Visibility = Android.Views.ViewStates.Visible;
                 // Only kind 1 rows fill the position line, with the same two-space prefix as the
                 // description; other kinds empty it.
@@ -98,29 +98,29 @@ namespace Zallabex.Droid
                 txtMessage.Text = "  " + chat.description;
 
 
-                string dataImage;
+                string imageURL;
                 // Kind 3 chats build their image URL through the chat-image builder. All other
                 // kinds use the user-image builder.
                 if (chat.kind == (int)SChat.kindType.KindGroup)
                 {
-                    dataImage = CTKernel.chatImageStringURL(chat.image_name);
+                    imageURL = CTKernel.chatImageStringURL(chat.image_name);
                 }
                 else
                 {
-                    dataImage = CTKernel.imageStringURL(chat.image_name);
+                    imageURL = CTKernel.imageStringURL(chat.image_name);
                 }
                 // A null or empty URL falls back to the default photo icon. Loads are
                 // circle-cropped and retried up to 3 times, 200 ms apart.
-                if (!string.IsNullOrEmpty(dataImage))
+                if (!string.IsNullOrEmpty(imageURL))
                 {
-                    ImageService.Instance.LoadUrl(dataImage)
+                    ImageService.Instance.LoadUrl(imageURL)
                                          .Transform(new CircleTransformation())
                                          .Retry(3, 200)
-                                         .Into(imageImageView);
+                                         .Into(photoImageView);
                 }
                 else
                 {
-                    imageImageView.SetImageResource(Resource.Drawable.fotoIcon);
+                    photoImageView.SetImageResource(Resource.Drawable.fotoIcon);
                 }
             }
             return view;

@@ -68,22 +68,22 @@ namespace Zallabex.Droid
 
                 chatText.Text = msg.message;
 
-                ImageViewAsync imageimageview = view.FindViewById<ImageViewAsync>(Resource.Id.imageView);
+                ImageViewAsync userImageView = view.FindViewById<ImageViewAsync>(Resource.Id.imageView);
 
-                var data = CTKernel.imageStringURL(msg.imageName);
+                var imageURL = CTKernel.imageStringURL(msg.imageName);
 
                 // A null URL falls back to the default user image. Found images are circle-cropped
                 // and retried 3 times, 200 ms apart.
-                if (data != null)
+                if (imageURL != null)
                 {
-                    ImageService.Instance.LoadUrl(data)
+                    ImageService.Instance.LoadUrl(imageURL)
                         .Transform(new CircleTransformation())
                         .Retry(3, 200)
-                        .Into(imageimageview);
+                        .Into(userImageView);
                 }
                 else
                 {
-                    imageimageview.SetImageResource(Resource.Drawable.userDefaultImage);
+                    userImageView.SetImageResource(Resource.Drawable.userDefaultImage);
                 }
             }
             else
@@ -98,34 +98,34 @@ namespace Zallabex.Droid
                     view = Context.LayoutInflater.Inflate(Resource.Layout.ChatMessageRightLayout, parent, false);
                 }
 
-                var message = view.FindViewById<RelativeLayout>(Resource.Id.layout);
-                message.SetBackgroundColor(Colors.mainColor());
+                var bubbleLayout = view.FindViewById<RelativeLayout>(Resource.Id.layout);
+                bubbleLayout.SetBackgroundColor(Colors.mainColor());
                 // The bubble drawable replaces the plain color set above. SrcAtop tints only its
                 // opaque shape with the theme color.
-                var drawable = ResourcesCompat.GetDrawable(message.Resources, Resource.Drawable.chat_left_message, null);
+                var drawable = ResourcesCompat.GetDrawable(bubbleLayout.Resources, Resource.Drawable.chat_left_message, null);
                 drawable.SetColorFilter(Colors.mainColor(), PorterDuff.Mode.SrcAtop);
-                message.SetBackgroundDrawable(drawable);
+                bubbleLayout.SetBackgroundDrawable(drawable);
 
                 TextView chatText = view.FindViewById<TextView>(Resource.Id.textMessage);
 
                 chatText.Text = msg.message;
 
 
-                ImageViewAsync imageimageview = view.FindViewById<ImageViewAsync>(Resource.Id.imageView);
+                ImageViewAsync userImageView = view.FindViewById<ImageViewAsync>(Resource.Id.imageView);
 
-                var data = CTKernel.imageStringURL(msg.imageName);
+                var imageURL = CTKernel.imageStringURL(msg.imageName);
 
                 // A null URL shows the default user image, as on the left side.
-                if (data != null)
+                if (imageURL != null)
                 {
-                    ImageService.Instance.LoadUrl(data)
+                    ImageService.Instance.LoadUrl(imageURL)
                         .Transform(new CircleTransformation())
                         .Retry(3, 200)
-                        .Into(imageimageview);
+                        .Into(userImageView);
                 }
                 else
                 {
-                    imageimageview.SetImageResource(Resource.Drawable.userDefaultImage);
+                    userImageView.SetImageResource(Resource.Drawable.userDefaultImage);
                 }
             }
 

@@ -137,9 +137,9 @@ namespace Zallabex.Droid
 						// Finishing first keeps this picker out of the back stack behind the new
 						// chat.
 						Finish();
-						Intent NCIntent = new Intent(this, typeof(NetworkingChatActivity));
-						NCIntent.PutExtra("chat_id", response);
-						this.StartActivity(NCIntent);
+						Intent chatIntent = new Intent(this, typeof(NetworkingChatActivity));
+						chatIntent.PutExtra("chat_id", response);
+						this.StartActivity(chatIntent);
 					});
 				}
 				else

@@ -94,13 +94,13 @@ namespace Zallabex.Droid
             {
                 // Holds the result of the addMember calls. In the multi-user branch it stays true
                 // only when every call succeeded, so one failed addition picks the error toast.
-                bool delete = false;
+                bool added = false;
                 selectedUsers = getSelectedUsers(usersList.CheckedItemPositions);
                 if (selectedUsers.Count() == 1)
                 {
-                    delete = model.addMember(selectedUsers[0],chatID,IXWSDataAccess.clientID);
+                    added = model.addMember(selectedUsers[0],chatID,IXWSDataAccess.clientID);
 
-                    if (delete)
+                    if (added)
                     {
                         Finish();
                         Toast.MakeText(this, "Miembro agregado", ToastLength.Short).Show();
@@ -114,13 +114,13 @@ namespace Zallabex.Droid
                 else if(selectedUsers.Count() > 1)
                 {
 
-                    delete = true;
+                    added = true;
                     for (int x = 0; x < selectedUsers.Count(); x++)
                     {
-                        SUser usr =  selectedUsers[x];
-                        delete = model.addMember(usr, chatID, IXWSDataAccess.clientID) && delete;
+                        SUser user =  selectedUsers[x];
+                        added = model.addMember(user, chatID, IXWSDataAccess.clientID) && added;
                     }
-                    if (delete)
+                    if (added)
                     {
                         Finish();
                         Toast.MakeText(this, "Miembros agregados", ToastLength.Short).Show();
