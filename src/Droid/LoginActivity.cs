@@ -159,11 +159,11 @@ namespace Zallabex.Droid
                 string email = etEmail.Text;
                 string password = etPassword.Text;
                 string responseText = null;
-                int i = model.loginUser(email, password, ref responseText);
-                string restultMessage = null;
+                int loginResult = model.loginUser(email, password, ref responseText);
+                string resultMessage = null;
                 // 1, 2 and 3 navigate and show no toast. Negative codes and any unknown code show
                 // a message.
-                switch (i)
+                switch (loginResult)
                 {
                     case 1: //1 = success
                         this.openWindow(this.prevScreenID);
@@ -175,21 +175,21 @@ namespace Zallabex.Droid
                         this.openPayment();
                         break;
                     case -1:
-                        restultMessage = "Usuario o contraseña incorrectos."; //-1 = incorrect user and/or password 
+                        resultMessage = "Usuario o contraseña incorrectos."; //-1 = incorrect user and/or password 
                         break;
                     case -2: //-2 = deactivated user
-                        restultMessage = "Usuario desactivado.";
+                        resultMessage = "Usuario desactivado.";
                         break;
                     case -3: //-3 = exceeded number of attempts
-                        restultMessage = "Ha excedido el numero de intentos permitidos.";
+                        resultMessage = "Ha excedido el numero de intentos permitidos.";
                         break;
                     default:
-                        restultMessage = "Error desconocido.";
+                        resultMessage = "Error desconocido.";
                         break;
                 }
-                if (restultMessage != null)
+                if (resultMessage != null)
                 {
-                    Toast.MakeText(this, restultMessage, ToastLength.Long).Show();
+                    Toast.MakeText(this, resultMessage, ToastLength.Long).Show();
                 }
             };
             FindViewById<ImageButton>(Resource.Id.bttnMenuBar).Click += delegate

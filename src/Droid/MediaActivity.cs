@@ -77,11 +77,11 @@ namespace Zallabex.Droid
 		{
 			// Position indexes mediaItem, the list the adapter shows (a refresh gives the adapter
 			// the reloaded list).
-			SMedia eventRow = mediaItem[e.Position];
+			SMedia mediaRow = mediaItem[e.Position];
 			// Only URLs starting with "http" are opened; anything else, however short, is ignored.
-			if ((eventRow.video_url != null) && (eventRow.video_url != "") && eventRow.video_url.StartsWith("http", StringComparison.Ordinal))
+			if ((mediaRow.video_url != null) && (mediaRow.video_url != "") && mediaRow.video_url.StartsWith("http", StringComparison.Ordinal))
 			{
-				Android.Net.Uri uri = Android.Net.Uri.Parse(eventRow.video_url);
+				Android.Net.Uri uri = Android.Net.Uri.Parse(mediaRow.video_url);
 				Intent intent = new Intent(Intent.ActionView, uri);
 				StartActivity(intent);
 			}

@@ -36,15 +36,15 @@ namespace Zallabex.Droid
 		public override void OnBindViewHolder (RecyclerView.ViewHolder holder, int position)
 		{
 			var item = imagesList [position];
-			var holder_cast = holder as MemoriesCellHolder;
+			var cellHolder = holder as MemoriesCellHolder;
 			// Gallery cells never show the video button, so it is hidden on every bind, including
 			// recycled holders.
-			holder_cast.videoButton.Visibility = ViewStates.Gone;
+			cellHolder.videoButton.Visibility = ViewStates.Gone;
 			// Only one retry on image load failure, 200 ms later.
-			ImageService.Instance.LoadUrl(CTKernel.imageStringURL(item.image_name)).Retry(1,200).Into (holder_cast.imageView);
+			ImageService.Instance.LoadUrl(CTKernel.imageStringURL(item.image_name)).Retry(1,200).Into (cellHolder.imageView);
 			// Loaded with a base URL, so the description is read as UTF-8 HTML as it is, not as
 			// URL-encoded data where a "%" or "#" would garble or cut it.
-			holder_cast.descriptionWebView.LoadDataWithBaseURL (null, item.description, "text/html", "utf-8", null);
+			cellHolder.descriptionWebView.LoadDataWithBaseURL (null, item.description, "text/html", "utf-8", null);
 		}
 
 		void OnClick (int position)

@@ -75,13 +75,13 @@ namespace Zallabex.Droid
             buttonBackground.SetColorFilter(Colors.mainColor(), PorterDuff.Mode.SrcAtop);
             btnpicture.SetBackgroundDrawable(buttonBackground);
 
-            Drawable buttonBackgroundAsk = ResourcesCompat.GetDrawable(btnpicture.Resources, Resource.Drawable.green_parrallelogram, null);
-            buttonBackgroundAsk.SetColorFilter(Colors.mainColor(), PorterDuff.Mode.SrcAtop);
-            qrBtn.SetBackgroundDrawable(buttonBackgroundAsk);
+            Drawable qrButtonBackground = ResourcesCompat.GetDrawable(btnpicture.Resources, Resource.Drawable.green_parrallelogram, null);
+            qrButtonBackground.SetColorFilter(Colors.mainColor(), PorterDuff.Mode.SrcAtop);
+            qrBtn.SetBackgroundDrawable(qrButtonBackground);
 
-            Drawable buttonLogOut = ResourcesCompat.GetDrawable(btnpicture.Resources, Resource.Drawable.green_parrallelogram, null);
-            buttonLogOut.SetColorFilter(Colors.mainColor(), PorterDuff.Mode.SrcAtop);
-            btnLogOut.SetBackgroundDrawable(buttonLogOut);
+            Drawable logOutButtonBackground = ResourcesCompat.GetDrawable(btnpicture.Resources, Resource.Drawable.green_parrallelogram, null);
+            logOutButtonBackground.SetColorFilter(Colors.mainColor(), PorterDuff.Mode.SrcAtop);
+            btnLogOut.SetBackgroundDrawable(logOutButtonBackground);
 
             btnpicture.Click += Btnpicture_Click;
 

@@ -60,10 +60,10 @@ namespace Zallabex.Droid
 			tvMail = (TextView)FindViewById (Resource.Id.tvMail);
 			tvPhone = (TextView)FindViewById (Resource.Id.tvPhone);
 
-			Drawable d = Android.Support.V4.Content.Res.ResourcesCompat.GetDrawable(btnpicture.Resources, Resource.Drawable.imageprofile50, null);          
-			d.SetColorFilter(Colors.mainColor(), PorterDuff.Mode.SrcAtop);
-			btnpicture.SetBackgroundDrawable(d);
-			btnSave.SetBackgroundDrawable(d);
+			Drawable buttonBackground = Android.Support.V4.Content.Res.ResourcesCompat.GetDrawable(btnpicture.Resources, Resource.Drawable.imageprofile50, null);          
+			buttonBackground.SetColorFilter(Colors.mainColor(), PorterDuff.Mode.SrcAtop);
+			btnpicture.SetBackgroundDrawable(buttonBackground);
+			btnSave.SetBackgroundDrawable(buttonBackground);
 
 			btnpicture.Click += Btnpicture_Click;
 
@@ -239,12 +239,12 @@ namespace Zallabex.Droid
 				etCompanyText.Text=currentUser.company;
 				etPositionText.Text=currentUser.position;
 
-				string image_url = CTKernel.imageStringURL (currentUser.image_name);
+				string imageURL = CTKernel.imageStringURL (currentUser.image_name);
 				FFImageLoading.Views.ImageViewAsync image = FindViewById<FFImageLoading.Views.ImageViewAsync> (Resource.Id.profileEditImage);
-				if (image_url != null && image_url.Length > 0) {
+				if (imageURL != null && imageURL.Length > 0) {
 					// Up to 3 retries 200 ms apart; an empty URL falls back to the local default
 					// face image.
-					ImageService.Instance.LoadUrl(image_url).Transform (new CircleTransformation ()).Retry(3,200).Into (image);
+					ImageService.Instance.LoadUrl(imageURL).Transform (new CircleTransformation ()).Retry(3,200).Into (image);
 				} else {
 					image.SetImageResource (Resource.Drawable.user_face);
 				}
