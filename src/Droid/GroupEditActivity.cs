@@ -54,7 +54,7 @@ namespace Zallabex.Droid
 
             chatID = Intent.GetStringExtra("chat_id");
             SetContentView(Resource.Layout.GroupEdit);
-            menuBar = (RelativeLayout)FindViewById<RelativeLayout>(Resource.Id.MenuBar);
+            menuBar = FindViewById<RelativeLayout>(Resource.Id.MenuBar);
             etNameGroup = FindViewById<EditText>(Resource.Id.NameGroupEdit);
             tvMembers = FindViewById<TextView>(Resource.Id.tvMembers);
             separator = FindViewById<RelativeLayout>(Resource.Id.separator);
@@ -252,7 +252,6 @@ namespace Zallabex.Droid
                         {
                             bitmapScaled.Compress(Bitmap.CompressFormat.Png, 0, stream);
                             imageBytes = stream.ToArray();
-                            var size = imageBytes.Length;
 
                             // Each outcome gets its own toast. The image view refreshes through
                             // the final loadDatas call.

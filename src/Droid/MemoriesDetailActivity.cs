@@ -102,10 +102,9 @@ namespace Zallabex.Droid
             recyclerview.SetAdapter(adapter);
             layoutManager = new LinearLayoutManager(this, LinearLayoutManager.Horizontal, false);
             recyclerview.SetLayoutManager(layoutManager);
-            var count = adapter.ItemCount;
             // The listener receives the item count as it is at this moment and is not updated if
             // the list changes later.
-            recyclerview.AddOnScrollListener(new RecyclerViewListener(count));
+            recyclerview.AddOnScrollListener(new RecyclerViewListener(adapter.ItemCount));
             
             adapter.ItemClick += OnItemClick;
             if (scrollDelayHandler == null) { scrollDelayHandler = new Handler(); }

@@ -58,7 +58,6 @@ namespace Zallabex.Droid
         {
             View view = convertView;
             SChat chat = model.getChatGroupAtSection(groupPosition)[childPosition];
-            var title = chat.title;
 
             if (view == null)
             {

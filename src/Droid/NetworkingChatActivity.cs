@@ -137,7 +137,6 @@ namespace Zallabex.Droid
             currentChat = IXWSDataAccess.sharedInstance().getCurrentChat(chatID);
 
             isGroup = false;
-            var kind = currentChat?.kind;
 
             // Only the group kind counts as a group. Every other kind, and a chat that could not
             // be loaded (for example when no one is logged in), is handled as one-to-one.

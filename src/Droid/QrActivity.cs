@@ -59,8 +59,7 @@ namespace Zallabex.Droid
                 Width = 600
             };
            
-            var result = barcodeWriter.Write(message);
-            return result;
+            return barcodeWriter.Write(message);
         }
 
         /// <summary>
