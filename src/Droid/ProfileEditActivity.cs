@@ -89,34 +89,34 @@ namespace Zallabex.Droid
 			tvPhone.SetTextColor (Colors.mainColor ());
 
 			btnSave.Click += (object sender, EventArgs e) => {
-				Dictionary<String, String> dataArray = new Dictionary<string, string>();
+				Dictionary<String, String> userData = new Dictionary<string, string>();
 				// Names, company, position and country are sent when they have text, email and
 				// phone only when longer than three characters. A field not sent is left unchanged
 				// rather than cleared.
 				if (etNamePerfil.Text.Length > 0) {
-					dataArray.Add("first_name",etNamePerfil.Text);
+					userData.Add("first_name",etNamePerfil.Text);
 				}
 				if (etLastName.Text.Length > 0) {
-					dataArray.Add("last_name",etLastName.Text);
+					userData.Add("last_name",etLastName.Text);
 				}
 				if (etCompanyText.Text.Length > 0) {
-					dataArray.Add("company",etCompanyText.Text);
+					userData.Add("company",etCompanyText.Text);
 				}
 				if (etPositionText.Text.Length > 0) {
-					dataArray.Add("position",etPositionText.Text);
+					userData.Add("position",etPositionText.Text);
 				}
 				if (etCountryText.Text.Length > 0) {
-					dataArray.Add("country",etCountryText.Text);
+					userData.Add("country",etCountryText.Text);
 				}
 				if (etMailText.Text.Length > 3) {
-					dataArray.Add("email",etMailText.Text);
+					userData.Add("email",etMailText.Text);
 				}
 				if (etPhoneText.Text.Length > 3) {
-					dataArray.Add("mobile_number",etPhoneText.Text);
+					userData.Add("mobile_number",etPhoneText.Text);
 				}
 				// currentUser comes from the last loadDatas call; it may be null if no user was
 				// loaded.
-				if(model.updateUser(dataArray, currentUser)){
+				if(model.updateUser(userData, currentUser)){
 					Toast.MakeText(this, "Perfil actualizado", ToastLength.Long).Show();
 					// On success the profile screen is reopened and this edit screen closed, so
 					// back does not return here.
