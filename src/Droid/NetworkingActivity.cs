@@ -94,8 +94,6 @@ namespace Zallabex.Droid
         {
             expListView = FindViewById<ExpandableListView>(Resource.Id.expandableUsers);
 
-            Button newChatButton = FindViewById<Button>(Resource.Id.newChatButton);
-
             // Assigned rather than added, so only this screen's callback runs when the members
             // query completes. The adapter is rebuilt on the UI thread.
             model.membersQueryFetch = (object sender, EventArgs e) =>
