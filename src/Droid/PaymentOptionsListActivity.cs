@@ -27,7 +27,7 @@ namespace Zallabex.Droid
             paymentMethods = model.getAllPaymentMethods();
             var adapter = new PaymentMultipleOptionAdapter(this, paymentMethods);
 
-            myList.Adapter = (IListAdapter)adapter;
+            myList.Adapter = adapter;
 
             myList.ItemClick += OptionsList_ItemClick;
         }

@@ -54,7 +54,7 @@ namespace Zallabex.Droid
         {
             get
             {
-                return questions.Count; ;
+                return questions.Count;
             }
         }
 
@@ -150,10 +150,8 @@ namespace Zallabex.Droid
 
         public void TextFieldAction(View row, int position)
         {
-            EditText et = row.FindViewById<EditText>(Resource.Id.editTextAnswer);
-            TextView sender = (TextView)et;
-            string text = "Hola";
-            sender.Text = text;
+            EditText answerEditText = row.FindViewById<EditText>(Resource.Id.editTextAnswer);
+            answerEditText.Text = "Hola";
         }
 
         /// <summary>

@@ -211,7 +211,7 @@ namespace Zallabex.Droid
                 if (pollModel.answersDictionary.ContainsKey(x))
                 {
                     Dictionary<string, string> singleAnswer = new Dictionary<string, string>() {
-                {"question", ((List<SPollQuestion>)questions)[x].question},
+                {"question", questions[x].question},
                 {"answer", pollModel.answersDictionary[x]}
                 };
                     metadata.Add(singleAnswer);
@@ -335,9 +335,9 @@ namespace Zallabex.Droid
             View currentRow = LayoutInflater.From(this).Inflate(Resource.Layout.EventQuestionTextField, null, true);
 
 
-            for (int x = 0; x < ((List<SPollQuestion>)questions).Count; x++)
+            for (int x = 0; x < questions.Count; x++)
             {
-                SPollQuestion question = ((List<SPollQuestion>)questions)[x];
+                SPollQuestion question = questions[x];
 
                 placeholder = question.question;
                 kind_id = question.kind_id;

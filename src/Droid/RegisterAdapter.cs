@@ -38,7 +38,7 @@ namespace Zallabex.Droid
             get
             {
                 // The 9 fixed rows, then one row per question.
-                return 9 +questions.Count; ;
+                return 9 +questions.Count;
             }
         }
 
@@ -164,10 +164,8 @@ namespace Zallabex.Droid
 
         public void TextFieldAction(View row, int position)
         {
-            EditText et = row.FindViewById<EditText>(Resource.Id.editTextAnswer);
-            TextView sender = (TextView)et;
-            string text = "Hola";
-            sender.Text = text;
+            EditText answerEditText = row.FindViewById<EditText>(Resource.Id.editTextAnswer);
+            answerEditText.Text = "Hola";
         }
 
         /// <summary>
