@@ -49,9 +49,9 @@ namespace Zallabex.Droid
             // Options are stored as one string joined with "--"; "a--b--c" gives three rows. With
             // None, an empty segment, such as from a trailing "--", becomes an empty row.
             optionsName = options.Split(delimiterChars, System.StringSplitOptions.None).ToList();
-            ArrayAdapter<string> myArrAdapter = new ArrayAdapter<string>(this, Resource.Layout.multiple_selection_row, optionsName);
+            ArrayAdapter<string> optionsAdapter = new ArrayAdapter<string>(this, Resource.Layout.multiple_selection_row, optionsName);
             questionsList.ChoiceMode = ChoiceMode.Multiple;
-            questionsList.Adapter = myArrAdapter;
+            questionsList.Adapter = optionsAdapter;
             Dictionary<int, string> answersDict;
 
             // The sender extra decides which answer dictionary is used to restore earlier choices;

@@ -9,17 +9,17 @@ namespace Zallabex.Droid
 	/// Poll list adapter; each row shows a 1-based "Encuesta N" label and the poll text.
 	/// </summary>
 	class PollAdapter: BaseAdapter<string>{
-		List<string> nItmes;
+		List<string> nItems;
 		Context nContext;
 
 		public PollAdapter(Context context, List<string> items) {
-			this.nItmes = items;
+			this.nItems = items;
 			this.nContext = context;
 		}
 
 		public override int Count {
 			get {
-				return this.nItmes.Count;
+				return this.nItems.Count;
 			}
 		}
 
@@ -31,7 +31,7 @@ namespace Zallabex.Droid
 
 		public override string this [int position] {
 			get {
-				return this.nItmes [position];
+				return this.nItems [position];
 			}
 		}
 
@@ -51,7 +51,7 @@ namespace Zallabex.Droid
 			// Position 0 shows as "Encuesta 1".
 			var pos = position + 1;
 			labelView.Text = "Encuesta "+pos;
-			nombreView.Text = this.nItmes[position];
+			nombreView.Text = this.nItems[position];
 
 			return row;
 

@@ -35,7 +35,7 @@ namespace Zallabex.Droid
         string pollID;
         EditText activeEditText;
         TextView activeTextView;
-        Dictionary<int, String> answersArray;
+        Dictionary<int, String> chosenAnswers;
         public Dictionary<String, String> extras;
         public List<Dictionary<String, String>> metadata;
         public Dictionary<int, String> answersDictionary;
@@ -133,7 +133,7 @@ namespace Zallabex.Droid
 
         void SendButton_Click(object sender, EventArgs e)
         {
-            bool hasLoaded = false;
+            bool hasAnswers = false;
             List<Dictionary<String, String>> pollResponses = new List<Dictionary<String, String>>();
             // Clearing focus first fires the FocusChange handlers of the field being edited, which
             // save its text into the poll model. Without this, the last typed answer would be
@@ -153,17 +153,17 @@ namespace Zallabex.Droid
             // standalone poll.
             if (pollModel.senderActivity == 1)
             {
-                answersArray = pollModel.generalAnswersDictionary;
+                chosenAnswers = pollModel.generalAnswersDictionary;
             }
 
             else if (pollModel.senderActivity == 2)
             {
-                answersArray = pollModel.partialAnswersDictionary;
+                chosenAnswers = pollModel.partialAnswersDictionary;
             }
 
             else if (pollModel.senderActivity == 3)
             {
-                answersArray = pollModel.pollAnswersDictionary;
+                chosenAnswers = pollModel.pollAnswersDictionary;
             }
 
             // Every question must have an entry in the chosen answers dictionary before anything
@@ -175,14 +175,14 @@ namespace Zallabex.Droid
                 // match the order AddRows used to build the rows. The first unanswered position
                 // stops the loop, shows an alert naming that question (1-based) and returns
                 // without submitting anything.
-                if (answersArray.ContainsKey(position))
+                if (chosenAnswers.ContainsKey(position))
                 {
 
-                    String answer = answersArray[position];
+                    String answer = chosenAnswers[position];
                     SPollQuestion currentQuestion = questions[position];
 
                     pollResponses.Add(new Dictionary<String, String> {{"question_id", currentQuestion.id.ToString()},{"answer", answer}});
-                    hasLoaded = true;
+                    hasAnswers = true;
                 }
                 else
                 {
@@ -201,14 +201,14 @@ namespace Zallabex.Droid
                 }
             }
 
-            // hasLoaded is only true if at least one question was answered, so an empty question
+            // hasAnswers is only true if at least one question was answered, so an empty question
             // list never reaches the server.
-            if (hasLoaded)
+            if (hasAnswers)
             {
                 // The payload is a JSON array of objects with "question_id" and "answer", in
                 // question order.
-                var url = SimpleJson.SerializeObject(pollResponses);
-                int response = reviewModel.submitPollAnswers(url, conferenceID, pollID);
+                var answers = SimpleJson.SerializeObject(pollResponses);
+                int response = reviewModel.submitPollAnswers(answers, conferenceID, pollID);
                 int controllerResponse = 0;
 
                 // A response of 1 opens the result screen with controllerResponse 4. A response of
@@ -249,7 +249,7 @@ namespace Zallabex.Droid
             int kindId;
             String questionID;
 
-            View convertView = LayoutInflater.From(this).Inflate(Resource.Layout.secondPaswordRow, null, true);
+            View currentRow = LayoutInflater.From(this).Inflate(Resource.Layout.secondPaswordRow, null, true);
 
             for (int i = 0; i < questions.Count; i++)
             {
@@ -260,58 +260,58 @@ namespace Zallabex.Droid
 
                 if (item.kind_id == 2 || item.kind_id == 5 || item.kind_id == 8)
                 {
-                    convertView = LayoutInflater.From(this).Inflate(Resource.Layout.multipleOption, null, true);
+                    currentRow = LayoutInflater.From(this).Inflate(Resource.Layout.multipleOption, null, true);
                 }
                 else if (item.kind_id == 4)
                 {
-                    convertView = LayoutInflater.From(this).Inflate(Resource.Layout.checkbox, null, true);
+                    currentRow = LayoutInflater.From(this).Inflate(Resource.Layout.checkbox, null, true);
                 }
                 else if (item.kind_id == 1)
                 {
-                    convertView = LayoutInflater.From(this).Inflate(Resource.Layout.StarRow, null, true);
+                    currentRow = LayoutInflater.From(this).Inflate(Resource.Layout.StarRow, null, true);
                 }
                 else if (item.kind_id == 6) //Dynamic Text Field
                 {
-                    convertView = LayoutInflater.From(this).Inflate(Resource.Layout.secondPaswordRow, null, true);
+                    currentRow = LayoutInflater.From(this).Inflate(Resource.Layout.secondPaswordRow, null, true);
                 }
                 else if (item.kind_id == 7) //Text Field Confirm
                 {
-                    convertView = LayoutInflater.From(this).Inflate(Resource.Layout.confirmPassRow, null, true);
+                    currentRow = LayoutInflater.From(this).Inflate(Resource.Layout.confirmPassRow, null, true);
                 }
                 else
                 {
-                    convertView = LayoutInflater.From(this).Inflate(Resource.Layout.firstPasswordRow, null, true);
+                    currentRow = LayoutInflater.From(this).Inflate(Resource.Layout.firstPasswordRow, null, true);
                 }
 
                 // The row is added before its views are looked up and bound. Every layout used
                 // here is expected to contain questionTextView.
-                contentlayout.AddView(convertView);
-                TextView questionTextView = convertView.FindViewById<TextView>(Resource.Id.questionTextView);
+                contentlayout.AddView(currentRow);
+                TextView questionTextView = currentRow.FindViewById<TextView>(Resource.Id.questionTextView);
                 questionTextView.Text = question;
 
                 if (item.kind_id == 4)
                 {
-                    CheckBoxAction(convertView, i);
+                    CheckBoxAction(currentRow, i);
                 }
                 else if (item.kind_id == 1)
                 {
-                    StarButtonAction(convertView, i);
+                    StarButtonAction(currentRow, i);
                 }
                 else if (item.kind_id == 2 || item.kind_id == 5 || item.kind_id == 8)
                 {
-                    MultipleOptionAction(convertView, questionID, i);
+                    MultipleOptionAction(currentRow, questionID, i);
                 }
                 else if (item.kind_id == 6)
                 {
-                    DynamicTextFieldAction(convertView, i);
+                    DynamicTextFieldAction(currentRow, i);
                 }
                 else if (item.kind_id == 7) //Text Field Confirm
                 {
-                    TextFieldConfirmAction(convertView, i);
+                    TextFieldConfirmAction(currentRow, i);
                 }
                 else
                 {
-                    TextViewAction(convertView, i);
+                    TextViewAction(currentRow, i);
                 }
             }
         }

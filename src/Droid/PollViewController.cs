@@ -30,7 +30,7 @@ namespace Zallabex.Droid
             SetContentView(Resource.Layout.poll_list);
 
             pollList = FindViewById<ListView>(Resource.Id.polllist);
-            TextView loadingText = FindViewById<TextView>(Resource.Id.no_polls_Label);
+            TextView noPollsText = FindViewById<TextView>(Resource.Id.no_polls_Label);
 
             model.listPolls();
             polls = new List<string>();
@@ -38,8 +38,8 @@ namespace Zallabex.Droid
             // pollRows on click.
             for (int i = 0; i < model.pollRows.Count; i++)
             {
-                SPoll questionRow = model.pollRows[i];
-                polls.Add(questionRow.title);
+                SPoll pollRow = model.pollRows[i];
+                polls.Add(pollRow.title);
             }
 
             var adapter = new PollAdapter(this, polls);
@@ -51,10 +51,10 @@ namespace Zallabex.Droid
             // Checked after the adapter is set, so it reflects the loaded poll count.
             if(pollList.Count == 0)
             {
-                loadingText.Visibility = ViewStates.Visible;
+                noPollsText.Visibility = ViewStates.Visible;
             }else
             {
-                loadingText.Visibility = ViewStates.Gone;
+                noPollsText.Visibility = ViewStates.Gone;
             }
 
             RelativeLayout RLheader = FindViewById<RelativeLayout>(Resource.Id.RLheader);
