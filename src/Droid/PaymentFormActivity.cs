@@ -24,7 +24,7 @@ namespace Zallabex.Droid
     [Activity(Label = "PaymentFormActivity", ScreenOrientation = ScreenOrientation.Portrait, ParentActivity = typeof(RegisterActivity))]
     public class PaymentFormActivity : Activity
     {
-        private TextView payamentMethodTitleText;
+        private TextView paymentMethodTitleText;
         private TextView paymentAnswerText;
         private TextView cardNumberText;
         private TextView cardNameText;
@@ -65,7 +65,7 @@ namespace Zallabex.Droid
             SetContentView(Resource.Layout.PaymentForm);
 
             // Find objects references
-            payamentMethodTitleText = FindViewById<TextView>(Resource.Id.paymentMethodTitleText);
+            paymentMethodTitleText = FindViewById<TextView>(Resource.Id.paymentMethodTitleText);
 
             paymentAnswerText = FindViewById<TextView>(Resource.Id.paymentAnswerText);
             cardNumberText = FindViewById<TextView>(Resource.Id.cardNumberText);
@@ -161,14 +161,14 @@ namespace Zallabex.Droid
             };
 
             // Getting current event tier cost
-            SEvent seEvent = IXWSDataAccess.sharedInstance().getCurrentEvent();
+            SEvent currentEvent = IXWSDataAccess.sharedInstance().getCurrentEvent();
 
             var tierList = tierModel.getCurrentTier(CTKernel.stringFromTimestamp(DateTime.Now));
 
-            if (tierList.Count > 0 && seEvent != null)
+            if (tierList.Count > 0 && currentEvent != null)
             {
                 model.eventTier = tierList[0];
-                eventNameText.Text = seEvent.name;
+                eventNameText.Text = currentEvent.name;
                 priceText.Text = "$ " + model.eventTier.price;
                 totalText.Text = "$ " + model.eventTier.price;
                 finalPrice = model.eventTier.price;

@@ -22,14 +22,14 @@ namespace Zallabex.Droid
             base.OnCreate(savedInstanceState);
             SetContentView(Resource.Layout.PaymentOptionsList);
 
-            ListView myList = FindViewById<ListView>(Resource.Id.list);
+            ListView optionsList = FindViewById<ListView>(Resource.Id.list);
 
             paymentMethods = model.getAllPaymentMethods();
             var adapter = new PaymentMultipleOptionAdapter(this, paymentMethods);
 
-            myList.Adapter = adapter;
+            optionsList.Adapter = adapter;
 
-            myList.ItemClick += OptionsList_ItemClick;
+            optionsList.ItemClick += OptionsList_ItemClick;
         }
 
         private void OptionsList_ItemClick(object sender, AdapterView.ItemClickEventArgs e)

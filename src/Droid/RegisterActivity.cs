@@ -156,17 +156,17 @@ namespace Zallabex.Droid
                     // code 6. Any other status goes to payment.
                     if (IXWSDataAccess.sharedInstance().eventStatus == 1)
                     {
-                        Intent DataView = new Intent(this, typeof(ResponseViewActivity));
-                        DataView.PutExtra("controllerResponse", 6);
+                        Intent responseView = new Intent(this, typeof(ResponseViewActivity));
+                        responseView.PutExtra("controllerResponse", 6);
                         this.Finish();
-                        this.StartActivity(DataView);
+                        this.StartActivity(responseView);
                     }
                     else
                     {
 
-                        Intent DataView = new Intent(this, typeof(PaymentFormActivity));
+                        Intent paymentView = new Intent(this, typeof(PaymentFormActivity));
 
-                        this.StartActivity(DataView);
+                        this.StartActivity(paymentView);
                         this.Finish();
 
                     }
@@ -951,20 +951,20 @@ namespace Zallabex.Droid
     /// </summary>
     class EventAdapter : BaseAdapter<string>
     {
-        private List<SEvent> nItmes;
+        private List<SEvent> nItems;
 
         private Context nContext;
 
         public EventAdapter(Context context, List<SEvent> items)
         {
 
-            nItmes = items;
+            nItems = items;
             nContext = context;
         }
 
         public override int Count
         {
-            get { return nItmes.Count; }
+            get { return nItems.Count; }
         }
 
         public override long GetItemId(int position)
@@ -974,7 +974,7 @@ namespace Zallabex.Droid
 
         public override string this[int position]
         {
-            get { return nItmes[position].name; }
+            get { return nItems[position].name; }
         }
 
         public override Android.Views.View GetView(int position, Android.Views.View convertView, Android.Views.ViewGroup parent)
@@ -991,10 +991,10 @@ namespace Zallabex.Droid
             ImageViewAsync eventImageView = view.FindViewById<ImageViewAsync>(Resource.Id.eventImageView);
 
 
-            eventNameTextView.Text = nItmes[position].name;
-            eventDateTextView.Text = nItmes[position].start_date.ToString("d MMMM yyyy");
+            eventNameTextView.Text = nItems[position].name;
+            eventDateTextView.Text = nItems[position].start_date.ToString("d MMMM yyyy");
 
-            string imageName = CTKernel.imageStringURL(nItmes[position].event_image_name);
+            string imageName = CTKernel.imageStringURL(nItems[position].event_image_name);
             // The image is loaded only when a URL is produced. Otherwise a bundled logo is shown,
             // fitted rather than cropped.
             if (!string.IsNullOrEmpty(imageName))

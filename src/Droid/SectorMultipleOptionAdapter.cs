@@ -44,9 +44,9 @@ namespace Zallabex.Droid
 		{
 			View view = LayoutInflater.From(nContext).Inflate(Resource.Layout.FilterSpinnerDropDownItem, null);
 
-			TextView txvQuestion = view.FindViewById<TextView>(Resource.Id.filterNameTextView);
+			TextView sectorNameTextView = view.FindViewById<TextView>(Resource.Id.filterNameTextView);
 
-			txvQuestion.Text = options[position].name;
+			sectorNameTextView.Text = options[position].name;
 
 			return view;
 		}
