@@ -157,7 +157,7 @@ namespace Zallabex.Droid
                     if (IXWSDataAccess.sharedInstance().eventStatus == 1)
                     {
                         Intent responseView = new Intent(this, typeof(ResponseViewActivity));
-                        responseView.PutExtra("controllerResponse", 6);
+                        responseView.PutExtra("controllerResponse", (int)Core.CController.ACCESS_CREATED);
                         this.Finish();
                         this.StartActivity(responseView);
                     }
