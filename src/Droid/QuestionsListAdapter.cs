@@ -80,8 +80,7 @@ namespace Zallabex.Droid
         {
             var row = convertView;
             string answer = "";
-            int questionPosition = position;
-            var question = questions[questionPosition];
+            var question = questions[position];
 
             // Kinds 2, 5 and 8 share the multiple-option layout; 4 is a checkbox, 1 is stars, 6 is
             // a text field, and any other kind falls back to the comment layout with no handler
