@@ -188,15 +188,15 @@ namespace Zallabex.Droid
                 {
                     String alertMessage = "Faltó responder la pregunta " + (position + 1) + ": " + questions[position].question;
 
-                    AlertDialog.Builder dialog = new AlertDialog.Builder(this);
-                    dialog.SetTitle("Registro");
-                    dialog.SetMessage(alertMessage);
-                    dialog.SetPositiveButton("Ok", delegate
+                    AlertDialog.Builder alert = new AlertDialog.Builder(this);
+                    alert.SetTitle("Registro");
+                    alert.SetMessage(alertMessage);
+                    alert.SetPositiveButton("Ok", delegate
                     {
 
                     });
-                    Dialog dlg = dialog.Create();
-                    dlg.Show();
+                    Dialog dialog = alert.Create();
+                    dialog.Show();
                     return;
                 }
             }
@@ -408,16 +408,16 @@ namespace Zallabex.Droid
                 {
                     if (answerEditText.Text != confirmEditText.Text)
                     {
-                        AlertDialog.Builder dialog = new AlertDialog.Builder(this);
-                        dialog.SetTitle("Registro");
-                        dialog.SetMessage("La contraseña no coincide");
-                        dialog.SetPositiveButton("Ok", delegate
+                        AlertDialog.Builder alert = new AlertDialog.Builder(this);
+                        alert.SetTitle("Registro");
+                        alert.SetMessage("La contraseña no coincide");
+                        alert.SetPositiveButton("Ok", delegate
                         {
                             confirmEditText.Text = "";
 
                         });
-                        Dialog dlg = dialog.Create();
-                        dlg.Show();
+                        Dialog dialog = alert.Create();
+                        dialog.Show();
                     }
                     else
                     {
