@@ -209,16 +209,14 @@ namespace Zallabex.Droid
                 // question order.
                 var answers = SimpleJson.SerializeObject(pollResponses);
                 int response = reviewModel.submitPollAnswers(answers, conferenceID, pollID);
-                int controllerResponse = 0;
 
                 // A response of 1 opens the result screen with controllerResponse 4. A response of
                 // -1 opens it with a message saying the evaluation was already done. Any other
                 // value opens it with no extras.
                 if (response == 1)
                 {
-                    controllerResponse = 4;
                     Intent intent = new Intent(this, typeof(ResponseViewActivity));
-                    intent.PutExtra("controllerResponse", controllerResponse);
+                    intent.PutExtra("controllerResponse", 4);
                     this.StartActivity(intent);
                     this.Finish();
                 }
