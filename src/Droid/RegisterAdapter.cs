@@ -64,40 +64,40 @@ namespace Zallabex.Droid
             // Positions 0 to 7 get fixed labels and 8 falls to the default label.
             if (position < 9)
             {
-                string previousQuestionLabel = "";
+                string fixedRowLabel = "";
                 switch (position)
                 {
                     case 0:
-                        previousQuestionLabel = "Nombre";
+                        fixedRowLabel = "Nombre";
                         break;
                     case 1:
-                        previousQuestionLabel = "Apellido";
+                        fixedRowLabel = "Apellido";
                         break;
                     case 2:
-                        previousQuestionLabel = "País";
+                        fixedRowLabel = "País";
                         break;
                     case 3:
-                        previousQuestionLabel = "Estado";
+                        fixedRowLabel = "Estado";
                         break;
                     case 4:
-                        previousQuestionLabel = "Ciudad";
+                        fixedRowLabel = "Ciudad";
                         break;
                     case 5:
-                        previousQuestionLabel = "Compañía";
+                        fixedRowLabel = "Compañía";
                         break;
                     case 6:
-                        previousQuestionLabel = "Email";
+                        fixedRowLabel = "Email";
                         break;
                     case 7:
-                        previousQuestionLabel = "Contraseña";
+                        fixedRowLabel = "Contraseña";
                         break;
                     default:
-                        previousQuestionLabel = "Teléfono";
+                        fixedRowLabel = "Teléfono";
                         break;
                 }
                 row = LayoutInflater.From(nContext).Inflate(Resource.Layout.polls_text_field_row, null, true);
                 TextView question_label = row.FindViewById<TextView>(Resource.Id.question_label);
-                question_label.Text = previousQuestionLabel;
+                question_label.Text = fixedRowLabel;
             }
             else if(position >= (9) && position < 9 + questions.Count)
             {
