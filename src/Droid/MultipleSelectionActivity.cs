@@ -124,8 +124,7 @@ namespace Zallabex.Droid
             {
                 if (selectedRows.Get(i))
                 {
-                    string option = optionsName[i];
-                    answers.Add(option);
+                    answers.Add(optionsName[i]);
                 }
             }
             return answers;

@@ -49,8 +49,7 @@ namespace Zallabex.Droid
 			labelView.SetTextColor (Colors.mainColor ());
 
 			// Position 0 shows as "Encuesta 1".
-			var pos = position + 1;
-			labelView.Text = "Encuesta "+pos;
+			labelView.Text = "Encuesta "+(position + 1);
 			nombreView.Text = this.nItems[position];
 
 			return row;
