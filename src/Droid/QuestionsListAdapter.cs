@@ -54,7 +54,7 @@ namespace Zallabex.Droid
         {
             get
             {
-                return questions.Count; ;
+                return questions.Count;
             }
         }
 
@@ -80,8 +80,7 @@ namespace Zallabex.Droid
         {
             var row = convertView;
             string answer = "";
-            int questionPosition = position;
-            var question = questions[questionPosition];
+            var question = questions[position];
 
             // Kinds 2, 5 and 8 share the multiple-option layout; 4 is a checkbox, 1 is stars, 6 is
             // a text field, and any other kind falls back to the comment layout with no handler
@@ -150,10 +149,8 @@ namespace Zallabex.Droid
 
         public void TextFieldAction(View row, int position)
         {
-            EditText et = row.FindViewById<EditText>(Resource.Id.editTextAnswer);
-            TextView sender = (TextView)et;
-            string text = "Hola";
-            sender.Text = text;
+            EditText answerEditText = row.FindViewById<EditText>(Resource.Id.editTextAnswer);
+            answerEditText.Text = "Hola";
         }
 
         /// <summary>
