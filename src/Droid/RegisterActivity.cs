@@ -15,6 +15,7 @@ using FFImageLoading;
 using FFImageLoading.Views;
 using Android.Gms.Vision.Barcodes;
 using Android.Views.InputMethods;
+using Zallabex.Core;
 namespace Zallabex.Droid
 {
     [Activity(Label = "RegisterActivity", ScreenOrientation = ScreenOrientation.Portrait)]
@@ -157,7 +158,7 @@ namespace Zallabex.Droid
                     if (IXWSDataAccess.sharedInstance().eventStatus == 1)
                     {
                         Intent responseView = new Intent(this, typeof(ResponseViewActivity));
-                        responseView.PutExtra("controllerResponse", (int)Core.CController.ACCESS_CREATED);
+                        responseView.PutExtra("controllerResponse", (int)CController.ACCESS_CREATED);
                         this.Finish();
                         this.StartActivity(responseView);
                     }
