@@ -73,15 +73,15 @@ namespace Zallabex
 		/// </summary>
 		public static void processFromServer(System.Json.JsonValue row){
 			try{
-				SEvent messageRow = (SEvent)IXSQLDataAccess.sharedInstance ().getObjectAt<SEvent> ((string)row ["id"]);
+				SEvent eventRow = IXSQLDataAccess.sharedInstance ().getObjectAt<SEvent> ((string)row ["id"]);
 				if (row ["status"] != null) {
 					int status = int.Parse ((string)row ["status"]);
-					if (messageRow == null && status == 1) {
+					if (eventRow == null && status == 1) {
 							SEvent.newFromServer (row);
-					}else if(messageRow != null && status == 1){
-						messageRow.updateFromServer (row);
-					}else if(messageRow != null && status != 1){
-						messageRow.deleteFromServer<SEvent> (messageRow.id.ToString());
+					}else if(eventRow != null && status == 1){
+						eventRow.updateFromServer (row);
+					}else if(eventRow != null && status != 1){
+						eventRow.deleteFromServer<SEvent> (eventRow.id.ToString());
 					}
 
 				}
@@ -95,28 +95,28 @@ namespace Zallabex
 		/// throws on an id that is not numeric.
 		/// </summary>
 		public static bool newFromServer(System.Json.JsonValue row){
-			SEvent messageRow = new SEvent();
-			messageRow.id = int.Parse ((string)row ["id"]);
-			messageRow.start_date = CTKernel.timestampFromString ((string) row["start_date"]+" +0000");
-			messageRow.end_date = CTKernel.timestampFromString ((string) row["end_date"]+" +0000");
-			messageRow.name = (string)row ["name"];
-			messageRow.description = (string)row ["description"];
-			messageRow.event_image_name = (string)row ["event_image_name"];
-			messageRow.about_us_image_name = (string)row ["about_us_image_name"];
-			messageRow.web_page_url = (string)row ["web_page_url"];
-			messageRow.contact_facebook = (string)row ["contact_facebook"];
-			messageRow.contact_twitter = (string)row ["contact_twitter"];
-			messageRow.contact_youtube = (string)row ["contact_youtube"];
-			messageRow.contact_linkedin = (string)row ["contact_linkedin"];
-			messageRow.place_name = (string)row ["place_name"];
-			messageRow.place_description = (string)row ["place_description"];
-			messageRow.place_image_name = (string)row ["place_image_name"];
-			messageRow.place_url = (string)row ["place_url"];
-			messageRow.hex_color = (string)row["hex_color"];
-			messageRow.map_image_name = (string)row ["map_image_name"];
-			messageRow.ad_image_name = (string)row ["ad_image_name"];
+			SEvent eventRow = new SEvent();
+			eventRow.id = int.Parse ((string)row ["id"]);
+			eventRow.start_date = CTKernel.timestampFromString ((string) row["start_date"]+" +0000");
+			eventRow.end_date = CTKernel.timestampFromString ((string) row["end_date"]+" +0000");
+			eventRow.name = (string)row ["name"];
+			eventRow.description = (string)row ["description"];
+			eventRow.event_image_name = (string)row ["event_image_name"];
+			eventRow.about_us_image_name = (string)row ["about_us_image_name"];
+			eventRow.web_page_url = (string)row ["web_page_url"];
+			eventRow.contact_facebook = (string)row ["contact_facebook"];
+			eventRow.contact_twitter = (string)row ["contact_twitter"];
+			eventRow.contact_youtube = (string)row ["contact_youtube"];
+			eventRow.contact_linkedin = (string)row ["contact_linkedin"];
+			eventRow.place_name = (string)row ["place_name"];
+			eventRow.place_description = (string)row ["place_description"];
+			eventRow.place_image_name = (string)row ["place_image_name"];
+			eventRow.place_url = (string)row ["place_url"];
+			eventRow.hex_color = (string)row["hex_color"];
+			eventRow.map_image_name = (string)row ["map_image_name"];
+			eventRow.ad_image_name = (string)row ["ad_image_name"];
 
-			return IXSQLDataAccess.sharedInstance ().addNewObject (messageRow);
+			return IXSQLDataAccess.sharedInstance ().addNewObject (eventRow);
 		}
 
 		/// <summary>

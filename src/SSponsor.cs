@@ -40,14 +40,14 @@ namespace Zallabex
 		/// </summary>
 		public static void processFromServer(System.Json.JsonValue row){
 			try{
-				SSponsor messageRow = (SSponsor)IXSQLDataAccess.sharedInstance ().getObjectAt<SSponsor> ((string)row ["id"]);
+				SSponsor sponsor = IXSQLDataAccess.sharedInstance ().getObjectAt<SSponsor> ((string)row ["id"]);
 				int status = int.Parse ((string)row ["status"]);
-				if (messageRow == null && status == 1) {
+				if (sponsor == null && status == 1) {
 					SSponsor.newFromServer (row);
-				}else if(messageRow != null && status == 1){
-					messageRow.updateFromServer (row);
-				}else if(messageRow != null && status != 1){
-					messageRow.deleteFromServer<SSponsor> (messageRow.id.ToString());
+				}else if(sponsor != null && status == 1){
+					sponsor.updateFromServer (row);
+				}else if(sponsor != null && status != 1){
+					sponsor.deleteFromServer<SSponsor> (sponsor.id.ToString());
 				}
 			}catch(Exception e){
 				Console.WriteLine(string.Format("Exception occurred(processFromServer:SSponsor) {0} {1}", e.Message, e.InnerException));
@@ -58,25 +58,25 @@ namespace Zallabex
 		/// A missing priority becomes 0. Missing kind_id or event_id makes int.Parse throw.
 		/// </summary>
 		public static bool newFromServer(System.Json.JsonValue row){
-			SSponsor messageRow = new SSponsor();
+			SSponsor sponsor = new SSponsor();
 
-			messageRow.id = int.Parse ((string)row ["id"]);
-			messageRow.sponsor_name = (string)row ["sponsor_name"];
-			messageRow.kind_id = int.Parse ((string)row ["kind_id"]);
-			messageRow.image_name = (string)row ["image_name"];
-			messageRow.description = (string)row ["description"];
-			messageRow.sponsor_url = (string)row ["sponsor_url"];
-			messageRow.kind_name = (string)row ["kind_name"];
+			sponsor.id = int.Parse ((string)row ["id"]);
+			sponsor.sponsor_name = (string)row ["sponsor_name"];
+			sponsor.kind_id = int.Parse ((string)row ["kind_id"]);
+			sponsor.image_name = (string)row ["image_name"];
+			sponsor.description = (string)row ["description"];
+			sponsor.sponsor_url = (string)row ["sponsor_url"];
+			sponsor.kind_name = (string)row ["kind_name"];
 
 			if (!row.ContainsKey ("priority") || row ["priority"] == null) {
-				messageRow.priority = 0;
+				sponsor.priority = 0;
 			} else {
-				messageRow.priority = int.Parse ((string)row ["priority"]);
+				sponsor.priority = int.Parse ((string)row ["priority"]);
 			}
 
-			messageRow.event_id = int.Parse ((string)row ["event_id"]);
+			sponsor.event_id = int.Parse ((string)row ["event_id"]);
 
-			return IXSQLDataAccess.sharedInstance ().addNewObject (messageRow);
+			return IXSQLDataAccess.sharedInstance ().addNewObject (sponsor);
 		}
 
 		/// <summary>
