@@ -49,64 +49,63 @@ namespace Zallabex
         {
             try
             {
-                SMedia objectAt = IXSQLDataAccess.sharedInstance().getObjectAt<SMedia>((string)row["id"]);
-                int num = int.Parse((string)row["status"]);
-                if (objectAt == null && num == 1)
+                SMedia media = IXSQLDataAccess.sharedInstance().getObjectAt<SMedia>((string)row["id"]);
+                int status = int.Parse((string)row["status"]);
+                if (media == null && status == 1)
                 {
                     newFromServer(row);
                 }
-                else if (objectAt != null && num == 1)
+                else if (media != null && status == 1)
                 {
-                    objectAt.updateFromServer(row);
+                    media.updateFromServer(row);
                 }
-                else if (objectAt != null && num != 1)
+                else if (media != null && status != 1)
                 {
-                    objectAt.deleteFromServer<SMedia>(Convert.ToString(objectAt.id));
+                    media.deleteFromServer<SMedia>(Convert.ToString(media.id));
                 }
             }
             catch (Exception ex)
             {
-                string str = $"Exception occurred(processFromServer:SMedia) {ex.Message} {ex.InnerException}";
-                Console.WriteLine(str);
+                Console.WriteLine($"Exception occurred(processFromServer:SMedia) {ex.Message} {ex.InnerException}");
             }
         }
 
         public static bool newFromServer(JsonValue row)
         {
-            SMedia obj = new SMedia();
-            obj.id = int.Parse((string)row["id"]);
-            obj.title_name = (string)row["title_name"];
+            SMedia media = new SMedia();
+            media.id = int.Parse((string)row["id"]);
+            media.title_name = (string)row["title_name"];
             // Image and video are optional in the payload; when absent the property stays null.
             if (row.ContainsKey("image_name") && row["image_name"] != null)
             {
-                obj.image_name = (string)row["image_name"];
+                media.image_name = (string)row["image_name"];
             }
             if (row.ContainsKey("video_url") && row["video_url"] != null)
             {
-                obj.video_url = (string)row["video_url"];
+                media.video_url = (string)row["video_url"];
             }
-            obj.event_id = int.Parse((string)row["event_id"]);
-            return IXSQLDataAccess.sharedInstance().addNewObject(obj);
+            media.event_id = int.Parse((string)row["event_id"]);
+            return IXSQLDataAccess.sharedInstance().addNewObject(media);
         }
 
         public bool updateFromServer(JsonValue row)
         {
-            int num = 0;
-            num += updateField(title_name, (string)row["title_name"], delegate (object result)
+            int updatesPerformed = 0;
+            updatesPerformed += updateField(title_name, (string)row["title_name"], delegate (object result)
             {
                 title_name = (string)result;
             });
             // An absent key leaves the stored value as it is; it is never cleared to null here.
             if (row.ContainsKey("image_name") && row["image_name"] != null)
             {
-                num += updateField(image_name, (string)row["image_name"], delegate (object result)
+                updatesPerformed += updateField(image_name, (string)row["image_name"], delegate (object result)
                 {
                     image_name = (string)result;
                 });
             }
             if (row.ContainsKey("video_url") && row["video_url"] != null)
             {
-                num += updateField(video_url, (string)row["video_url"], delegate (object result)
+                updatesPerformed += updateField(video_url, (string)row["video_url"], delegate (object result)
                 {
                     video_url = (string)result;
                 });
@@ -116,12 +115,12 @@ namespace Zallabex
                 // Read as a JSON number here, while newFromServer parses event_id from a string; a
                 // payload of the other kind makes this cast throw, and processFromServer only logs
                 // it.
-                num += updateField(event_id, (int)row["event_id"], delegate (object result)
+                updatesPerformed += updateField(event_id, (int)row["event_id"], delegate (object result)
                 {
                     event_id = (int)result;
                 });
             }
-            if (num > 0)
+            if (updatesPerformed > 0)
             {
                 IXSQLDataAccess.sharedInstance().updateObject(this);
             }

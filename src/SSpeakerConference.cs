@@ -44,39 +44,37 @@ namespace Zallabex
         {
             try
             {
-                SSpeakerConference objectAt = IXSQLDataAccess.sharedInstance().getObjectAt<SSpeakerConference>((string)row["id"]);
+                SSpeakerConference link = IXSQLDataAccess.sharedInstance().getObjectAt<SSpeakerConference>((string)row["id"]);
                 // A missing or non-numeric status throws; the catch below only logs it, so that
                 // row is skipped and the sync goes on.
-                int num = int.Parse((string)row["status"]);
-                if (objectAt == null && num == 1)
+                int status = int.Parse((string)row["status"]);
+                if (link == null && status == 1)
                 {
                     newFromServer(row);
                 }
-                else if (objectAt != null && num == 1)
+                else if (link != null && status == 1)
                 {
-                    objectAt.updateFromServer(row);
+                    link.updateFromServer(row);
                 }
-                else if (objectAt != null && num != 1)
+                else if (link != null && status != 1)
                 {
-                    objectAt.deleteFromServer<SSpeakerConference>(Convert.ToString(objectAt.id));
+                    link.deleteFromServer<SSpeakerConference>(Convert.ToString(link.id));
                 }
             }
             catch (Exception ex)
             {
-                string str = $"Exception occurred(processFromServer:SSpeakerConference) {ex.Message} {ex.InnerException}";
-                Console.WriteLine(str);
+                Console.WriteLine($"Exception occurred(processFromServer:SSpeakerConference) {ex.Message} {ex.InnerException}");
             }
         }
 
         public static bool newFromServer(JsonValue row)
         {
-            SSpeakerConference obj = new SSpeakerConference();
-            obj.id = int.Parse((string)row["id"]);
-            obj.conference_id = int.Parse((string)row["conference_id"]);
-            obj.event_id = int.Parse((string)row["event_id"]);
-            obj.speaker_id = int.Parse((string)row["speaker_id"]);
-            bool result = IXSQLDataAccess.sharedInstance().addNewObject(obj);
-            return result;
+            SSpeakerConference link = new SSpeakerConference();
+            link.id = int.Parse((string)row["id"]);
+            link.conference_id = int.Parse((string)row["conference_id"]);
+            link.event_id = int.Parse((string)row["event_id"]);
+            link.speaker_id = int.Parse((string)row["speaker_id"]);
+            return IXSQLDataAccess.sharedInstance().addNewObject(link);
         }
 
         /// <summary>
@@ -85,16 +83,16 @@ namespace Zallabex
         /// </summary>
         public bool updateFromServer(JsonValue row)
         {
-            int num = 0;
-            num += updateField(speaker_id, int.Parse((string)row["speaker_id"]), delegate (object result)
+            int updatesPerformed = 0;
+            updatesPerformed += updateField(speaker_id, int.Parse((string)row["speaker_id"]), delegate (object result)
             {
                 speaker_id = (int)result;
             });
-            num += updateField(conference_id, int.Parse((string)row["conference_id"]), delegate (object result)
+            updatesPerformed += updateField(conference_id, int.Parse((string)row["conference_id"]), delegate (object result)
             {
                 conference_id = (int)result;
             });
-            if (num > 0)
+            if (updatesPerformed > 0)
             {
                 IXSQLDataAccess.sharedInstance().updateObject(this);
             }
