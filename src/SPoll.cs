@@ -24,15 +24,15 @@ namespace Zallabex
 		public static void processFromServer(JsonValue row)
 		{
 			try{
-				SPoll q = IXSQLDataAccess.sharedInstance ().getObjectAt<SPoll> ((string)row ["id"]);
+				SPoll poll = IXSQLDataAccess.sharedInstance ().getObjectAt<SPoll> ((string)row ["id"]);
 				int status = int.Parse ((string)row ["status"]);
 
-				if (q == null && status == 1) {
+				if (poll == null && status == 1) {
 					newFromServer (row);
-				} else if (q != null && status == 1) {
-					q.updateFromServer (row);
-				}else if (q != null && status != 1) {
-					q.deleteFromServer<SPoll>(q.id.ToString());
+				} else if (poll != null && status == 1) {
+					poll.updateFromServer (row);
+				}else if (poll != null && status != 1) {
+					poll.deleteFromServer<SPoll>(poll.id.ToString());
 				}
 			}catch(Exception ex){
 				Console.WriteLine (string.Format("Exception occurred(processFromServer:SPoll) {0} {1}", ex.Message, ex.InnerException));
@@ -41,17 +41,17 @@ namespace Zallabex
 
 		public static bool newFromServer(JsonValue row)
 		{
-			SPoll q = new SPoll ();
-			q.id = int.Parse ((string)row ["id"]);
-			q.title = (string)row ["title"];
+			SPoll poll = new SPoll ();
+			poll.id = int.Parse ((string)row ["id"]);
+			poll.title = (string)row ["title"];
 			// " +0000" is appended so the server time is read as UTC.
-			q.start_time = CTKernel.timestampFromString(((string)row ["start_time"])+" +0000");
-			q.end_time = CTKernel.timestampFromString(((string)row ["end_time"])+" +0000");
-			q.hidden = int.Parse ((string)row ["hidden"]);
-			q.kind_id = int.Parse ((string)row ["kind_id"]);
-			q.event_id = int.Parse ((string)row ["event_id"]);
+			poll.start_time = CTKernel.timestampFromString(((string)row ["start_time"])+" +0000");
+			poll.end_time = CTKernel.timestampFromString(((string)row ["end_time"])+" +0000");
+			poll.hidden = int.Parse ((string)row ["hidden"]);
+			poll.kind_id = int.Parse ((string)row ["kind_id"]);
+			poll.event_id = int.Parse ((string)row ["event_id"]);
 
-			return IXSQLDataAccess.sharedInstance ().addNewObject (q);
+			return IXSQLDataAccess.sharedInstance ().addNewObject (poll);
 		}
 
 		public bool updateFromServer(JsonValue row)

@@ -22,17 +22,17 @@ namespace Zallabex
 			try
 			{
 				string id = (string)row["id"];
-				SUserEvent question = IXSQLDataAccess.sharedInstance().getObjectAt<SUserEvent>(id);
+				SUserEvent userEvent = IXSQLDataAccess.sharedInstance().getObjectAt<SUserEvent>(id);
 				int status = int.Parse((string)row["status"]);
 
-				if (question == null && status == 1)
+				if (userEvent == null && status == 1)
 				{
 					newFromServer(row);
 				}
-				else if (question != null && status != 1)
+				else if (userEvent != null && status != 1)
 				{
 					// Any status other than 1 removes the user's registration for the event.
-					question.deleteFromServer<SUserEvent>(question.id.ToString());
+					userEvent.deleteFromServer<SUserEvent>(userEvent.id.ToString());
 				}
 			}
 			catch (Exception ex)
@@ -43,13 +43,13 @@ namespace Zallabex
 
 		public static bool newFromServer(JsonValue row)
 		{
-			SUserEvent question = new SUserEvent();
+			SUserEvent userEvent = new SUserEvent();
 			
-			question.id = int.Parse((string)row["id"]);
-			question.user_id = int.Parse((string)row["user_id"]);
-			question.event_id = int.Parse((string)row["event_id"]);
+			userEvent.id = int.Parse((string)row["id"]);
+			userEvent.user_id = int.Parse((string)row["user_id"]);
+			userEvent.event_id = int.Parse((string)row["event_id"]);
 
-			return IXSQLDataAccess.sharedInstance().addNewObject(question);
+			return IXSQLDataAccess.sharedInstance().addNewObject(userEvent);
 		}
 	}
 }
