@@ -59,15 +59,15 @@ namespace Zallabex
 		/// </summary>
 		public bool updateFromServer(JsonValue row)
 		{
-			int updatedRows = 0;
+			int updatesPerformed = 0;
 
-			updatedRows += updateField (this.title, (string)row ["title"], result => this.title = (string)result);
-			updatedRows += updateField (this.article, (string)row ["article"], result => this.article = (string)result);
-			updatedRows += updateField (this.web_url, (string)row ["web_url"], result => this.web_url = (string)result);
-			updatedRows += updateField (this.author, (string)row ["author"], result => this.author = (string)result);
-			updatedRows += updateField (this.image_name, (string)row ["image_name"], result => this.image_name = (string)result);
+			updatesPerformed += updateField (this.title, (string)row ["title"], result => this.title = (string)result);
+			updatesPerformed += updateField (this.article, (string)row ["article"], result => this.article = (string)result);
+			updatesPerformed += updateField (this.web_url, (string)row ["web_url"], result => this.web_url = (string)result);
+			updatesPerformed += updateField (this.author, (string)row ["author"], result => this.author = (string)result);
+			updatesPerformed += updateField (this.image_name, (string)row ["image_name"], result => this.image_name = (string)result);
 
-			if (updatedRows > 0) {
+			if (updatesPerformed > 0) {
 				IXSQLDataAccess.sharedInstance ().updateObject (this);
 			}
 

@@ -63,23 +63,23 @@ namespace Zallabex
 		public bool updateFromServer(JsonValue row)
 		{
 
-			int updatedRows = 0;
-			updatedRows += updateField (this.gallery_name, (string)row ["gallery_name"], result => this.gallery_name = (string)result);
+			int updatesPerformed = 0;
+			updatesPerformed += updateField (this.gallery_name, (string)row ["gallery_name"], result => this.gallery_name = (string)result);
 
 			// A missing field keeps the stored value instead of clearing it.
 			if (row.ContainsKey ("image_name") && row ["image_name"] != null) {
-				updatedRows += updateField (this.image_name, (string)row ["image_name"], result => this.image_name = (string)result);
+				updatesPerformed += updateField (this.image_name, (string)row ["image_name"], result => this.image_name = (string)result);
 			}
 
 			if (row.ContainsKey ("url") && row ["url"] != null) {
-				updatedRows += updateField (this.url, (string)row ["url"], result => this.url = (string)result);
+				updatesPerformed += updateField (this.url, (string)row ["url"], result => this.url = (string)result);
 			}
 
 			if (row.ContainsKey ("video_url") && row ["video_url"] != null) {
-				updatedRows += updateField (this.video_url, (string)row ["video_url"], result => this.video_url = (string)result);
+				updatesPerformed += updateField (this.video_url, (string)row ["video_url"], result => this.video_url = (string)result);
 			}
 
-			if (updatedRows > 0) {
+			if (updatesPerformed > 0) {
 				IXSQLDataAccess.sharedInstance ().updateObject (this);
 			}
 

@@ -62,16 +62,16 @@ namespace Zallabex
 		/// </summary>
 		public bool updateFromServer(JsonValue row)
 		{
-			int updatedRows = 0;
+			int updatesPerformed = 0;
 
-			updatedRows += updateField (this.gallery_id, int.Parse ((string)row ["gallery_id"]), result => this.gallery_id = (int)result);
-			updatedRows += updateField (this.image_name, (string)row ["image_name"], result => this.image_name = (string)result);
-			updatedRows += updateField (this.video_url, (string)row ["video_url"], result => this.video_url = (string)result);
-			updatedRows += updateField (this.url, (string)row ["url"], result => this.url = (string)result);
-			updatedRows += updateField (this.is_thumbnail, int.Parse ((string)row ["is_thumbnail"]), result => this.is_thumbnail = (int)result);
-            updatedRows += updateField (this.description, (string)row ["description"], result => this.description = (string)result);
+			updatesPerformed += updateField (this.gallery_id, int.Parse ((string)row ["gallery_id"]), result => this.gallery_id = (int)result);
+			updatesPerformed += updateField (this.image_name, (string)row ["image_name"], result => this.image_name = (string)result);
+			updatesPerformed += updateField (this.video_url, (string)row ["video_url"], result => this.video_url = (string)result);
+			updatesPerformed += updateField (this.url, (string)row ["url"], result => this.url = (string)result);
+			updatesPerformed += updateField (this.is_thumbnail, int.Parse ((string)row ["is_thumbnail"]), result => this.is_thumbnail = (int)result);
+            updatesPerformed += updateField (this.description, (string)row ["description"], result => this.description = (string)result);
 
-            if (updatedRows > 0) {
+            if (updatesPerformed > 0) {
 				IXSQLDataAccess.sharedInstance ().updateObject (this);
 			}
 

@@ -69,17 +69,17 @@ namespace Zallabex
 		/// </summary>
 		public bool updateFromServer(JsonValue row)
 		{
-			int updatedRows = 0;
+			int updatesPerformed = 0;
 
-			updatedRows += updateField (this.price, decimal.Parse ((string)row ["price"], CultureInfo.InvariantCulture), result => this.price = (decimal)result);
-			updatedRows += updateField (this.valid_for, int.Parse ((string)row ["valid_for"]), result => this.valid_for = (int)result);
-			updatedRows += updateField (this.start_date, CTKernel.timestampFromString(((string)row ["start_date"])+" +0000"), result => this.start_date = (DateTime)result);
-			updatedRows += updateField (this.end_date, CTKernel.timestampFromString(((string)row ["end_date"])+" +0000"), result => this.end_date = (DateTime)result);
-			updatedRows += updateField (this.tier_name, (string)row ["tier_name"], result => this.tier_name = (string)result);
-			updatedRows += updateField (this.description, (string)row ["description"], result => this.description = (string)result);
-			updatedRows += updateField (this.image_name, (string)row ["image_name"], result => this.image_name = (string)result);
+			updatesPerformed += updateField (this.price, decimal.Parse ((string)row ["price"], CultureInfo.InvariantCulture), result => this.price = (decimal)result);
+			updatesPerformed += updateField (this.valid_for, int.Parse ((string)row ["valid_for"]), result => this.valid_for = (int)result);
+			updatesPerformed += updateField (this.start_date, CTKernel.timestampFromString(((string)row ["start_date"])+" +0000"), result => this.start_date = (DateTime)result);
+			updatesPerformed += updateField (this.end_date, CTKernel.timestampFromString(((string)row ["end_date"])+" +0000"), result => this.end_date = (DateTime)result);
+			updatesPerformed += updateField (this.tier_name, (string)row ["tier_name"], result => this.tier_name = (string)result);
+			updatesPerformed += updateField (this.description, (string)row ["description"], result => this.description = (string)result);
+			updatesPerformed += updateField (this.image_name, (string)row ["image_name"], result => this.image_name = (string)result);
 
-			if (updatedRows > 0) {
+			if (updatesPerformed > 0) {
 				IXSQLDataAccess.sharedInstance ().updateObject (this);
 			}
 

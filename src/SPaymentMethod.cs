@@ -57,14 +57,14 @@ namespace Zallabex
 		/// </summary>
 		public bool updateFromServer(JsonValue row)
 		{
-			int updatedRows = 0;
+			int updatesPerformed = 0;
 
-			updatedRows += updateField (this.name, (string)row ["name"], result => this.name = (string)result);
-			updatedRows += updateField (this.payment_kind_id, int.Parse ((string)row ["payment_kind_id"]), result => this.payment_kind_id = (int)result);
-			updatedRows += updateField (this.api_user, (string)row ["api_user"], result => this.api_user = (string)result);
-			updatedRows += updateField (this.api_password, (string)row ["api_password"], result => this.api_password = (string)result);
+			updatesPerformed += updateField (this.name, (string)row ["name"], result => this.name = (string)result);
+			updatesPerformed += updateField (this.payment_kind_id, int.Parse ((string)row ["payment_kind_id"]), result => this.payment_kind_id = (int)result);
+			updatesPerformed += updateField (this.api_user, (string)row ["api_user"], result => this.api_user = (string)result);
+			updatesPerformed += updateField (this.api_password, (string)row ["api_password"], result => this.api_password = (string)result);
 
-			if (updatedRows > 0) {
+			if (updatesPerformed > 0) {
 				IXSQLDataAccess.sharedInstance ().updateObject (this);
 			}
 

@@ -58,16 +58,16 @@ namespace Zallabex
 		{
 			// updateField returns how many fields changed; the row is written back only when at
 			// least one did.
-			int updatedRows = 0;
+			int updatesPerformed = 0;
 
-			updatedRows += updateField (this.title, (string)row ["title"], result => this.title = (string)result);
-			updatedRows += updateField (this.start_time, CTKernel.timestampFromString(((string)row ["start_time"])+" +0000"), result => this.start_time = (DateTime)result);
-			updatedRows += updateField (this.end_time, CTKernel.timestampFromString(((string)row ["end_time"])+" +0000"), result => this.end_time = (DateTime)result);
-			updatedRows += updateField (this.hidden, int.Parse ((string)row ["hidden"]), result => this.hidden = (int)result);
+			updatesPerformed += updateField (this.title, (string)row ["title"], result => this.title = (string)result);
+			updatesPerformed += updateField (this.start_time, CTKernel.timestampFromString(((string)row ["start_time"])+" +0000"), result => this.start_time = (DateTime)result);
+			updatesPerformed += updateField (this.end_time, CTKernel.timestampFromString(((string)row ["end_time"])+" +0000"), result => this.end_time = (DateTime)result);
+			updatesPerformed += updateField (this.hidden, int.Parse ((string)row ["hidden"]), result => this.hidden = (int)result);
 			// event_id is set on insert only and is never updated here.
-			updatedRows += updateField (this.kind_id, int.Parse ((string)row ["kind_id"]), result => this.kind_id = (int)result);
+			updatesPerformed += updateField (this.kind_id, int.Parse ((string)row ["kind_id"]), result => this.kind_id = (int)result);
 
-			if (updatedRows > 0) {
+			if (updatesPerformed > 0) {
 				IXSQLDataAccess.sharedInstance ().updateObject (this);
 			}
 

@@ -58,16 +58,16 @@ namespace Zallabex
 		/// </summary>
 		public bool updateFromServer(JsonValue row)
 		{
-			int updatedRows = 0;
+			int updatesPerformed = 0;
 
-			updatedRows += updateField (this.poll_id, int.Parse ((string)row ["poll_id"]), result => this.poll_id = (int)result);
-			updatedRows += updateField (this.question, (string)row ["question"], result => this.question = (string)result);
-			updatedRows += updateField (this.options, (string)row ["options"], result => this.options = (string)result);
-			updatedRows += updateField (this.kind_id, int.Parse ((string)row ["kind_id"]), result => this.kind_id = (int)result);
-            updatedRows += updateField (this.validation, (string)row ["validation"], result => this.validation = (string)result);
+			updatesPerformed += updateField (this.poll_id, int.Parse ((string)row ["poll_id"]), result => this.poll_id = (int)result);
+			updatesPerformed += updateField (this.question, (string)row ["question"], result => this.question = (string)result);
+			updatesPerformed += updateField (this.options, (string)row ["options"], result => this.options = (string)result);
+			updatesPerformed += updateField (this.kind_id, int.Parse ((string)row ["kind_id"]), result => this.kind_id = (int)result);
+            updatesPerformed += updateField (this.validation, (string)row ["validation"], result => this.validation = (string)result);
 
             // Writes to the database only if some field changed.
-            if (updatedRows > 0) {
+            if (updatesPerformed > 0) {
 				IXSQLDataAccess.sharedInstance ().updateObject (this);
 			}
 
