@@ -45,7 +45,7 @@ namespace Zallabex
 		/// </summary>
 		public SUser userRow(){
 			if (user == null) {
-				user = IXSQLDataAccess.sharedInstance().getObjectAt<SUser>(this.userID) as SUser;
+				user = IXSQLDataAccess.sharedInstance().getObjectAt<SUser>(this.userID);
 			}
 			return user;
 		}

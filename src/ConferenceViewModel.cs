@@ -20,7 +20,7 @@ namespace Zallabex
 
 		public SConference getConferenceAt(string id){
 			if (id != null) {
-				return IXSQLDataAccess.sharedInstance ().getObjectAt<SConference> (id) as SConference;
+				return IXSQLDataAccess.sharedInstance ().getObjectAt<SConference> (id);
 			}
 			return null;
 		}
@@ -34,7 +34,7 @@ namespace Zallabex
 			conferenceGroups = new Dictionary<string,List<SConference>> ();
 			List<SConference> conferences;
 			if (dateString == null) {
-				conferences = (List<SConference>)IXSQLDataAccess.sharedInstance () .getObjects<SConference> ("SELECT * FROM SConference WHERE event_id = ? ORDER BY start_time ASC ", new string[]{ IXWSDataAccess.eventID });
+				conferences = IXSQLDataAccess.sharedInstance () .getObjects<SConference> ("SELECT * FROM SConference WHERE event_id = ? ORDER BY start_time ASC ", new string[]{ IXWSDataAccess.eventID });
 			} else {
 				// The day bounds are built in local time and converted to UTC. This assumes
 				// start_time is stored as a UTC text in "yyyy-MM-dd HH:mm:ss" form, so string
@@ -46,7 +46,7 @@ namespace Zallabex
 				// these bounds.
 				DateTime dateTime2 = Convert.ToDateTime (dateString + " 23:59:59");
 				string to_dt = dateTime2.ToUniversalTime ().ToString ("yyyy-MM-dd HH:mm:ss");
-				conferences = (List<SConference>) IXSQLDataAccess.sharedInstance ().getObjects<SConference> ("SELECT * FROM SConference WHERE start_time >= ? AND start_time <= ? AND event_id = ? ORDER BY start_time ASC", new string[]{ from_dt, to_dt, IXWSDataAccess.eventID});
+				conferences = IXSQLDataAccess.sharedInstance ().getObjects<SConference> ("SELECT * FROM SConference WHERE start_time >= ? AND start_time <= ? AND event_id = ? ORDER BY start_time ASC", new string[]{ from_dt, to_dt, IXWSDataAccess.eventID});
 			}
 
 			if (conferences != null) {

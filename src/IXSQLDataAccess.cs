@@ -78,7 +78,7 @@ namespace Zallabex
                     // getObjectAt opens its own connection and returns null on failure, so a
                     // missing table or row gives a null control; the null dereference then lands
                     // in the catch and marks the database for update.
-                    control = this.getObjectAt<SControl>((object)1);
+                    control = this.getObjectAt<SControl>(1);
 
                     if (control.version != dbVersion)
                     {

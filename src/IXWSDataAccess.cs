@@ -91,11 +91,11 @@ namespace Zallabex
                 object api_key = CTKernel.getDefaults(CTKernel.USER_API_KEY(),true);
                 if(api_key!=null)
                 {
-                    apiKey = (string)api_key.ToString();
+                    apiKey = api_key.ToString();
 
                     if(CTKernel.getDefaults(CTKernel.USER_ID_KEY(),true)!=null)
                     {
-                        userID = (string)CTKernel.getDefaults(CTKernel.USER_ID_KEY(),true).ToString();
+                        userID = CTKernel.getDefaults(CTKernel.USER_ID_KEY(),true).ToString();
                     }
                 }
             }

@@ -55,7 +55,7 @@ namespace Zallabex
 		//Networking
 		public SUser getUserAt(string id){
 			if (id != null) {
-				return IXSQLDataAccess.sharedInstance ().getObjectAt<SUser> (id) as SUser;
+				return IXSQLDataAccess.sharedInstance ().getObjectAt<SUser> (id);
 			}
 			return null;
 		}
@@ -68,7 +68,7 @@ namespace Zallabex
 			// Reloads the cached user only when the logged-in id changes. int.Parse throws if
 			// userID is not numeric.
 			if (myUserRow == null || myUserRow.id != int.Parse(myUserID)) {
-				myUserRow = IXSQLDataAccess.sharedInstance ().getObjectAt<SUser> (myUserID) as SUser;	
+				myUserRow = IXSQLDataAccess.sharedInstance ().getObjectAt<SUser> (myUserID);	
 			}
 			return true;
 		}
@@ -89,7 +89,7 @@ namespace Zallabex
 
 
 		public List<SUser> fetchChatUsers(){
-			List<SUser> users = (List<SUser>)IXSQLDataAccess.sharedInstance ().getObjects<SUser> (
+			List<SUser> users = IXSQLDataAccess.sharedInstance ().getObjects<SUser> (
 				"SELECT a.id, a.first_name, a.last_name, a.image_name FROM suser as a LEFT JOIN suserevent as ae ON a.id = ae.user_id WHERE ae.event_id = ? AND a.id != ? ORDER BY a.id ASC",
 				new string[]{ IXWSDataAccess.eventID ,IXWSDataAccess.sharedInstance().userID });
 			return users;
@@ -111,7 +111,7 @@ namespace Zallabex
 				queryParams.Add (users [i]);
 			}
 
-			List<SUser> users_no_added = (List<SUser>)IXSQLDataAccess.sharedInstance ().getObjects<SUser> (
+			List<SUser> users_no_added = IXSQLDataAccess.sharedInstance ().getObjects<SUser> (
 				"SELECT a.id, a.first_name, a.last_name, a.image_name FROM suser as a LEFT JOIN suserevent as ae ON a.id = ae.user_id WHERE ae.event_id = ? AND a.id != ? AND a.id not in ("+string_users+") ORDER BY a.id ASC",
 				queryParams.ToArray ());
 			return users_no_added;
@@ -125,7 +125,7 @@ namespace Zallabex
 			Dictionary<string,List<SChat>> groups = new Dictionary<string,List<SChat>> ();
 			string fetchChatRowsQuery = "SELECT * FROM SChat WHERE event_id = ? AND kind = 3 ORDER BY id ASC";
 
-			var groupConvs = (List<SChat>)IXSQLDataAccess.sharedInstance ().getObjects<SChat> (fetchChatRowsQuery,
+			var groupConvs = IXSQLDataAccess.sharedInstance ().getObjects<SChat> (fetchChatRowsQuery,
 				new string[]{ IXWSDataAccess.eventID } );
 			if (groupConvs != null) {
 				if (groupConvs.Count == 0) {
@@ -137,7 +137,7 @@ namespace Zallabex
 			}
 
 			fetchChatRowsQuery = "SELECT * FROM SChat WHERE event_id = ? AND kind = 1 ORDER BY id ASC";
-			var res = (List<SChat>) IXSQLDataAccess.sharedInstance ().getObjects<SChat> (fetchChatRowsQuery,
+			var res = IXSQLDataAccess.sharedInstance ().getObjects<SChat> (fetchChatRowsQuery,
 				new string[]{ IXWSDataAccess.eventID } );
 			if (res != null) {
 				if (res.Count == 0) {
@@ -179,7 +179,7 @@ namespace Zallabex
 		public bool startChat(string _chatID){
 			try{
 				this.chatID = _chatID;
-				this.chatRow = (SChat) IXSQLDataAccess.sharedInstance ().getObjectAt<SChat> (chatID);
+				this.chatRow = IXSQLDataAccess.sharedInstance ().getObjectAt<SChat> (chatID);
 				if (chatRow == null) {
 					chatRow = this.fetchChatRow (_chatID);
 				}
@@ -218,7 +218,7 @@ namespace Zallabex
 						SChat.processFromServer (response ["response"]);
 						// Reads back through the chatID field rather than the _chatID argument, so
 						// callers must set chatID first, as startChat does.
-						return (SChat) IXSQLDataAccess.sharedInstance().getObjectAt<SChat>(chatID);
+						return IXSQLDataAccess.sharedInstance().getObjectAt<SChat>(chatID);
 					}
 				}
 			}
