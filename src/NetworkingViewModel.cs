@@ -89,10 +89,9 @@ namespace Zallabex
 
 
 		public List<SUser> fetchChatUsers(){
-			List<SUser> users = IXSQLDataAccess.sharedInstance ().getObjects<SUser> (
+			return IXSQLDataAccess.sharedInstance ().getObjects<SUser> (
 				"SELECT a.id, a.first_name, a.last_name, a.image_name FROM suser as a LEFT JOIN suserevent as ae ON a.id = ae.user_id WHERE ae.event_id = ? AND a.id != ? ORDER BY a.id ASC",
 				new string[]{ IXWSDataAccess.eventID ,IXWSDataAccess.sharedInstance().userID });
-			return users;
 		}
 
 		/// <summary>
@@ -111,10 +110,9 @@ namespace Zallabex
 				queryParams.Add (users [i]);
 			}
 
-			List<SUser> users_no_added = IXSQLDataAccess.sharedInstance ().getObjects<SUser> (
+			return IXSQLDataAccess.sharedInstance ().getObjects<SUser> (
 				"SELECT a.id, a.first_name, a.last_name, a.image_name FROM suser as a LEFT JOIN suserevent as ae ON a.id = ae.user_id WHERE ae.event_id = ? AND a.id != ? AND a.id not in ("+string_users+") ORDER BY a.id ASC",
 				queryParams.ToArray ());
-			return users_no_added;
 		}
 
 		/// <summary>
@@ -129,23 +127,23 @@ namespace Zallabex
 				new string[]{ IXWSDataAccess.eventID } );
 			if (groupConvs != null) {
 				if (groupConvs.Count == 0) {
-					SChat nginguno = new SChat ();
-					nginguno.title = "No se ha iniciado ninguna conversación grupal";
-					groupConvs.Add (nginguno);
+					SChat groupPlaceholder = new SChat ();
+					groupPlaceholder.title = "No se ha iniciado ninguna conversación grupal";
+					groupConvs.Add (groupPlaceholder);
 				}
 				groups.Add ("group", groupConvs);
 			}
 
 			fetchChatRowsQuery = "SELECT * FROM SChat WHERE event_id = ? AND kind = 1 ORDER BY id ASC";
-			var res = IXSQLDataAccess.sharedInstance ().getObjects<SChat> (fetchChatRowsQuery,
+			var chatConvs = IXSQLDataAccess.sharedInstance ().getObjects<SChat> (fetchChatRowsQuery,
 				new string[]{ IXWSDataAccess.eventID } );
-			if (res != null) {
-				if (res.Count == 0) {
-					SChat nacony = new SChat ();
-					nacony.title = "No hay conversaciones para mostrar";
-					res.Add (nacony);
+			if (chatConvs != null) {
+				if (chatConvs.Count == 0) {
+					SChat chatPlaceholder = new SChat ();
+					chatPlaceholder.title = "No hay conversaciones para mostrar";
+					chatConvs.Add (chatPlaceholder);
 				}
-				groups.Add ("chat", res);
+				groups.Add ("chat", chatConvs);
 			}
 			userGroups = null;
 			userGroups = groups;
@@ -263,8 +261,7 @@ namespace Zallabex
 						bool result = (bool) response ["result"];
 						if (result != false) {
 							SChat.processFromServer (response ["response"]);
-							var inserted_id = (string)response["response"]["id"];
-							return inserted_id;
+							return (string)response["response"]["id"];
 						}
 					}
 				}  
@@ -286,7 +283,6 @@ namespace Zallabex
 				var response = IXWSDataAccess.sharedInstance ().postJSONRequest ("api/chat/chat_members", jsonDataString);
 				if (response != null) {
 					if (response.ContainsKey ("result")) {			
-						List<System.Json.JsonObject> members = new List<System.Json.JsonObject> ();
 						var results = response ["result"];
 						List<string> data = new List<string> ();
 						for (int i = 0; i < results.Count; i++) {
@@ -313,7 +309,6 @@ namespace Zallabex
 				var response = IXWSDataAccess.sharedInstance ().postJSONRequest ("api/chat/chat_members", jsonDataString);
 				if (response != null) {
 					if (response.ContainsKey ("result")) {			
-						List<System.Json.JsonObject> members = new List<System.Json.JsonObject> ();
 						var results = response ["result"];
 						List<string> data = new List<string> ();
 						for (int i = 0; i < results.Count; i++) {
@@ -342,7 +337,6 @@ namespace Zallabex
 				var response = IXWSDataAccess.sharedInstance ().postJSONRequest ("api/chat/chat_members", jsonDataString);
 				if (response != null) {
 					if (response.ContainsKey ("result")) {			
-						List<System.Json.JsonObject> members = new List<System.Json.JsonObject> ();
 						var results = response ["result"];
 						string[] data = new string[results.Count];
 						for (int i = 0; i < results.Count; i++) {
@@ -454,7 +448,7 @@ namespace Zallabex
 						System.Json.JsonValue result = response ["response"];
 						ChatMessage messageRow = new ChatMessage (result);
 						// Skips the message if polling already added it under the same id.
-						if (chatMessages.Where (kvp => kvp.id == messageRow.id ).Count() == 0) {
+						if (chatMessages.Where (existing => existing.id == messageRow.id ).Count() == 0) {
 							chatMessages.Add (messageRow);
 							lastUpdatedID = messageRow.id;
 						}
@@ -489,7 +483,7 @@ namespace Zallabex
 					ChatMessage message = new ChatMessage ((System.Json.JsonValue)mesg);
 					// Duplicates are detected by id, so a message already added by the send is not
 					// added again, while a repeat of the same text is kept.
-					if (chatMessages.Where (kvp => kvp.id == message.id ).Count() == 0) {
+					if (chatMessages.Where (existing => existing.id == message.id ).Count() == 0) {
 						chatMessages.Add (message);
 					}
 					// Advances even for skipped messages, so they are not fetched again.
