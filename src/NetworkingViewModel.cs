@@ -183,7 +183,7 @@ namespace Zallabex
 				}
 				if (chatRow != null) {
 					getMyUser ();
-					if (chatRow.kind == 3) {
+					if (chatRow.kind == (int)SChat.kindType.KindGroup) {
 						// Group chats label the sender as "<first name> a <title>". Direct chats
 						// use the full name.
 						chatFrom = myUserRow.first_name + " a " + chatRow.title;

@@ -32,7 +32,7 @@ namespace Zallabex
 				{"username", username},
 				{"password", password},
 				{"event_id", IXWSDataAccess.eventID},
-				{"client_id", "16"}
+				{"client_id", IXWSDataAccess.clientID}
 			});
 			var loginResult = IXWSDataAccess.sharedInstance().postJSONRequest("api/login/", dataString);
 
@@ -133,7 +133,7 @@ namespace Zallabex
 				String dataString = "{\"username\":" + new JsonPrimitive((String)result["emailAddress"]).ToString() + ", " +
 									"\"social_id\":" + new JsonPrimitive((String)result["id"]).ToString() + ", " + 
 									"\"event_id\":\"" + IXWSDataAccess.eventID + "\", " +
-									"\"client_id\":\"16\", "  +
+									"\"client_id\":\"" + IXWSDataAccess.clientID + "\", "  +
 									"\"extras\":" + extrasString + "}";
 				JsonValue loginResult = IXWSDataAccess.sharedInstance().postJSONRequest("api/login/linkedin", dataString);
 				if (loginResult!=null)
@@ -203,7 +203,7 @@ namespace Zallabex
 			String dataString = CTKernel.jsonSerialize(new Dictionary<string, object>{
 				{"username", username},
 				{"event_id", IXWSDataAccess.eventID},
-				{"client_id", "16"}
+				{"client_id", IXWSDataAccess.clientID}
 			});
 			Console.WriteLine(dataString);
 			var forgotPassResult = IXWSDataAccess.sharedInstance().postJSONRequest("api/login/forgot_password/", dataString);
