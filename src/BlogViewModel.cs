@@ -8,7 +8,7 @@ namespace Zallabex
 {
 	public class BlogViewModel
 	{
-		public Dictionary<string, List< SBlog>> paymentMethodsGroups;
+		public Dictionary<string, List< SBlog>> blogGroups;
 
 		public BlogViewModel()
 		{

@@ -39,13 +39,13 @@ namespace Zallabex
 				// The day bounds are built in local time and converted to UTC. This assumes
 				// start_time is stored as a UTC text in "yyyy-MM-dd HH:mm:ss" form, so string
 				// comparison matches time order.
-				DateTime dateTime = Convert.ToDateTime (dateString + " 00:00:01");
-				string from_dt = dateTime.ToUniversalTime ().ToString ("yyyy-MM-dd HH:mm:ss");
+				DateTime dayStart = Convert.ToDateTime (dateString + " 00:00:01");
+				string from_dt = dayStart.ToUniversalTime ().ToString ("yyyy-MM-dd HH:mm:ss");
 
 				// Talks that start within the first or last second of the local day fall outside
 				// these bounds.
-				DateTime dateTime2 = Convert.ToDateTime (dateString + " 23:59:59");
-				string to_dt = dateTime2.ToUniversalTime ().ToString ("yyyy-MM-dd HH:mm:ss");
+				DateTime dayEnd = Convert.ToDateTime (dateString + " 23:59:59");
+				string to_dt = dayEnd.ToUniversalTime ().ToString ("yyyy-MM-dd HH:mm:ss");
 				conferences = IXSQLDataAccess.sharedInstance ().getObjects<SConference> ("SELECT * FROM SConference WHERE start_time >= ? AND start_time <= ? AND event_id = ? ORDER BY start_time ASC", new string[]{ from_dt, to_dt, IXWSDataAccess.eventID});
 			}
 

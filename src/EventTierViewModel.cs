@@ -10,7 +10,7 @@ namespace Zallabex
 	public class EventTierViewModel
 	{
 
-		public Dictionary<string, List< SEventTier>> speakerGroups;
+		public Dictionary<string, List< SEventTier>> tierGroups;
 
 		public EventTierViewModel()
 		{

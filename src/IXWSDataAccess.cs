@@ -562,11 +562,11 @@ namespace Zallabex
                 // GetResponse is called a second time; the stream read here comes from that call.
                 StreamReader reader=new StreamReader(req.GetResponse().GetResponseStream());
 
-                string str = reader.ReadToEnd();
+                string body = reader.ReadToEnd();
 
                 reader.Close();
 
-                return str;
+                return body;
             } catch(System.Exception ex){
                 // An HTTP error status comes with its response, which is closed to free the connection.
                 if(ex is WebException && ((WebException)ex).Response != null)

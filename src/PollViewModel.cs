@@ -90,14 +90,14 @@ namespace Zallabex
             // Times are compared as strings in SQL, so this must use the same format
             // stringFromTimestamp gives the stored start_time and end_time, or the range test
             // fails.
-            string value = CTKernel.stringFromTimestamp(DateTime.Now);
+            string now = CTKernel.stringFromTimestamp(DateTime.Now);
             // Bounds are strict: a poll whose start or end equals the current instant does not
             // count as open.
             if (IXSQLDataAccess.sharedInstance().getObjects<SPoll>("SELECT * FROM SPoll WHERE event_id = ? AND kind_id = 19 AND start_time < ? AND end_time > ?", new string[3]
             {
             IXWSDataAccess.eventID,
-            value,
-            value
+            now,
+            now
             }).Count() > 0)
             {
                 return true;
@@ -107,13 +107,13 @@ namespace Zallabex
 
         public List<SPollQuestion> getPollQuestions(string pollID)
         {
-            List<SPollQuestion> objects = IXSQLDataAccess.sharedInstance().getObjects<SPollQuestion>("select * from SPollQuestion where poll_id=?", new string[1]
+            List<SPollQuestion> questions = IXSQLDataAccess.sharedInstance().getObjects<SPollQuestion>("select * from SPollQuestion where poll_id=?", new string[1]
             {
             pollID
             });
-            if (objects != null)
+            if (questions != null)
             {
-                return objects;
+                return questions;
             }
             return null;
         }

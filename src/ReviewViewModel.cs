@@ -30,10 +30,10 @@ namespace Zallabex
 			{
 				System.Console.WriteLine(dateString);
 				var date = Convert.ToDateTime(dateString + " 23:59:59");
-				var fullFromDateStr = date.ToString("yyyy-MM-dd HH:mm:ss");
+				var dayEndString = date.ToString("yyyy-MM-dd HH:mm:ss");
 				conferenceRows = IXSQLDataAccess.sharedInstance().getObjects<SConference>("SELECT * FROM SConference WHERE start_time <= ? " +
 				                                                                           "AND no_review = 0 AND event_id = ? " +
-				                                                                           "ORDER BY start_time ASC", new[]{fullFromDateStr, IXWSDataAccess.eventID});
+				                                                                           "ORDER BY start_time ASC", new[]{dayEndString, IXWSDataAccess.eventID});
 			}
 
 			if (conferenceRows != null)

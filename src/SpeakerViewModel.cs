@@ -53,17 +53,17 @@ namespace Zallabex
 				foreach (SSpeaker row in speakerRows)
 				{
 					if ((row).name.Length > 1){
-						var fromPosition = row.name.Substring(0, 1);
+						var initial = row.name.Substring(0, 1);
 
 						List<SSpeaker> sectionGroups;
-						if (speakerGroups.ContainsKey(fromPosition))
+						if (speakerGroups.ContainsKey(initial))
 						{
-							sectionGroups = speakerGroups[fromPosition];
+							sectionGroups = speakerGroups[initial];
 						}
 						else
 						{
 							sectionGroups = new List<SSpeaker>();
-							speakerGroups.Add(fromPosition, sectionGroups);
+							speakerGroups.Add(initial, sectionGroups);
 						}
 						sectionGroups.Add(row);
 					}
