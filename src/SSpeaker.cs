@@ -23,15 +23,15 @@ namespace Zallabex
             try{
                 // Same sync rule as SUser: status 1 inserts or updates, and any other status
                 // deletes a stored row. "id" and "status" must be numeric strings.
-                SSpeaker objSaved = IXSQLDataAccess.sharedInstance().getObjectAt<SSpeaker>((string)row["id"]);
+                SSpeaker speaker = IXSQLDataAccess.sharedInstance().getObjectAt<SSpeaker>((string)row["id"]);
                 int status = int.Parse((string)row["status"]);
 
-                if (objSaved == null && status == 1) {
+                if (speaker == null && status == 1) {
                     SSpeaker.newFromServer(row);
-                } else if (objSaved != null && status == 1) {
-                    objSaved.updateFromServer(row);
-                } else if (objSaved != null && status != 1) {
-                    objSaved.deleteFromServer<SSpeaker>(objSaved.id.ToString());
+                } else if (speaker != null && status == 1) {
+                    speaker.updateFromServer(row);
+                } else if (speaker != null && status != 1) {
+                    speaker.deleteFromServer<SSpeaker>(speaker.id.ToString());
                 }
             }
             catch(Exception ex){
@@ -42,24 +42,24 @@ namespace Zallabex
 
         public static Boolean newFromServer(JsonValue row)
         {
-            SSpeaker objToSave=new SSpeaker();
-            objToSave.id = int.Parse((string)row["id"]);
+            SSpeaker speaker=new SSpeaker();
+            speaker.id = int.Parse((string)row["id"]);
 
             // sector_id may be null, and then it stays 0.
             if (row["sector_id"] != null) {
-                objToSave.sector_id = int.Parse((string)row["sector_id"]);
+                speaker.sector_id = int.Parse((string)row["sector_id"]);
             }
-            objToSave.hidden = int.Parse((string)row["hidden"]);
+            speaker.hidden = int.Parse((string)row["hidden"]);
 
-            objToSave.name = (string)row["name"];
-            objToSave.company = (string)row["company"];
-            objToSave.known_by = (string)row["known_by"];
-            objToSave.position = (string)row["position"];
-            objToSave.image_name = (string)row["image_name"];
+            speaker.name = (string)row["name"];
+            speaker.company = (string)row["company"];
+            speaker.known_by = (string)row["known_by"];
+            speaker.position = (string)row["position"];
+            speaker.image_name = (string)row["image_name"];
 
-            objToSave.event_id = int.Parse((string)row["event_id"]);
+            speaker.event_id = int.Parse((string)row["event_id"]);
 
-            return IXSQLDataAccess.sharedInstance().addNewObject(objToSave);
+            return IXSQLDataAccess.sharedInstance().addNewObject(speaker);
         }
 
         public Boolean updateFromServer(JsonValue row)

@@ -47,14 +47,14 @@ namespace Zallabex
                 // below.
                 int status = int.Parse((string)row["status"]);
 
-                SUser objSaved = IXSQLDataAccess.sharedInstance().getObjectAt<SUser>(id);
+                SUser user = IXSQLDataAccess.sharedInstance().getObjectAt<SUser>(id);
 
-                if (objSaved == null && status == 1) {
+                if (user == null && status == 1) {
                     SUser.newFromServer(row, id);
-                } else if (objSaved != null && status == 1) {
-                    objSaved.updateFromServer(row);
-                } else if (objSaved != null && status != 1) {
-                    objSaved.deleteFromServer<SUser>(id);
+                } else if (user != null && status == 1) {
+                    user.updateFromServer(row);
+                } else if (user != null && status != 1) {
+                    user.deleteFromServer<SUser>(id);
                 }
             }
             catch(Exception ex){
@@ -69,27 +69,27 @@ namespace Zallabex
         /// </summary>
         public static Boolean newFromServer(JsonValue row, string userID)
         {
-            SUser objToSave=new SUser();
-            objToSave.id = int.Parse(userID);
-            objToSave.first_name = (string)row["first_name"];
-            objToSave.last_name = (string)row["last_name"];
-            objToSave.image_name = (string)row["image_name"];
+            SUser user=new SUser();
+            user.id = int.Parse(userID);
+            user.first_name = (string)row["first_name"];
+            user.last_name = (string)row["last_name"];
+            user.image_name = (string)row["image_name"];
 
             if (row.ContainsKey("email")) {
 
-                objToSave.email = (string)row["email"];
-                objToSave.company = (string)row["company"];
-                objToSave.sector_id = (string)row["sector_id"];
-                objToSave.position = (string)row["position"];
+                user.email = (string)row["email"];
+                user.company = (string)row["company"];
+                user.sector_id = (string)row["sector_id"];
+                user.position = (string)row["position"];
 
-                objToSave.country = (string)row["country"];
-                objToSave.state = (string)row["state"];
-                objToSave.city = (string)row["city"];
+                user.country = (string)row["country"];
+                user.state = (string)row["state"];
+                user.city = (string)row["city"];
 
-                objToSave.mobile_number = (string)row["mobile_number"];
+                user.mobile_number = (string)row["mobile_number"];
             }
 
-            return IXSQLDataAccess.sharedInstance().addNewObject(objToSave);
+            return IXSQLDataAccess.sharedInstance().addNewObject(user);
         }
 
         /// <summary>
