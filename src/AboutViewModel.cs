@@ -58,8 +58,7 @@ namespace Zallabex
 			// Keys.ToArray() turns the section index into a key position; it assumes fetchSponsors
 			// already ran and section is below the group count, or the indexing throws.
 			string key = sponsorGroups.Keys.ToArray () [section];
-			List<SSponsor> sponsorList = sponsorGroups [key];
-			return sponsorList;
+			return sponsorGroups [key];
 		}
 
 

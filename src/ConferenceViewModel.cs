@@ -77,8 +77,7 @@ namespace Zallabex
 		/// </summary>
 		public List<SConference> getGroupAtSection(int section){
 			string groupKey = conferenceGroups.Keys.ToArray () [section];
-			List<SConference> group = conferenceGroups[groupKey];
-			return group;
+			return conferenceGroups[groupKey];
 		}
 
 		public bool submitQuestion(SConference conference, string question){

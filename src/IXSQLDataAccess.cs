@@ -363,7 +363,7 @@ namespace Zallabex
             {
                 using (var conn = new SQLiteConnection(_pathToDatabase))
                 {
-                    return conn.Insert(_object) != 0; ;
+                    return conn.Insert(_object) != 0;
                 }
             }
             catch (Exception e)
@@ -378,7 +378,7 @@ namespace Zallabex
             {
                 using (var conn = new SQLiteConnection(_pathToDatabase))
                 {
-                    return conn.Update(_object) != 0; ;
+                    return conn.Update(_object) != 0;
                 }
             }
             catch (Exception e)
@@ -421,7 +421,7 @@ namespace Zallabex
             }
             catch
             {
-                return default(T); ;
+                return default(T);
             }
         }
 

@@ -164,8 +164,7 @@ namespace Zallabex
 		public List<SChat> getChatGroupAtSection(int section){
 			if (userGroups.Keys.Count > section) {
 				string groupKey = userGroups.Keys.ToArray () [section];
-				List<SChat> group = userGroups [groupKey];
-				return group;	
+				return userGroups [groupKey];	
 			}
 			return null;
 		}
