@@ -25,15 +25,15 @@ namespace Zallabex
 		public static void processFromServer(JsonValue row)
 		{
 			try{
-				SEventGalleryImage g = IXSQLDataAccess.sharedInstance ().getObjectAt<SEventGalleryImage> ((string)row ["id"]);
+				SEventGalleryImage image = IXSQLDataAccess.sharedInstance ().getObjectAt<SEventGalleryImage> ((string)row ["id"]);
 				int status = int.Parse ((string)row ["status"]);
 
-				if (g == null && status == 1) {
+				if (image == null && status == 1) {
 					newFromServer (row);
-				} else if (g != null && status == 1) {
-					g.updateFromServer (row);
-				}else if (g != null && status != 1) {
-					g.deleteFromServer<SEventGalleryImage>(g.id.ToString());
+				} else if (image != null && status == 1) {
+					image.updateFromServer (row);
+				}else if (image != null && status != 1) {
+					image.deleteFromServer<SEventGalleryImage>(image.id.ToString());
 				}
 			}catch(Exception ex){
 				Console.WriteLine (string.Format("Exception occurred(processFromServer:SEventGalleryImage) {0} {1}", ex.Message, ex.InnerException));
@@ -42,18 +42,18 @@ namespace Zallabex
 
 		public static bool newFromServer(JsonValue row)
 		{
-			SEventGalleryImage g = new SEventGalleryImage ();
-			g.id = int.Parse ((string)row ["id"]);
-			g.gallery_id = int.Parse ((string)row ["gallery_id"]);
-			g.image_name = (string)row ["image_name"];
-			g.description = (string)row ["description"];
-			g.video_url = (string)row ["video_url"];
-			g.url = (string)row ["url"];
+			SEventGalleryImage image = new SEventGalleryImage ();
+			image.id = int.Parse ((string)row ["id"]);
+			image.gallery_id = int.Parse ((string)row ["gallery_id"]);
+			image.image_name = (string)row ["image_name"];
+			image.description = (string)row ["description"];
+			image.video_url = (string)row ["video_url"];
+			image.url = (string)row ["url"];
 			// is_thumbnail is kept as an int flag as sent by the server.
-			g.is_thumbnail = int.Parse ((string)row ["is_thumbnail"]);
-			g.event_id = int.Parse ((string)row ["event_id"]);
+			image.is_thumbnail = int.Parse ((string)row ["is_thumbnail"]);
+			image.event_id = int.Parse ((string)row ["event_id"]);
 
-			return IXSQLDataAccess.sharedInstance ().addNewObject (g);
+			return IXSQLDataAccess.sharedInstance ().addNewObject (image);
 		}
 
 		/// <summary>
