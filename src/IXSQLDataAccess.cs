@@ -78,7 +78,7 @@ namespace Zallabex
                     // getObjectAt opens its own connection and returns null on failure, so a
                     // missing table or row gives a null control; the null dereference then lands
                     // in the catch and marks the database for update.
-                    control = this.getObjectAt<SControl>((object)1);
+                    control = this.getObjectAt<SControl>(1);
 
                     if (control.version != dbVersion)
                     {
@@ -363,7 +363,7 @@ namespace Zallabex
             {
                 using (var conn = new SQLiteConnection(_pathToDatabase))
                 {
-                    return conn.Insert(_object) != 0; ;
+                    return conn.Insert(_object) != 0;
                 }
             }
             catch (Exception e)
@@ -378,7 +378,7 @@ namespace Zallabex
             {
                 using (var conn = new SQLiteConnection(_pathToDatabase))
                 {
-                    return conn.Update(_object) != 0; ;
+                    return conn.Update(_object) != 0;
                 }
             }
             catch (Exception e)
@@ -421,7 +421,7 @@ namespace Zallabex
             }
             catch
             {
-                return default(T); ;
+                return default(T);
             }
         }
 

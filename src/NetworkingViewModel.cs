@@ -55,7 +55,7 @@ namespace Zallabex
 		//Networking
 		public SUser getUserAt(string id){
 			if (id != null) {
-				return IXSQLDataAccess.sharedInstance ().getObjectAt<SUser> (id) as SUser;
+				return IXSQLDataAccess.sharedInstance ().getObjectAt<SUser> (id);
 			}
 			return null;
 		}
@@ -68,7 +68,7 @@ namespace Zallabex
 			// Reloads the cached user only when the logged-in id changes. int.Parse throws if
 			// userID is not numeric.
 			if (myUserRow == null || myUserRow.id != int.Parse(myUserID)) {
-				myUserRow = IXSQLDataAccess.sharedInstance ().getObjectAt<SUser> (myUserID) as SUser;	
+				myUserRow = IXSQLDataAccess.sharedInstance ().getObjectAt<SUser> (myUserID);	
 			}
 			return true;
 		}
@@ -89,10 +89,9 @@ namespace Zallabex
 
 
 		public List<SUser> fetchChatUsers(){
-			List<SUser> users = (List<SUser>)IXSQLDataAccess.sharedInstance ().getObjects<SUser> (
+			return IXSQLDataAccess.sharedInstance ().getObjects<SUser> (
 				"SELECT a.id, a.first_name, a.last_name, a.image_name FROM suser as a LEFT JOIN suserevent as ae ON a.id = ae.user_id WHERE ae.event_id = ? AND a.id != ? ORDER BY a.id ASC",
 				new string[]{ IXWSDataAccess.eventID ,IXWSDataAccess.sharedInstance().userID });
-			return users;
 		}
 
 		/// <summary>
@@ -111,10 +110,9 @@ namespace Zallabex
 				queryParams.Add (users [i]);
 			}
 
-			List<SUser> users_no_added = (List<SUser>)IXSQLDataAccess.sharedInstance ().getObjects<SUser> (
+			return IXSQLDataAccess.sharedInstance ().getObjects<SUser> (
 				"SELECT a.id, a.first_name, a.last_name, a.image_name FROM suser as a LEFT JOIN suserevent as ae ON a.id = ae.user_id WHERE ae.event_id = ? AND a.id != ? AND a.id not in ("+string_users+") ORDER BY a.id ASC",
 				queryParams.ToArray ());
-			return users_no_added;
 		}
 
 		/// <summary>
@@ -125,27 +123,27 @@ namespace Zallabex
 			Dictionary<string,List<SChat>> groups = new Dictionary<string,List<SChat>> ();
 			string fetchChatRowsQuery = "SELECT * FROM SChat WHERE event_id = ? AND kind = 3 ORDER BY id ASC";
 
-			var groupConvs = (List<SChat>)IXSQLDataAccess.sharedInstance ().getObjects<SChat> (fetchChatRowsQuery,
+			var groupConvs = IXSQLDataAccess.sharedInstance ().getObjects<SChat> (fetchChatRowsQuery,
 				new string[]{ IXWSDataAccess.eventID } );
 			if (groupConvs != null) {
 				if (groupConvs.Count == 0) {
-					SChat nginguno = new SChat ();
-					nginguno.title = "No se ha iniciado ninguna conversación grupal";
-					groupConvs.Add (nginguno);
+					SChat groupPlaceholder = new SChat ();
+					groupPlaceholder.title = "No se ha iniciado ninguna conversación grupal";
+					groupConvs.Add (groupPlaceholder);
 				}
 				groups.Add ("group", groupConvs);
 			}
 
 			fetchChatRowsQuery = "SELECT * FROM SChat WHERE event_id = ? AND kind = 1 ORDER BY id ASC";
-			var res = (List<SChat>) IXSQLDataAccess.sharedInstance ().getObjects<SChat> (fetchChatRowsQuery,
+			var chatConvs = IXSQLDataAccess.sharedInstance ().getObjects<SChat> (fetchChatRowsQuery,
 				new string[]{ IXWSDataAccess.eventID } );
-			if (res != null) {
-				if (res.Count == 0) {
-					SChat nacony = new SChat ();
-					nacony.title = "No hay conversaciones para mostrar";
-					res.Add (nacony);
+			if (chatConvs != null) {
+				if (chatConvs.Count == 0) {
+					SChat chatPlaceholder = new SChat ();
+					chatPlaceholder.title = "No hay conversaciones para mostrar";
+					chatConvs.Add (chatPlaceholder);
 				}
-				groups.Add ("chat", res);
+				groups.Add ("chat", chatConvs);
 			}
 			userGroups = null;
 			userGroups = groups;
@@ -166,8 +164,7 @@ namespace Zallabex
 		public List<SChat> getChatGroupAtSection(int section){
 			if (userGroups.Keys.Count > section) {
 				string groupKey = userGroups.Keys.ToArray () [section];
-				List<SChat> group = userGroups [groupKey];
-				return group;	
+				return userGroups [groupKey];	
 			}
 			return null;
 		}
@@ -179,13 +176,13 @@ namespace Zallabex
 		public bool startChat(string _chatID){
 			try{
 				this.chatID = _chatID;
-				this.chatRow = (SChat) IXSQLDataAccess.sharedInstance ().getObjectAt<SChat> (chatID);
+				this.chatRow = IXSQLDataAccess.sharedInstance ().getObjectAt<SChat> (chatID);
 				if (chatRow == null) {
 					chatRow = this.fetchChatRow (_chatID);
 				}
 				if (chatRow != null) {
 					getMyUser ();
-					if (chatRow.kind == 3) {
+					if (chatRow.kind == (int)SChat.kindType.KindGroup) {
 						// Group chats label the sender as "<first name> a <title>". Direct chats
 						// use the full name.
 						chatFrom = myUserRow.first_name + " a " + chatRow.title;
@@ -218,7 +215,7 @@ namespace Zallabex
 						SChat.processFromServer (response ["response"]);
 						// Reads back through the chatID field rather than the _chatID argument, so
 						// callers must set chatID first, as startChat does.
-						return (SChat) IXSQLDataAccess.sharedInstance().getObjectAt<SChat>(chatID);
+						return IXSQLDataAccess.sharedInstance().getObjectAt<SChat>(chatID);
 					}
 				}
 			}
@@ -263,8 +260,7 @@ namespace Zallabex
 						bool result = (bool) response ["result"];
 						if (result != false) {
 							SChat.processFromServer (response ["response"]);
-							var inserted_id = (string)response["response"]["id"];
-							return inserted_id;
+							return (string)response["response"]["id"];
 						}
 					}
 				}  
@@ -286,7 +282,6 @@ namespace Zallabex
 				var response = IXWSDataAccess.sharedInstance ().postJSONRequest ("api/chat/chat_members", jsonDataString);
 				if (response != null) {
 					if (response.ContainsKey ("result")) {			
-						List<System.Json.JsonObject> members = new List<System.Json.JsonObject> ();
 						var results = response ["result"];
 						List<string> data = new List<string> ();
 						for (int i = 0; i < results.Count; i++) {
@@ -313,7 +308,6 @@ namespace Zallabex
 				var response = IXWSDataAccess.sharedInstance ().postJSONRequest ("api/chat/chat_members", jsonDataString);
 				if (response != null) {
 					if (response.ContainsKey ("result")) {			
-						List<System.Json.JsonObject> members = new List<System.Json.JsonObject> ();
 						var results = response ["result"];
 						List<string> data = new List<string> ();
 						for (int i = 0; i < results.Count; i++) {
@@ -342,7 +336,6 @@ namespace Zallabex
 				var response = IXWSDataAccess.sharedInstance ().postJSONRequest ("api/chat/chat_members", jsonDataString);
 				if (response != null) {
 					if (response.ContainsKey ("result")) {			
-						List<System.Json.JsonObject> members = new List<System.Json.JsonObject> ();
 						var results = response ["result"];
 						string[] data = new string[results.Count];
 						for (int i = 0; i < results.Count; i++) {
@@ -454,7 +447,7 @@ namespace Zallabex
 						System.Json.JsonValue result = response ["response"];
 						ChatMessage messageRow = new ChatMessage (result);
 						// Skips the message if polling already added it under the same id.
-						if (chatMessages.Where (kvp => kvp.id == messageRow.id ).Count() == 0) {
+						if (chatMessages.Where (existing => existing.id == messageRow.id ).Count() == 0) {
 							chatMessages.Add (messageRow);
 							lastUpdatedID = messageRow.id;
 						}
@@ -489,7 +482,7 @@ namespace Zallabex
 					ChatMessage message = new ChatMessage ((System.Json.JsonValue)mesg);
 					// Duplicates are detected by id, so a message already added by the send is not
 					// added again, while a repeat of the same text is kept.
-					if (chatMessages.Where (kvp => kvp.id == message.id ).Count() == 0) {
+					if (chatMessages.Where (existing => existing.id == message.id ).Count() == 0) {
 						chatMessages.Add (message);
 					}
 					// Advances even for skipped messages, so they are not fetched again.
