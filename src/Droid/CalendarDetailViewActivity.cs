@@ -172,9 +172,9 @@ namespace Zallabex.Droid
 
                 // True when the attendee has confirmed attendance; it decides checkbox and button
                 // state below.
-                bool artisteConstellation = model.attendToConference(conferenceID);
+                bool isAttending = model.attendToConference(conferenceID);
 
-                if (artisteConstellation)
+                if (isAttending)
                 {
                     question.Checked = true;
                     buttonQuestion.Visibility = ViewStates.Visible;
@@ -216,20 +216,20 @@ namespace Zallabex.Droid
 
                 // Three cases: not attending hides the button; already asked shows it disabled;
                 // otherwise it is enabled only during the session.
-                if (!Convert.ToBoolean(artisteConstellation))
+                if (!isAttending)
                 {
                     buttonQuestion.Visibility = ViewStates.Gone;
                     buttonQuestion.Enabled = false;
                     question.Checked = false;
                 }
-                else if (artisteConstellation && conferenceRow.asked_question == 1)
+                else if (isAttending && conferenceRow.asked_question == 1)
                 {
                     buttonQuestion.Enabled = false;
                     buttonQuestion.Visibility = ViewStates.Visible;
                     buttonQuestion.SetTextColor(Color.ParseColor("#88898d"));
                     question.Checked = true;
                 }
-                else if (artisteConstellation && conferenceRow.asked_question != 1)
+                else if (isAttending && conferenceRow.asked_question != 1)
                 {
 
                     question.Checked = true;

@@ -48,7 +48,7 @@ namespace Zallabex.Droid
         {
             View row = convertView;
 
-            SConference nSConference = model.conferenceRows[position];
+            SConference conference = model.conferenceRows[position];
 
             // Rows are reused, so every field below must be set on each call, never only on first
             // inflate.
@@ -62,12 +62,12 @@ namespace Zallabex.Droid
             var location = row.FindViewById<TextView>(Resource.Id.titulo);
             var title = row.FindViewById<TextView>(Resource.Id.title);
             var speakers = row.FindViewById<TextView>(Resource.Id.speakers);
-            string start_time = nSConference.start_time.ToString("t");
-            string end_time = nSConference.end_time.ToString("t");
+            string start_time = conference.start_time.ToString("t");
+            string end_time = conference.end_time.ToString("t");
 
             string time_of_day = start_time + " - " + end_time;
-            TimeSpan span = nSConference.end_time - DateTime.Now; //This is a timespan.
-            TimeSpan spanStart = nSConference.start_time - DateTime.Now;
+            TimeSpan span = conference.end_time - DateTime.Now; //This is a timespan.
+            TimeSpan spanStart = conference.start_time - DateTime.Now;
             int minToFinish = (int)span.TotalMinutes;
             int minToStart = (int)spanStart.TotalMinutes;
             // Availability is computed when the row is drawn and only refreshes when the list
@@ -87,8 +87,8 @@ namespace Zallabex.Droid
             time.Text = time_of_day;
             // The view named location gets the speaker title; the speakers view is looked up but
             // left unset.
-            location.Text = nSConference.getSpeakerTitle();
-            title.Text = nSConference.title;
+            location.Text = conference.getSpeakerTitle();
+            title.Text = conference.title;
 
             return row;
         }

@@ -135,11 +135,11 @@ namespace Zallabex.Droid
         /// </summary>
         private void ConferencesEvaluationList_ItemClick(object sender, AdapterView.ItemClickEventArgs e)
         {
-            SConference answer = model.conferenceRows[e.Position];
-            conferenceID = answer.id.ToString();
+            SConference conference = model.conferenceRows[e.Position];
+            conferenceID = conference.id.ToString();
 
-            TimeSpan span = answer.end_time - DateTime.Now; //This is a timespan.
-            TimeSpan spanStart = answer.start_time - DateTime.Now;
+            TimeSpan span = conference.end_time - DateTime.Now; //This is a timespan.
+            TimeSpan spanStart = conference.start_time - DateTime.Now;
 
             int minToStart = (int)spanStart.TotalMinutes;
             int minToFinish = (int)span.TotalMinutes;

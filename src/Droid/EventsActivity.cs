@@ -137,8 +137,8 @@ namespace Zallabex.Droid
             EventAdapter eventsAdapter;
             for (int i = 0; i < model.eventRows.Count; i++)
             {
-                SEvent sponsor = model.eventRows[i];
-                this.events.Add(sponsor);
+                SEvent eventRow = model.eventRows[i];
+                this.events.Add(eventRow);
             }
             var listView = FindViewById<ListView>(Resource.Id.eventlistview);
             eventsAdapter = new EventAdapter(this, events);

@@ -103,10 +103,10 @@ namespace Zallabex.Droid
 
             // Counts come from the same source as GetChildrenCount, so childPosition is within
             // range.
-            SConference conferenceRow2 = conferenceArray[childPosition];
+            SConference conference = conferenceArray[childPosition];
 
             //Hora de la Conferencia
-            string hour = conferenceRow2.start_time.ToString("t");
+            string hour = conference.start_time.ToString("t");
 
             TextView lblCountdown = view.FindViewById<TextView>(Resource.Id.lbl_Countdown_program_row);
             TextView lblCountdownText = view.FindViewById<TextView>(Resource.Id.lbl_CountdownText_program_row);
@@ -128,8 +128,8 @@ namespace Zallabex.Droid
 
             //Datos
             lblHour.Text = hour;
-            lblContent.Text = conferenceRow2.title;
-            txtSubtitle.Text = conferenceRow2.getSpeakerTitle();
+            lblContent.Text = conference.title;
+            txtSubtitle.Text = conference.getSpeakerTitle();
 
             return view;
         }

@@ -247,14 +247,14 @@ namespace Zallabex.Droid
 
             string screen = "si";
             // Se crea la instancia del activity de la informacion del evento
-            var activity2 = new Intent(this, typeof(CalendarDetailViewActivity));
+            var intent = new Intent(this, typeof(CalendarDetailViewActivity));
             // Se le agregan parametros para pasar la clave de ese evento
-            activity2.PutExtra("id_calendar", id);
+            intent.PutExtra("id_calendar", id);
             // The value "si" tells the detail screen it was opened from a speaker's profile.
-            activity2.PutExtra("screen", screen);//Bandera para el boton CANCELAR
-            activity2.PutExtra("pant", pant);
+            intent.PutExtra("screen", screen);//Bandera para el boton CANCELAR
+            intent.PutExtra("pant", pant);
             // Se inicia el siguiente activity
-            StartActivity(activity2);
+            StartActivity(intent);
         }
 
         public override void OnBackPressed()

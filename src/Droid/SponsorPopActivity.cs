@@ -24,7 +24,7 @@ namespace Zallabex.Droid
 
             var sponsorImage =this.FindViewById<ImageViewAsync>(Resource.Id.destacadoImage);
 
-            var btnAbout = this.FindViewById<Button>(Resource.Id.botonAceptar);
+            var btnAccept = this.FindViewById<Button>(Resource.Id.botonAceptar);
 
             var sponsors = model.getAllSponsors();
 
@@ -44,21 +44,21 @@ namespace Zallabex.Droid
                 }
             }
 
-            var imageName = CTKernel.imageStringURL(sponsors[index].image_name);
+            var imageUrl = CTKernel.imageStringURL(sponsors[index].image_name);
 
             // An image URL loads cropped with three retries 200 ms apart and full caching; without
             // one the view stays fit-centred and empty.
-            if (!string.IsNullOrEmpty(imageName))
+            if (!string.IsNullOrEmpty(imageUrl))
             {
                 sponsorImage.SetScaleType(ImageView.ScaleType.CenterCrop);
-                ImageService.Instance.LoadUrl(imageName).Retry(3,200).WithCache(CacheType.All).Into(sponsorImage);
+                ImageService.Instance.LoadUrl(imageUrl).Retry(3,200).WithCache(CacheType.All).Into(sponsorImage);
             }
             else
             {
                 sponsorImage.SetScaleType(ImageView.ScaleType.FitCenter);
             }
 
-            btnAbout.Click += delegate
+            btnAccept.Click += delegate
             {
                 this.Finish();
             };
