@@ -18,7 +18,7 @@ namespace Zallabex.Droid
     {
         private Activity activity;
         public ReviewViewModel model = new ReviewViewModel();
-        private string disponibility = "";
+        private string availability = "";
 
         public EvaluationAdapter(Activity _activity)
         {
@@ -74,16 +74,16 @@ namespace Zallabex.Droid
             // redraws.
             if (minToFinish >= 0 & minToStart <= 0)
             {
-                disponibility = "Disponible";
+                availability = "Disponible";
                 status.SetTextColor(Android.Graphics.Color.Rgb(46, 183, 145));
             }
             else
             {
-                disponibility = "No disponible";
+                availability = "No disponible";
                 status.SetTextColor(Android.Graphics.Color.Red);
             }
 
-            status.Text = disponibility;
+            status.Text = availability;
             time.Text = time_of_day;
             // The view named location gets the speaker title; the speakers view is looked up but
             // left unset.

@@ -117,7 +117,7 @@ namespace Zallabex.Droid
                 // The same window as the label: from the event start until 12 hours after its end.
                 if (minToFinish >= 0 && minToStart <= 0)
                 {
-                    this.openeEvaluationQuestions();
+                    this.openEvaluationQuestions();
                 }
 
             };
@@ -146,7 +146,7 @@ namespace Zallabex.Droid
             if (minToFinish >= 0 & minToStart <= 0)
             {
                 sender_number = 2;
-                this.openeEvaluationQuestions();
+                this.openEvaluationQuestions();
             }
         }
 
@@ -155,7 +155,7 @@ namespace Zallabex.Droid
         /// sender_number tells PollQuestionsActivity whether this is the general evaluation (1) or
         /// a session one (2, with conference_id).
         /// </summary>
-        public void openeEvaluationQuestions()
+        public void openEvaluationQuestions()
         {
             // abrir el activity directo
             if (IXWSDataAccess.sharedInstance().eventStatus != 1)

@@ -10,18 +10,18 @@ namespace Zallabex.Droid
     /// </summary>
     class MainMenuItemAdapter : BaseAdapter<string>
     {
-        List<string> nItmes;
+        List<string> items;
         Context nContext;
 
         public MainMenuItemAdapter(Context context, List<string> items)
         {
-            nItmes = items;
+            this.items = items;
             nContext = context;
         }
 
         public override int Count
         {
-            get { return nItmes.Count; }
+            get { return items.Count; }
         }
 
         public override long GetItemId(int position)
@@ -30,7 +30,7 @@ namespace Zallabex.Droid
         }
         public override string this[int position]
         {
-            get { return nItmes[position]; }
+            get { return items[position]; }
         }
 
         public override View GetView(int position, View convertView, ViewGroup parent)
@@ -44,7 +44,7 @@ namespace Zallabex.Droid
             }
             ImageView imgView = row.FindViewById<ImageView>(Resource.Id.imageViewRow);
             TextView textView = row.FindViewById<TextView>(Resource.Id.eventNameTextView);
-            string item = nItmes[position];
+            string item = items[position];
 
             textView.Text = item;
             // Matching is exact and case sensitive. An unmatched label leaves whatever icon the

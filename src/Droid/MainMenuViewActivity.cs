@@ -49,7 +49,7 @@ namespace Zallabex.Droid
             try
 			{
 				loadEvent();
-				syncronize();
+				synchronize();
 			}
 			catch (Exception e)
 			{
@@ -70,7 +70,7 @@ namespace Zallabex.Droid
 			}
 			eventRow = selectedEvent;
 		}
-		public void syncronize()
+		public void synchronize()
 		{
 
 			// The thread only posts loadDatas to the UI thread, and loadDatas posts again, so all
@@ -87,7 +87,7 @@ namespace Zallabex.Droid
 			RunOnUiThread(() =>
 			{
 				RecyclerView recyclerView = FindViewById<RecyclerView>(Resource.Id.sponsorMainMenuRecyclerView);
-				TextView sponsoTextView = FindViewById<TextView>(Resource.Id.sponsorTextView);
+				TextView sponsorTextView = FindViewById<TextView>(Resource.Id.sponsorTextView);
 				ListView menuList = FindViewById<ListView>(Resource.Id.menuListView);
 				ImageViewAsync adImageView = FindViewById<ImageViewAsync>(Resource.Id.adImageView);
 				RelativeLayout welcomeMenuLayout = FindViewById<RelativeLayout>(Resource.Id.welcomeMenuLayout);
@@ -135,7 +135,7 @@ namespace Zallabex.Droid
 				if (sponsors.Count() > 0)
 				{
 					recyclerView.Visibility = ViewStates.Visible;
-					sponsoTextView.Visibility = ViewStates.Visible;
+					sponsorTextView.Visibility = ViewStates.Visible;
 					MainMenuSponsorsAdapter sponsorAdapter = new MainMenuSponsorsAdapter(this, sponsors);
 					recyclerView.SetAdapter(sponsorAdapter);
 					sponsorAdapter.ItemClick += OnItemClick;
@@ -153,7 +153,7 @@ namespace Zallabex.Droid
 				else
 				{
 					recyclerView.Visibility = ViewStates.Gone;
-					sponsoTextView.Visibility = ViewStates.Gone;
+					sponsorTextView.Visibility = ViewStates.Gone;
 				}
 
 				tierModel.getCurrentTier(CTKernel.stringFromTimestamp(DateTime.Now));

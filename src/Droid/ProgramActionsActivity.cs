@@ -33,7 +33,7 @@ namespace Zallabex.Droid
 
             // The first load runs off the UI thread. loadConferenceList moves its view work onto
             // the UI thread itself.
-            syncronize();
+            synchronize();
 
             // Set the toolbar
             var toolbar = FindViewById<RelativeLayout>(Resource.Id.toolbar);
@@ -57,7 +57,7 @@ namespace Zallabex.Droid
 
         }
 
-        public void syncronize()
+        public void synchronize()
         {
             new Thread(new ThreadStart(() =>
             {

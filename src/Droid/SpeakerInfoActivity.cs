@@ -27,7 +27,7 @@ namespace Zallabex.Droid
     public class SpeakerInfoActivity : Activity
     {
         SSpeaker speakerRow;
-        private string conferrenceId = "";
+        private string conferenceID = "";
         private List<SConference> conferenceRows;
 
         private string[] conferenceList;
@@ -56,7 +56,7 @@ namespace Zallabex.Droid
             SetContentView(Resource.Layout.Speaker_Info);
 
             // Se optiene de parametro el id del evento que toco, para obtener la informacion del evento correspondiente
-            this.conferrenceId = Intent.GetStringExtra("id_calendar");
+            this.conferenceID = Intent.GetStringExtra("id_calendar");
             // -1 means no speaker was passed; the lookup in loadDatas then finds nothing and
             // throws on the null.
             id_speaker = Intent.GetIntExtra("id_speaker",-1);      
@@ -67,10 +67,10 @@ namespace Zallabex.Droid
             lvConferences = FindViewById<ListView>(Resource.Id.lvEventSpeaker);
 
 
-            syncronize();
+            synchronize();
         }
 
-        public void syncronize()
+        public void synchronize()
         {
             // The database read runs off the UI thread; every view change is posted back through
             // RunOnUiThread.
