@@ -91,12 +91,12 @@ namespace Zallabex.Droid
                     txtMessage.Text = " Sus respuestas han sido enviadas";
                     icon.SetImageResource(Resource.Drawable.icon_success);
                     break;
-                case 5:
+                case (int)Zallabex.Core.CController.ACCESS_NOT_CREATED:
                     title.Text = "Pre-registro finalizado";
                     txtMessage.Text = "Se han enviado a su correo electrónico los detalles para que realice su pago. Una vez hecho esto, podrá concluir su registro.";
                     icon.SetImageResource(Resource.Drawable.icon_success);
                     break;
-                case 6:
+                case (int)Zallabex.Core.CController.ACCESS_CREATED:
                     title.Text = "Registro finalizado";
                     txtMessage.Text = "Ha sido enviada la confirmación de su transacción por email.";
                     icon.SetImageResource(Resource.Drawable.icon_success);
