@@ -58,7 +58,7 @@ namespace Zallabex.Droid
 
         public override long GetChildId(int groupPosition, int childPosition)
         {
-            return childPosition; ;
+            return childPosition;
 
         }
 

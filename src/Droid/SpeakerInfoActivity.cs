@@ -231,15 +231,12 @@ namespace Zallabex.Droid
         }
 
         /// <summary>
-        /// Goes from dp to pixels, the reverse of what the name says: 10 dp at density 2.0 gives 20
-        /// px.
+        /// Goes from dp to pixels: 10 dp at density 2.0 gives 20 px.
         /// </summary>
-        private int PixelsToDp(int pixels)
+        private int DpToPixels(int dp)
         {
-            var px = (int)Android.Util.TypedValue.ApplyDimension(Android.Util.ComplexUnitType.Dip,
-                pixels, this.Resources.DisplayMetrics);
-
-            return px;
+            return (int)Android.Util.TypedValue.ApplyDimension(Android.Util.ComplexUnitType.Dip,
+                dp, this.Resources.DisplayMetrics);
         }
 
         public void openCalendarInfo(string id)

@@ -48,7 +48,7 @@ namespace Zallabex.Droid
 
         public override long GetChildId(int groupPosition, int childPosition)
         {
-            return childPosition; ;
+            return childPosition;
 
         }
 
