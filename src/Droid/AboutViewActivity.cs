@@ -22,12 +22,12 @@ namespace Zallabex.Droid
             SetContentView(Resource.Layout.About);
 
             var websiteBtn = FindViewById<Button>(Resource.Id.ForXBut);
-            var lblHeaderPush = FindViewById<TextView>(Resource.Id.about_header_header);
-            var lblHeader = FindViewById<RelativeLayout>(Resource.Id.lytHeaderDialog);
+            var headerLabel = FindViewById<TextView>(Resource.Id.about_header_header);
+            var headerLayout = FindViewById<RelativeLayout>(Resource.Id.lytHeaderDialog);
 
             websiteBtn.SetBackgroundColor(Colors.mainColor());
-            lblHeaderPush.SetBackgroundColor(Colors.mainColor());
-            lblHeader.SetBackgroundColor(Colors.mainColor());
+            headerLabel.SetBackgroundColor(Colors.mainColor());
+            headerLayout.SetBackgroundColor(Colors.mainColor());
 
             websiteBtn.Click += (a, c) =>
             {

@@ -21,8 +21,8 @@ namespace Zallabex.Droid
 
 			Button button = FindViewById<Button> (Resource.Id.myButton);
 
-            var lytLytHeadSocial = FindViewById<RelativeLayout>(Resource.Id.lytHeaderDialogSao);
-            lytLytHeadSocial.SetBackgroundColor(Colors.mainColor());
+            var headerLayout = FindViewById<RelativeLayout>(Resource.Id.lytHeaderDialogSao);
+            headerLayout.SetBackgroundColor(Colors.mainColor());
 
             button.Click += delegate {
 				// count starts at 1, so the first tap reads "1 clicks!".

@@ -218,8 +218,8 @@ namespace Zallabex.Droid
              // The header must be added, not selectable, for the -1 shift in the click handler to hold.
              lvConferences.AddHeaderView(header, null, false);
 
-            var lblHeader = FindViewById<RelativeLayout> (Resource.Id.lytHeaderDialog);
-            lblHeader.SetBackgroundColor (Zallabex.Colors.mainColor ());
+            var headerLayout = FindViewById<RelativeLayout> (Resource.Id.lytHeaderDialog);
+            headerLayout.SetBackgroundColor (Zallabex.Colors.mainColor ());
 
             var btnMenu = FindViewById<ImageButton> (Resource.Id.header_menu_btn);
             // Each call to loadDatas attaches a further click handler to the same button.

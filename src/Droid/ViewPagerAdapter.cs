@@ -32,7 +32,7 @@ namespace Zallabex.Droid
         int[] layouts;
         SEvent eventRow;
         SEvent currentEvent;
-        int sponsorPriority = 0;
+        int bannerIndex = 0;
         public ViewPagerAdapter (Context context, int[] layouts)
         {
             this.context = context;
@@ -178,7 +178,7 @@ namespace Zallabex.Droid
                 SSponsor sponsorRow;
                 int minValue = sponsorsList[0].priority;
                 // Reset on every load so an index from an earlier, longer list is not reused.
-                sponsorPriority = 0;
+                bannerIndex = 0;
                 // Linear scan for the lowest priority value. Ties keep the earliest index because
                 // only a strictly smaller value replaces it; with priorities 3, 1, 1 the banner is
                 // index 1.
@@ -187,13 +187,13 @@ namespace Zallabex.Droid
                     if (sponsorsList[i].priority < minValue)
                     {
                         minValue = sponsorsList[i].priority;
-                        sponsorPriority = i;
+                        bannerIndex = i;
                     }
                 }
 
                 // The banner sponsor is captured by the click handler below, so it stays fixed
                 // until the page is rebuilt.
-                sponsorRow = sponsorsList[sponsorPriority];
+                sponsorRow = sponsorsList[bannerIndex];
 
                 String sponsorImage = CTKernel.imageStringURL(sponsorRow.image_name);
                 
