@@ -100,7 +100,7 @@ namespace Zallabex.Droid
                HeadImage.SetScaleType(ImageView.ScaleType.CenterCrop);
                // Up to three retries 200 ms apart, cached in memory and on disk so paging back
                // does not download again.
-               ImageService.Instance.LoadUrl(@stringUrl)
+               ImageService.Instance.LoadUrl(stringUrl)
                                 .Retry(3, 200)
                 .WithCache(FFImageLoading.Cache.CacheType.All)
                 .Into(HeadImage);
@@ -160,7 +160,6 @@ namespace Zallabex.Droid
             TextView infoLbl = view.FindViewById<TextView>(Resource.Id.nooffers);
             TextView aboutTextLbl = view.FindViewById<TextView>(Resource.Id.aboutTextLbl);
             RecyclerView mRecyclerView = view.FindViewById<RecyclerView>(Resource.Id.aboutList);
-            var recycleView = view.FindViewById<RecyclerView>(Resource.Id.aboutList);
             Button sponsorDetailButton = view.FindViewById<Button>(Resource.Id.black_menu_sponsorDetails);
             ImageViewAsync headerImage = view.FindViewById<ImageViewAsync>(Resource.Id.header_sponsor);
             aboutTextLbl.Text = eventRow.name;
@@ -199,7 +198,7 @@ namespace Zallabex.Droid
                 
                 if (!string.IsNullOrEmpty(sponsorImage))
                 {
-                    ImageService.Instance.LoadUrl(@sponsorImage)
+                    ImageService.Instance.LoadUrl(sponsorImage)
                                     .Retry(3, 200)
                                     .WithCache(FFImageLoading.Cache.CacheType.All)
                                     .Into(headerImage);
@@ -257,7 +256,7 @@ namespace Zallabex.Droid
                 // Reuses the "Es posible gracias a:" label to carry the empty-state message.
                 infoLbl.Visibility = ViewStates.Visible;
                 aboutTextLbl.Visibility = ViewStates.Gone;
-                recycleView.Visibility = ViewStates.Gone;
+                mRecyclerView.Visibility = ViewStates.Gone;
                 sponsorDetailButton.Visibility = ViewStates.Gone;
                 headerImage.Visibility = ViewStates.Gone;
             }
@@ -342,7 +341,7 @@ namespace Zallabex.Droid
 
             SponsorCellHolder sponsorHolder = holder as SponsorCellHolder;
             // One retry and the loader's default cache, lighter than the banner and header loads.
-            ImageService.Instance.LoadUrl(@sponsorImage)
+            ImageService.Instance.LoadUrl(sponsorImage)
                             .Retry(1, 200)
                             .Into(sponsorHolder.imageView);
 
