@@ -15,13 +15,13 @@ namespace Zallabex.Droid
 	[Activity(Label = "CheckInListActivity",ScreenOrientation = ScreenOrientation.Portrait)]
 	public class CheckInListActivity:Activity
 	{
-		List<string> socialObjects;
+		List<string> socialNetworks;
         ListView checkInList;
 
 		public CheckInListActivity ()
 		{
 			// The list is fixed at construction; click positions index into it.
-			socialObjects = new List<string>{ "Facebook","Twitter","Instagram","Swarm","Google+","LinkedIn"};
+			socialNetworks = new List<string>{ "Facebook","Twitter","Instagram","Swarm","Google+","LinkedIn"};
 		}
 
 		protected override void OnCreate (Bundle savedInstanceState)
@@ -34,7 +34,7 @@ namespace Zallabex.Droid
             var layoutHeader = FindViewById<RelativeLayout>(Resource.Id.headerLayout);
             layoutHeader.SetBackgroundColor(Colors.mainColor());
 
-            ChekInAdapter checkInAdapter = new ChekInAdapter(this,socialObjects);
+            ChekInAdapter checkInAdapter = new ChekInAdapter(this,socialNetworks);
             this.checkInList.Adapter = checkInAdapter;
             this.checkInList.ItemClick += CheckInList_ItemClick;
 
@@ -48,8 +48,8 @@ namespace Zallabex.Droid
 
         void CheckInList_ItemClick(object sender, AdapterView.ItemClickEventArgs e)
         {
-            // Position maps straight into socialObjects, the same list given to the adapter.
-            Toast.MakeText(this, "Elegiste "+this.socialObjects[e.Position], ToastLength.Short).Show();
+            // Position maps straight into socialNetworks, the same list given to the adapter.
+            Toast.MakeText(this, "Elegiste "+this.socialNetworks[e.Position], ToastLength.Short).Show();
             
         }
 

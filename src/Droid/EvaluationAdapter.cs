@@ -59,7 +59,7 @@ namespace Zallabex.Droid
 
             var status = row.FindViewById<TextView>(Resource.Id.estado);
             var time = row.FindViewById<TextView>(Resource.Id.horario);
-            var location = row.FindViewById<TextView>(Resource.Id.titulo);
+            var speakerTitle = row.FindViewById<TextView>(Resource.Id.titulo);
             var title = row.FindViewById<TextView>(Resource.Id.title);
             var speakers = row.FindViewById<TextView>(Resource.Id.speakers);
             string start_time = conference.start_time.ToString("t");
@@ -85,9 +85,9 @@ namespace Zallabex.Droid
 
             status.Text = availability;
             time.Text = time_of_day;
-            // The view named location gets the speaker title; the speakers view is looked up but
-            // left unset.
-            location.Text = conference.getSpeakerTitle();
+            // The speaker title goes into the titulo view; the speakers view is looked up but left
+            // unset.
+            speakerTitle.Text = conference.getSpeakerTitle();
             title.Text = conference.title;
 
             return row;

@@ -96,29 +96,29 @@ namespace Zallabex.Droid
                 string[] eventosSede = new string[conferenceRows.Count];
                 conferenceList = new string[conferenceRows.Count];
                 int cuantos = 0;
-                foreach (SConference o in conferenceRows.ToArray())
+                foreach (SConference conference in conferenceRows.ToArray())
                 {
 
                     // "D" gives the long date and "t" the short time, both in the device culture.
-                    string fecha = o.start_time.ToString("D");
-                    string hora = o.start_time.ToString("t");
+                    string fecha = conference.start_time.ToString("D");
+                    string hora = conference.start_time.ToString("t");
                     // Agrega los valores al arreglo.
-                    eventosActividad[cuantos] = o.getKindName();
-                    eventosTitulo[cuantos] = o.title;
+                    eventosActividad[cuantos] = conference.getKindName();
+                    eventosTitulo[cuantos] = conference.title;
                     eventosFecha[cuantos] = fecha;
                     eventosHora[cuantos] = hora;
-                    eventosSede[cuantos] = o.place;
-                    conferenceList[cuantos] = o.id.ToString();
+                    eventosSede[cuantos] = conference.place;
+                    conferenceList[cuantos] = conference.id.ToString();
                     cuantos = cuantos + 1;
                 }
 
                 // Crea la lista de eventos
                 List<GetterAndSetterConferences> eventosPonente = new List<GetterAndSetterConferences>();
                 // Añade los valores al get and set
-                for (int o = 0; o < eventosActividad.Length; o++)
+                for (int i = 0; i < eventosActividad.Length; i++)
                 {
 
-                    eventosPonente.Add(new GetterAndSetterConferences(eventosActividad[o], eventosTitulo[o], eventosFecha[o], eventosHora[o], eventosSede[o]));
+                    eventosPonente.Add(new GetterAndSetterConferences(eventosActividad[i], eventosTitulo[i], eventosFecha[i], eventosHora[i], eventosSede[i]));
                 }
 
                 // Comienza poner uso la lista
