@@ -18,7 +18,7 @@ namespace Zallabex.Droid
         Context context;
         int[] imagesArray;
         AboutViewModel model = new AboutViewModel();
-        public float heightSize;
+        public float itemCount;
 
         public ImageAdapter(Context c)
         {
@@ -34,8 +34,8 @@ namespace Zallabex.Droid
         {
             get
             {
-                // Reading Count also stores the item count in heightSize, 9 here.
-                heightSize = imagesArray.Length;
+                // Reading Count also stores the item count in itemCount, 9 here.
+                itemCount = imagesArray.Length;
                 return imagesArray.Length;
             }
         }
