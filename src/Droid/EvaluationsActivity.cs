@@ -117,7 +117,7 @@ namespace Zallabex.Droid
                 // The same window as the label: from the event start until 12 hours after its end.
                 if (minToFinish >= 0 && minToStart <= 0)
                 {
-                    this.openeEvaluationQuestions();
+                    this.openEvaluationQuestions();
                 }
 
             };
@@ -135,18 +135,18 @@ namespace Zallabex.Droid
         /// </summary>
         private void ConferencesEvaluationList_ItemClick(object sender, AdapterView.ItemClickEventArgs e)
         {
-            SConference answer = model.conferenceRows[e.Position];
-            conferenceID = answer.id.ToString();
+            SConference conference = model.conferenceRows[e.Position];
+            conferenceID = conference.id.ToString();
 
-            TimeSpan span = answer.end_time - DateTime.Now; //This is a timespan.
-            TimeSpan spanStart = answer.start_time - DateTime.Now;
+            TimeSpan span = conference.end_time - DateTime.Now; //This is a timespan.
+            TimeSpan spanStart = conference.start_time - DateTime.Now;
 
             int minToStart = (int)spanStart.TotalMinutes;
             int minToFinish = (int)span.TotalMinutes;
             if (minToFinish >= 0 & minToStart <= 0)
             {
                 sender_number = 2;
-                this.openeEvaluationQuestions();
+                this.openEvaluationQuestions();
             }
         }
 
@@ -155,7 +155,7 @@ namespace Zallabex.Droid
         /// sender_number tells PollQuestionsActivity whether this is the general evaluation (1) or
         /// a session one (2, with conference_id).
         /// </summary>
-        public void openeEvaluationQuestions()
+        public void openEvaluationQuestions()
         {
             // abrir el activity directo
             if (IXWSDataAccess.sharedInstance().eventStatus != 1)

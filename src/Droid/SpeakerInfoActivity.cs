@@ -27,7 +27,7 @@ namespace Zallabex.Droid
     public class SpeakerInfoActivity : Activity
     {
         SSpeaker speakerRow;
-        private string conferrenceId = "";
+        private string conferenceID = "";
         private List<SConference> conferenceRows;
 
         private string[] conferenceList;
@@ -56,7 +56,7 @@ namespace Zallabex.Droid
             SetContentView(Resource.Layout.Speaker_Info);
 
             // Se optiene de parametro el id del evento que toco, para obtener la informacion del evento correspondiente
-            this.conferrenceId = Intent.GetStringExtra("id_calendar");
+            this.conferenceID = Intent.GetStringExtra("id_calendar");
             // -1 means no speaker was passed; the lookup in loadDatas then finds nothing and
             // throws on the null.
             id_speaker = Intent.GetIntExtra("id_speaker",-1);      
@@ -67,10 +67,10 @@ namespace Zallabex.Droid
             lvConferences = FindViewById<ListView>(Resource.Id.lvEventSpeaker);
 
 
-            syncronize();
+            synchronize();
         }
 
-        public void syncronize()
+        public void synchronize()
         {
             // The database read runs off the UI thread; every view change is posted back through
             // RunOnUiThread.
@@ -96,29 +96,29 @@ namespace Zallabex.Droid
                 string[] eventosSede = new string[conferenceRows.Count];
                 conferenceList = new string[conferenceRows.Count];
                 int cuantos = 0;
-                foreach (SConference o in conferenceRows.ToArray())
+                foreach (SConference conference in conferenceRows.ToArray())
                 {
 
                     // "D" gives the long date and "t" the short time, both in the device culture.
-                    string fecha = o.start_time.ToString("D");
-                    string hora = o.start_time.ToString("t");
+                    string fecha = conference.start_time.ToString("D");
+                    string hora = conference.start_time.ToString("t");
                     // Agrega los valores al arreglo.
-                    eventosActividad[cuantos] = o.getKindName();
-                    eventosTitulo[cuantos] = o.title;
+                    eventosActividad[cuantos] = conference.getKindName();
+                    eventosTitulo[cuantos] = conference.title;
                     eventosFecha[cuantos] = fecha;
                     eventosHora[cuantos] = hora;
-                    eventosSede[cuantos] = o.place;
-                    conferenceList[cuantos] = o.id.ToString();
+                    eventosSede[cuantos] = conference.place;
+                    conferenceList[cuantos] = conference.id.ToString();
                     cuantos = cuantos + 1;
                 }
 
                 // Crea la lista de eventos
                 List<GetterAndSetterConferences> eventosPonente = new List<GetterAndSetterConferences>();
                 // Añade los valores al get and set
-                for (int o = 0; o < eventosActividad.Length; o++)
+                for (int i = 0; i < eventosActividad.Length; i++)
                 {
 
-                    eventosPonente.Add(new GetterAndSetterConferences(eventosActividad[o], eventosTitulo[o], eventosFecha[o], eventosHora[o], eventosSede[o]));
+                    eventosPonente.Add(new GetterAndSetterConferences(eventosActividad[i], eventosTitulo[i], eventosFecha[i], eventosHora[i], eventosSede[i]));
                 }
 
                 // Comienza poner uso la lista
@@ -218,8 +218,8 @@ namespace Zallabex.Droid
              // The header must be added, not selectable, for the -1 shift in the click handler to hold.
              lvConferences.AddHeaderView(header, null, false);
 
-            var lblHeader = FindViewById<RelativeLayout> (Resource.Id.lytHeaderDialog);
-            lblHeader.SetBackgroundColor (Zallabex.Colors.mainColor ());
+            var headerLayout = FindViewById<RelativeLayout> (Resource.Id.lytHeaderDialog);
+            headerLayout.SetBackgroundColor (Zallabex.Colors.mainColor ());
 
             var btnMenu = FindViewById<ImageButton> (Resource.Id.header_menu_btn);
             // Each call to loadDatas attaches a further click handler to the same button.
@@ -231,15 +231,12 @@ namespace Zallabex.Droid
         }
 
         /// <summary>
-        /// Goes from dp to pixels, the reverse of what the name says: 10 dp at density 2.0 gives 20
-        /// px.
+        /// Goes from dp to pixels: 10 dp at density 2.0 gives 20 px.
         /// </summary>
-        private int PixelsToDp(int pixels)
+        private int DpToPixels(int dp)
         {
-            var px = (int)Android.Util.TypedValue.ApplyDimension(Android.Util.ComplexUnitType.Dip,
-                pixels, this.Resources.DisplayMetrics);
-
-            return px;
+            return (int)Android.Util.TypedValue.ApplyDimension(Android.Util.ComplexUnitType.Dip,
+                dp, this.Resources.DisplayMetrics);
         }
 
         public void openCalendarInfo(string id)
@@ -247,14 +244,14 @@ namespace Zallabex.Droid
 
             string screen = "si";
             // Se crea la instancia del activity de la informacion del evento
-            var activity2 = new Intent(this, typeof(CalendarDetailViewActivity));
+            var intent = new Intent(this, typeof(CalendarDetailViewActivity));
             // Se le agregan parametros para pasar la clave de ese evento
-            activity2.PutExtra("id_calendar", id);
+            intent.PutExtra("id_calendar", id);
             // The value "si" tells the detail screen it was opened from a speaker's profile.
-            activity2.PutExtra("screen", screen);//Bandera para el boton CANCELAR
-            activity2.PutExtra("pant", pant);
+            intent.PutExtra("screen", screen);//Bandera para el boton CANCELAR
+            intent.PutExtra("pant", pant);
             // Se inicia el siguiente activity
-            StartActivity(activity2);
+            StartActivity(intent);
         }
 
         public override void OnBackPressed()

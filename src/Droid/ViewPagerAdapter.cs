@@ -32,7 +32,7 @@ namespace Zallabex.Droid
         int[] layouts;
         SEvent eventRow;
         SEvent currentEvent;
-        int sponsorPriority = 0;
+        int bannerIndex = 0;
         public ViewPagerAdapter (Context context, int[] layouts)
         {
             this.context = context;
@@ -100,7 +100,7 @@ namespace Zallabex.Droid
                HeadImage.SetScaleType(ImageView.ScaleType.CenterCrop);
                // Up to three retries 200 ms apart, cached in memory and on disk so paging back
                // does not download again.
-               ImageService.Instance.LoadUrl(@stringUrl)
+               ImageService.Instance.LoadUrl(stringUrl)
                                 .Retry(3, 200)
                 .WithCache(FFImageLoading.Cache.CacheType.All)
                 .Into(HeadImage);
@@ -160,7 +160,6 @@ namespace Zallabex.Droid
             TextView infoLbl = view.FindViewById<TextView>(Resource.Id.nooffers);
             TextView aboutTextLbl = view.FindViewById<TextView>(Resource.Id.aboutTextLbl);
             RecyclerView mRecyclerView = view.FindViewById<RecyclerView>(Resource.Id.aboutList);
-            var recycleView = view.FindViewById<RecyclerView>(Resource.Id.aboutList);
             Button sponsorDetailButton = view.FindViewById<Button>(Resource.Id.black_menu_sponsorDetails);
             ImageViewAsync headerImage = view.FindViewById<ImageViewAsync>(Resource.Id.header_sponsor);
             aboutTextLbl.Text = eventRow.name;
@@ -178,7 +177,7 @@ namespace Zallabex.Droid
                 SSponsor sponsorRow;
                 int minValue = sponsorsList[0].priority;
                 // Reset on every load so an index from an earlier, longer list is not reused.
-                sponsorPriority = 0;
+                bannerIndex = 0;
                 // Linear scan for the lowest priority value. Ties keep the earliest index because
                 // only a strictly smaller value replaces it; with priorities 3, 1, 1 the banner is
                 // index 1.
@@ -187,19 +186,19 @@ namespace Zallabex.Droid
                     if (sponsorsList[i].priority < minValue)
                     {
                         minValue = sponsorsList[i].priority;
-                        sponsorPriority = i;
+                        bannerIndex = i;
                     }
                 }
 
                 // The banner sponsor is captured by the click handler below, so it stays fixed
                 // until the page is rebuilt.
-                sponsorRow = sponsorsList[sponsorPriority];
+                sponsorRow = sponsorsList[bannerIndex];
 
                 String sponsorImage = CTKernel.imageStringURL(sponsorRow.image_name);
                 
                 if (!string.IsNullOrEmpty(sponsorImage))
                 {
-                    ImageService.Instance.LoadUrl(@sponsorImage)
+                    ImageService.Instance.LoadUrl(sponsorImage)
                                     .Retry(3, 200)
                                     .WithCache(FFImageLoading.Cache.CacheType.All)
                                     .Into(headerImage);
@@ -257,7 +256,7 @@ namespace Zallabex.Droid
                 // Reuses the "Es posible gracias a:" label to carry the empty-state message.
                 infoLbl.Visibility = ViewStates.Visible;
                 aboutTextLbl.Visibility = ViewStates.Gone;
-                recycleView.Visibility = ViewStates.Gone;
+                mRecyclerView.Visibility = ViewStates.Gone;
                 sponsorDetailButton.Visibility = ViewStates.Gone;
                 headerImage.Visibility = ViewStates.Gone;
             }
@@ -342,7 +341,7 @@ namespace Zallabex.Droid
 
             SponsorCellHolder sponsorHolder = holder as SponsorCellHolder;
             // One retry and the loader's default cache, lighter than the banner and header loads.
-            ImageService.Instance.LoadUrl(@sponsorImage)
+            ImageService.Instance.LoadUrl(sponsorImage)
                             .Retry(1, 200)
                             .Into(sponsorHolder.imageView);
 
