@@ -11,20 +11,20 @@ namespace FlyMore_Drukkenguyon_Methode_Conferences.Droid
     /// </summary>
     class ChekInAdapter : BaseAdapter<string>
     {
-        List<string> socialObjects;
+        List<string> socialNetworks;
         Activity context;
 
-        public ChekInAdapter(Activity _context, List<string> _socialObjects)
+        public ChekInAdapter(Activity _context, List<string> _socialNetworks)
         {
             context = _context;
-            socialObjects = _socialObjects;
+            socialNetworks = _socialNetworks;
         }
 
         public override int Count
         {
             get
             {
-                return socialObjects.Count;
+                return socialNetworks.Count;
             }
         }
 
@@ -37,14 +37,14 @@ namespace FlyMore_Drukkenguyon_Methode_Conferences.Droid
         {
             get
             {
-                return socialObjects[position];
+                return socialNetworks[position];
             }
         }
 
         public override View GetView(int position, View convertView, ViewGroup parent)
         {
             View row = context.LayoutInflater.Inflate(Resource.Layout.CheckInCell, null);
-            row.FindViewById<TextView>(Resource.Id.checkInText).Text = socialObjects[position];
+            row.FindViewById<TextView>(Resource.Id.checkInText).Text = socialNetworks[position];
             return row;
         }
     }

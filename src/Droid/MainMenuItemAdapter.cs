@@ -10,18 +10,18 @@ namespace Zallabex.Droid
     /// </summary>
     class MainMenuItemAdapter : BaseAdapter<string>
     {
-        List<string> items;
+        List<string> nItems;
         Context nContext;
 
         public MainMenuItemAdapter(Context context, List<string> items)
         {
-            this.items = items;
+            nItems = items;
             nContext = context;
         }
 
         public override int Count
         {
-            get { return items.Count; }
+            get { return nItems.Count; }
         }
 
         public override long GetItemId(int position)
@@ -30,7 +30,7 @@ namespace Zallabex.Droid
         }
         public override string this[int position]
         {
-            get { return items[position]; }
+            get { return nItems[position]; }
         }
 
         public override View GetView(int position, View convertView, ViewGroup parent)
@@ -44,7 +44,7 @@ namespace Zallabex.Droid
             }
             ImageView imgView = row.FindViewById<ImageView>(Resource.Id.imageViewRow);
             TextView textView = row.FindViewById<TextView>(Resource.Id.eventNameTextView);
-            string item = items[position];
+            string item = nItems[position];
 
             textView.Text = item;
             // Matching is exact and case sensitive. An unmatched label leaves whatever icon the

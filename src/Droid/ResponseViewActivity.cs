@@ -10,6 +10,7 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using FlyMore_Drukkenguyon_Methode_Conferences.Droid;
+using Zallabex.Core;
 
 namespace Zallabex.Droid
 {
@@ -91,12 +92,12 @@ namespace Zallabex.Droid
                     txtMessage.Text = " Sus respuestas han sido enviadas";
                     icon.SetImageResource(Resource.Drawable.icon_success);
                     break;
-                case (int)Zallabex.Core.CController.ACCESS_NOT_CREATED:
+                case (int)CController.ACCESS_NOT_CREATED:
                     title.Text = "Pre-registro finalizado";
                     txtMessage.Text = "Se han enviado a su correo electrónico los detalles para que realice su pago. Una vez hecho esto, podrá concluir su registro.";
                     icon.SetImageResource(Resource.Drawable.icon_success);
                     break;
-                case (int)Zallabex.Core.CController.ACCESS_CREATED:
+                case (int)CController.ACCESS_CREATED:
                     title.Text = "Registro finalizado";
                     txtMessage.Text = "Ha sido enviada la confirmación de su transacción por email.";
                     icon.SetImageResource(Resource.Drawable.icon_success);
