@@ -141,7 +141,7 @@ namespace Zallabex.Droid
         void Btnpicture_Click(object sender, System.EventArgs e)
         {
             Dialog dialog = new Dialog(this);
-            dialog.RequestWindowFeature(1);
+            dialog.RequestWindowFeature((int)WindowFeatures.NoTitle);
             dialog.SetContentView(Resource.Layout.profilePhotoAlertDialog);
             WindowManagerLayoutParams lp = dialog.Window.Attributes;
             lp.Title = null;

@@ -50,9 +50,8 @@ namespace Zallabex.Droid
         public void openDialog(Activity context)
         {
             Dialog dialog = new Dialog(context);
-            // Feature id 1 is Window.FEATURE_NO_TITLE. It must be requested before SetContentView,
-            // or Android throws.
-            dialog.RequestWindowFeature(1);
+            // No title. It must be requested before SetContentView, or Android throws.
+            dialog.RequestWindowFeature((int)WindowFeatures.NoTitle);
             dialog.SetContentView(Resource.Layout.LateralMenuDialogLayout);
             dialog.Window.SetGravity(GravityFlags.Top | GravityFlags.Left);
             dialog.Window.SetBackgroundDrawableResource(Android.Resource.Drawable.ScreenBackgroundLightTransparent);

@@ -137,8 +137,8 @@ namespace Zallabex.Droid
 		private void Btnpicture_Click (object sender, EventArgs e)
 		{
 			Dialog dialog = new Dialog (this);
-			// Feature 1 requests a window without a title bar; it must come before SetContentView.
-			dialog.RequestWindowFeature (1);
+			// A window without a title bar; it must be requested before SetContentView.
+			dialog.RequestWindowFeature ((int)WindowFeatures.NoTitle);
 			dialog.SetContentView (Resource.Layout.ProfilePhotoOptions);
 			var lp = dialog.Window.Attributes;
 			lp.Title = null;

@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android: Android.Views.Window, WindowManagerLayoutParams and GravityFlags.
+// Stand-in for Mono.Android: Android.Views.Window, WindowManagerLayoutParams, GravityFlags and WindowFeatures.
 using System;
 
 namespace Android.Views
@@ -10,6 +10,11 @@ namespace Android.Views
         Top = 48,
         Bottom = 80,
         Left = 3
+    }
+
+    public enum WindowFeatures
+    {
+        NoTitle = 1
     }
 
     public class Window : Java.Lang.Object
