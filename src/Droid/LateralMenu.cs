@@ -79,9 +79,9 @@ namespace Zallabex.Droid
                             // main menu activity's label being exactly "MainMenuActivity".
                             if (context.Title != "MainMenuActivity")
                             {
-                                Intent i = new Intent(context, typeof(MainMenuViewActivity));
-                                i.AddFlags(ActivityFlags.ClearTop);
-                                context.StartActivity(i);
+                                Intent mainMenuIntent = new Intent(context, typeof(MainMenuViewActivity));
+                                mainMenuIntent.AddFlags(ActivityFlags.ClearTop);
+                                context.StartActivity(mainMenuIntent);
                             }
                             break;
                         case 1:
@@ -91,33 +91,33 @@ namespace Zallabex.Droid
                             {
                                 context.Finish();
                             }
-                            Intent intent = new Intent(context, typeof(ProfileActivity));
-                            context.StartActivity(intent);
+                            Intent profileIntent = new Intent(context, typeof(ProfileActivity));
+                            context.StartActivity(profileIntent);
                             break;
                         case 2:
                             if (context.Title != "MainMenuActivity")
                             {
                                 context.Finish();
                             }
-                            Intent intent2 = new Intent(context, typeof(NetworkingActivity));
-                            intent2.AddFlags(ActivityFlags.ClearTop);
-                            context.StartActivity(intent2);
+                            Intent networkingIntent = new Intent(context, typeof(NetworkingActivity));
+                            networkingIntent.AddFlags(ActivityFlags.ClearTop);
+                            context.StartActivity(networkingIntent);
                             break;
                         case 3:
                             if (context.Title != "MainMenuActivity")
                             {
                                 context.Finish();
                             }
-                            Intent intent3 = new Intent(context, typeof(MapViewActivity));
-                            context.StartActivity(intent3);
+                            Intent mapIntent = new Intent(context, typeof(MapViewActivity));
+                            context.StartActivity(mapIntent);
                             break;
                         case 4:
                             if (context.Title != "MainMenuActivity")
                             {
                                 context.Finish();
                             }
-                            Intent intent4 = new Intent(context, typeof(EvaluationsActivity));
-                            context.StartActivity(intent4);
+                            Intent evaluationsIntent = new Intent(context, typeof(EvaluationsActivity));
+                            context.StartActivity(evaluationsIntent);
                             break;
 
                         case 5:
@@ -125,72 +125,72 @@ namespace Zallabex.Droid
                             {
                                 context.Finish();
                             }
-                            Intent intent5 = new Intent(context, typeof(ProgramActionsActivity));
-                            context.StartActivity(intent5);
+                            Intent programIntent = new Intent(context, typeof(ProgramActionsActivity));
+                            context.StartActivity(programIntent);
                             break;
                         case 6:
                             if (context.Title != "MainMenuActivity")
                             {
                                 context.Finish();
                             }
-                            Intent intent6 = new Intent(context, typeof(PrivacyNoticeViewActivity));
-                            context.StartActivity(intent6);
+                            Intent privacyIntent = new Intent(context, typeof(PrivacyNoticeViewActivity));
+                            context.StartActivity(privacyIntent);
                             break;
                         case 7:
                             if (context.Title != "MainMenuActivity")
                             {
                                 context.Finish();
                             }
-                            Intent intent7 = new Intent(context, typeof(ContactUsLayoutActivity));
-                            context.StartActivity(intent7);
+                            Intent contactIntent = new Intent(context, typeof(ContactUsLayoutActivity));
+                            context.StartActivity(contactIntent);
                             break;
                         case 8:
                             if (context.Title != "MainMenuActivity")
                             {
                                 context.Finish();
                             }
-                            Intent intent8 = new Intent(context, typeof(HelpActivity));
-                            context.StartActivity(intent8);
+                            Intent helpIntent = new Intent(context, typeof(HelpActivity));
+                            context.StartActivity(helpIntent);
                             break;
                         case 9:
                             if (context.Title != "MainMenuActivity")
                             {
                                 context.Finish();
                             }
-                            Intent intent9 = new Intent(context, typeof(TermsConditionsActivity));
-                            context.StartActivity(intent9);
+                            Intent termsIntent = new Intent(context, typeof(TermsConditionsActivity));
+                            context.StartActivity(termsIntent);
                             break;
                         case 10:
                             if (context.Title != "MainMenuActivity")
                             {
                                 context.Finish();
                             }
-                            Intent intent10 = new Intent(context, typeof(MemoriesLayoutActivity));
-                            context.StartActivity(intent10);
+                            Intent memoriesIntent = new Intent(context, typeof(MemoriesLayoutActivity));
+                            context.StartActivity(memoriesIntent);
                             break;
                         case 11:
                             if (context.Title != "MainMenuActivity")
                             {
                                 context.Finish();
                             }
-                            Intent intent11 = new Intent(context, typeof(CheckInListActivity));
-                            context.StartActivity(intent11);
+                            Intent checkInIntent = new Intent(context, typeof(CheckInListActivity));
+                            context.StartActivity(checkInIntent);
                             break;
                         case 12:
                             if (context.Title != "MainMenuActivity")
                             {
                                 context.Finish();
                             }
-                            Intent intent12 = new Intent(context, typeof(AboutViewActivity));
-                            context.StartActivity(intent12);
+                            Intent aboutIntent = new Intent(context, typeof(AboutViewActivity));
+                            context.StartActivity(aboutIntent);
                             break;
                         case 13:
                             if (context.Title != "MainMenuActivity")
                             {
                                 context.Finish();
                             }
-                            Intent intent13 = new Intent(context, typeof(PollViewController));
-                            context.StartActivity(intent13);
+                            Intent pollsIntent = new Intent(context, typeof(PollViewController));
+                            context.StartActivity(pollsIntent);
                             break;
                         // Any position outside 0 to 13 only dismisses the dialog.
                         default:
@@ -204,9 +204,9 @@ namespace Zallabex.Droid
                         case 0:
                             if (context.Title != "MainMenuActivity")
                             {
-                                Intent i = new Intent(context, typeof(MainMenuViewActivity));
-                                i.AddFlags(ActivityFlags.ClearTop);
-                                context.StartActivity(i);
+                                Intent mainMenuIntent = new Intent(context, typeof(MainMenuViewActivity));
+                                mainMenuIntent.AddFlags(ActivityFlags.ClearTop);
+                                context.StartActivity(mainMenuIntent);
                             }
                             break;
                         case 1:
@@ -214,96 +214,96 @@ namespace Zallabex.Droid
                             {
                                 context.Finish();
                             }
-                            Intent intent = new Intent(context, typeof(ProfileActivity));
-                            context.StartActivity(intent);
+                            Intent profileIntent = new Intent(context, typeof(ProfileActivity));
+                            context.StartActivity(profileIntent);
                             break;
                         case 2:
                             if (context.Title != "MainMenuActivity")
                             {
                                 context.Finish();
                             }
-                            Intent intent2 = new Intent(context, typeof(NetworkingActivity));
-                            context.StartActivity(intent2);
+                            Intent networkingIntent = new Intent(context, typeof(NetworkingActivity));
+                            context.StartActivity(networkingIntent);
                             break;
                         case 3:
                             if (context.Title != "MainMenuActivity")
                             {
                                 context.Finish();
                             }
-                            Intent intent3 = new Intent(context, typeof(MapViewActivity));
-                            context.StartActivity(intent3);
+                            Intent mapIntent = new Intent(context, typeof(MapViewActivity));
+                            context.StartActivity(mapIntent);
                             break;
                         case 4:
                             if (context.Title != "MainMenuActivity")
                             {
                                 context.Finish();
                             }
-                            Intent intent4 = new Intent(context, typeof(EvaluationsActivity));
-                            context.StartActivity(intent4);
+                            Intent evaluationsIntent = new Intent(context, typeof(EvaluationsActivity));
+                            context.StartActivity(evaluationsIntent);
                             break;
                         case 5:
                             if (context.Title != "MainMenuActivity")
                             {
                                 context.Finish();
                             }
-                            Intent intent5 = new Intent(context, typeof(ProgramActionsActivity));
-                            context.StartActivity(intent5);
+                            Intent programIntent = new Intent(context, typeof(ProgramActionsActivity));
+                            context.StartActivity(programIntent);
                             break;
                         case 6:
                             if (context.Title != "MainMenuActivity")
                             {
                                 context.Finish();
                             }
-                            Intent intent6 = new Intent(context, typeof(PrivacyNoticeViewActivity));
-                            context.StartActivity(intent6);
+                            Intent privacyIntent = new Intent(context, typeof(PrivacyNoticeViewActivity));
+                            context.StartActivity(privacyIntent);
                             break;
                         case 7:
                             if (context.Title != "MainMenuActivity")
                             {
                                 context.Finish();
                             }
-                            Intent intent7 = new Intent(context, typeof(ContactUsLayoutActivity));
-                            context.StartActivity(intent7);
+                            Intent contactIntent = new Intent(context, typeof(ContactUsLayoutActivity));
+                            context.StartActivity(contactIntent);
                             break;
                         case 8:
                             if (context.Title != "MainMenuActivity")
                             {
                                 context.Finish();
                             }
-                            Intent intent8 = new Intent(context, typeof(HelpActivity));
-                            context.StartActivity(intent8);
+                            Intent helpIntent = new Intent(context, typeof(HelpActivity));
+                            context.StartActivity(helpIntent);
                             break;
                         case 9:
                             if (context.Title != "MainMenuActivity")
                             {
                                 context.Finish();
                             }
-                            Intent intent9 = new Intent(context, typeof(TermsConditionsActivity));
-                            context.StartActivity(intent9);
+                            Intent termsIntent = new Intent(context, typeof(TermsConditionsActivity));
+                            context.StartActivity(termsIntent);
                             break;
                         case 10:
                             if (context.Title != "MainMenuActivity")
                             {
                                 context.Finish();
                             }
-                            Intent intent10 = new Intent(context, typeof(MemoriesLayoutActivity));
-                            context.StartActivity(intent10);
+                            Intent memoriesIntent = new Intent(context, typeof(MemoriesLayoutActivity));
+                            context.StartActivity(memoriesIntent);
                             break;
                         case 11:
                             if (context.Title != "MainMenuActivity")
                             {
                                 context.Finish();
                             }
-                            Intent intent11 = new Intent(context, typeof(CheckInListActivity));
-                            context.StartActivity(intent11);
+                            Intent checkInIntent = new Intent(context, typeof(CheckInListActivity));
+                            context.StartActivity(checkInIntent);
                             break;
                         case 12:
                             if (context.Title != "MainMenuActivity")
                             {
                                 context.Finish();
                             }
-                            Intent intent12 = new Intent(context, typeof(AboutViewActivity));
-                            context.StartActivity(intent12);
+                            Intent aboutIntent = new Intent(context, typeof(AboutViewActivity));
+                            context.StartActivity(aboutIntent);
                             break;
                         default:
                             break;
