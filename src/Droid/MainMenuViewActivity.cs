@@ -199,8 +199,8 @@ namespace Zallabex.Droid
 				viewEventsBtn
 					.Click += delegate
 					{
-						Intent evtsActivity = new Intent(this, typeof(EventsActivity));
-						StartActivity(evtsActivity);
+						Intent eventsActivity = new Intent(this, typeof(EventsActivity));
+						StartActivity(eventsActivity);
 					};
 			});
 		}

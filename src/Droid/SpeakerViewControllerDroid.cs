@@ -135,8 +135,8 @@ namespace Zallabex.Droid
             // Rebuilds the key array on every call; groupPosition must be below the key count.
             heading.Text = model.speakerGroups.Keys.ToArray<string>()[groupPosition];
 
-            var theLabel = view.FindViewById<LinearLayout>(Resource.Id.speaker_header_LinearLayout);
-            theLabel.SetBackgroundColor(Zallabex.Colors.mainColor());
+            var headerLayout = view.FindViewById<LinearLayout>(Resource.Id.speaker_header_LinearLayout);
+            headerLayout.SetBackgroundColor(Zallabex.Colors.mainColor());
 
             return view;
         }
