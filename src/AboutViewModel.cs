@@ -116,7 +116,7 @@ namespace Zallabex
 		}
 
 		public bool updateSponsorData(){
-			IXWSDataAccess.sharedInstance().syncronizeEntity( typeof(SSponsor), "sponsor", true);
+			IXWSDataAccess.sharedInstance().synchronizeEntity( typeof(SSponsor), "sponsor", true);
 			return true;
 		}
 	}

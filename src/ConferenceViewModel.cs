@@ -165,8 +165,8 @@ namespace Zallabex
 		/// failures inside the sync are not surfaced here.
 		/// </summary>
 		public bool updateConferenceData(){
-			IXWSDataAccess.sharedInstance ().syncronizeEntity (typeof(SConference), "conference", true);
-			IXWSDataAccess.sharedInstance ().syncronizeEntity (typeof(SSpeakerConference), "speaker_conference",true);
+			IXWSDataAccess.sharedInstance ().synchronizeEntity (typeof(SConference), "conference", true);
+			IXWSDataAccess.sharedInstance ().synchronizeEntity (typeof(SSpeakerConference), "speaker_conference",true);
 			return true;
 		}
 

@@ -39,7 +39,7 @@ namespace Zallabex
 		}
 
 		public bool updateEventData(){
-			IXWSDataAccess.sharedInstance().syncronizeEntity( typeof(SEvent), "event", true);
+			IXWSDataAccess.sharedInstance().synchronizeEntity( typeof(SEvent), "event", true);
 			return true;
 		}
 	}

@@ -65,7 +65,7 @@ namespace Zallabex
 
                 instance.loadMetadata();
 
-                instance.syncronizeEventsCatalog();
+                instance.synchronizeEventsCatalog();
             }
             return instance;
 
@@ -122,7 +122,7 @@ namespace Zallabex
 
                 SUser.processFromServer(userRow["info"]);
                 loadMetadata();
-                syncronizeUsersCatalog();
+                synchronizeUsersCatalog();
             }
         }
 
@@ -178,11 +178,11 @@ namespace Zallabex
             }
         }
 
-        public void syncronizeEventsCatalog()
+        public void synchronizeEventsCatalog()
         {
             Thread trd = new Thread(() => 
             {
-               syncronizeThreadedEventsCatalog(false);
+               synchronizeThreadedEventsCatalog(false);
             });
             trd.Start();
         }
@@ -190,10 +190,10 @@ namespace Zallabex
         /// <summary>
         /// cleanDB is accepted but the sync always runs with false.
         /// </summary>
-        void syncronizeThreadedEventsCatalog(bool cleanDB)
+        void synchronizeThreadedEventsCatalog(bool cleanDB)
         {
             try{
-                syncronizeEntity(typeof(SEvent),"event",false);
+                synchronizeEntity(typeof(SEvent),"event",false);
                 CTKernel.postNotification(NOTIFICATION_SYNC_EVENTS_FINISHED);
             } catch(System.Exception ex){
                 System.Console.WriteLine(string.Format("Exception occurred{0} {1}",ex.Message,ex.InnerException));
@@ -212,7 +212,7 @@ namespace Zallabex
 
             if(IXWSDataAccess.eventID != null)
             {
-                syncronizeEventCatalog();
+                synchronizeEventCatalog();
             }
         }
 
@@ -226,11 +226,11 @@ namespace Zallabex
             return IXSQLDataAccess.sharedInstance().getObjectAt<SChat>(chatID);
         }
 
-        public void syncronizeEventCatalog()
+        public void synchronizeEventCatalog()
         {
             Thread trd = new Thread(() => 
             {
-                syncronizeThreadedEventCatalog();
+                synchronizeThreadedEventCatalog();
             });
             trd.Start();
         }
@@ -240,33 +240,33 @@ namespace Zallabex
         /// before the speaker_conference links. A failure stops the remaining catalogs, yet user
         /// sync still runs for a logged-in session.
         /// </summary>
-        void syncronizeThreadedEventCatalog()
+        void synchronizeThreadedEventCatalog()
         {
             try{
-                syncronizeEntity(typeof(SConference),"conference",false);
-                syncronizeEntity(typeof(SConferenceKind),"conference_kind",false);
-                syncronizeEntity(typeof(SSpeaker),"speaker",false);
-                syncronizeEntity(typeof(SSector),"sector",false);
-                syncronizeEntity(typeof(SSponsor),"sponsor",false);
-                syncronizeEntity(typeof(SPoll),"poll",false);
-                syncronizeEntity(typeof(SPollQuestion),"poll_question",false);
-                syncronizeEntity(typeof(SEventTier),"event_tier",false);
-                syncronizeEntity(typeof(SPaymentMethod),"payment_method",false);
-                syncronizeEntity(typeof(SEventGallery),"event_gallery",false);
-                syncronizeEntity(typeof(SEventGalleryImage),"event_gallery_image",false);
-                syncronizeEntity(typeof(SBlog),"blog",false);
-                syncronizeEntity(typeof(SSpeakerConference),"speaker_conference",false);
-                syncronizeEntity(typeof(SMedia),"media",false);
+                synchronizeEntity(typeof(SConference),"conference",false);
+                synchronizeEntity(typeof(SConferenceKind),"conference_kind",false);
+                synchronizeEntity(typeof(SSpeaker),"speaker",false);
+                synchronizeEntity(typeof(SSector),"sector",false);
+                synchronizeEntity(typeof(SSponsor),"sponsor",false);
+                synchronizeEntity(typeof(SPoll),"poll",false);
+                synchronizeEntity(typeof(SPollQuestion),"poll_question",false);
+                synchronizeEntity(typeof(SEventTier),"event_tier",false);
+                synchronizeEntity(typeof(SPaymentMethod),"payment_method",false);
+                synchronizeEntity(typeof(SEventGallery),"event_gallery",false);
+                synchronizeEntity(typeof(SEventGalleryImage),"event_gallery_image",false);
+                synchronizeEntity(typeof(SBlog),"blog",false);
+                synchronizeEntity(typeof(SSpeakerConference),"speaker_conference",false);
+                synchronizeEntity(typeof(SMedia),"media",false);
                     
             CTKernel.postNotification(NOTIFICATION_SYNC_EVENT_FINISHED);
             }
             catch(System.Exception ex){
-                System.Console.WriteLine(string.Format("Exception occurred(syncronizeThreadedEventCatalog) {0} {1}",ex.Message,ex.InnerException));
+                System.Console.WriteLine(string.Format("Exception occurred(synchronizeThreadedEventCatalog) {0} {1}",ex.Message,ex.InnerException));
             }
 
             if(apiKey != null)
             {
-                syncronizeThreadedUsers();
+                synchronizeThreadedUsers();
             }
         }
 
@@ -279,7 +279,7 @@ namespace Zallabex
         /// under the event it fetched.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
-        public void syncronizeEntity(Type entity, String table, bool cleanDB)
+        public void synchronizeEntity(Type entity, String table, bool cleanDB)
         {
             try
             {
@@ -287,10 +287,10 @@ namespace Zallabex
                 if(cleanDB)
                 {
                     IXSQLDataAccess.sharedInstance().cleanEntity(entity);
-                    setLastSyncronizationDate(table, syncEventID, null);
+                    setLastSynchronizationDate(table, syncEventID, null);
                 }
 
-                String last_update = getLastSyncronizationDate(table, syncEventID);
+                String last_update = getLastSynchronizationDate(table, syncEventID);
                 // Local time is used here, while the fallback date is UTC, so the two stored
                 // formats may differ in offset.
                 string requestSyncDate = CTKernel.stringFromTimestamp(DateTime.Now);
@@ -342,7 +342,7 @@ namespace Zallabex
                     }
                     // The date advances only when "response" is present, so a failed request
                     // refetches from the old date next time.
-                    setLastSyncronizationDate(table, syncEventID, requestSyncDate);
+                    setLastSynchronizationDate(table, syncEventID, requestSyncDate);
                 }
             }
             catch(Exception ex)
@@ -351,7 +351,7 @@ namespace Zallabex
             }
         }
 
-        string getLastSyncronizationDate(String table, String syncEventID)
+        string getLastSynchronizationDate(String table, String syncEventID)
         {
             object date;
 
@@ -375,7 +375,7 @@ namespace Zallabex
                 return date.ToString();
         }
 
-        void setLastSyncronizationDate(String table, String syncEventID, String requestSyncDate)
+        void setLastSynchronizationDate(String table, String syncEventID, String requestSyncDate)
         {
             // A null date resets the table to the full-sync baseline; cleanDB uses this.
             if(requestSyncDate == null)
@@ -392,28 +392,28 @@ namespace Zallabex
         }
 
 
-        public void syncronizeUsersCatalog()
+        public void synchronizeUsersCatalog()
         {
-            System.Console.WriteLine("syncronizeUsersCatalog");
+            System.Console.WriteLine("synchronizeUsersCatalog");
 
             Thread trd = new Thread(() => 
             {
-                syncronizeThreadedUsers();
+                synchronizeThreadedUsers();
             });
             trd.Start();
         }
 
-        void syncronizeThreadedUsers()
+        void synchronizeThreadedUsers()
         {
             try {
-                syncronizeEntity(typeof(SUser), "user", false);
-                syncronizeEntity(typeof(SUserEvent), "user_event",false);
+                synchronizeEntity(typeof(SUser), "user", false);
+                synchronizeEntity(typeof(SUserEvent), "user_event",false);
             } catch (System.Exception ex) {
-                System.Console.WriteLine(string.Format("Exception occurred(syncronizeThreadedUsers) {0} {1}", ex.Message, ex.InnerException));
+                System.Console.WriteLine(string.Format("Exception occurred(synchronizeThreadedUsers) {0} {1}", ex.Message, ex.InnerException));
             }
         }
 
-        string getLastSyncronizationUsersDate()
+        string getLastSynchronizationUsersDate()
         {
             object date = CTKernel.getDefaults(LAST_UPDATE_USERS_KEY+"_"+eventID,false);
 

@@ -39,7 +39,7 @@ namespace Zallabex
         /// </summary>
         public bool updateMediaData()
         {
-            IXWSDataAccess.sharedInstance().syncronizeEntity(typeof(SMedia), "media", true);
+            IXWSDataAccess.sharedInstance().synchronizeEntity(typeof(SMedia), "media", true);
             return true;
         }
     }

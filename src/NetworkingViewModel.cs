@@ -156,7 +156,7 @@ namespace Zallabex
 
 		public void threadedListChatUsers(){
 			new System.Threading.Thread (new System.Threading.ThreadStart (() => {
-				IXWSDataAccess.sharedInstance ().syncronizeEntity (typeof(SChat), "chat", false);
+				IXWSDataAccess.sharedInstance ().synchronizeEntity (typeof(SChat), "chat", false);
 				this.fetchChatRows ();
 			})).Start();
 		}
@@ -532,9 +532,9 @@ namespace Zallabex
 
 
 		public bool updateNetworkData(){
-			IXWSDataAccess.sharedInstance ().syncronizeEntity (typeof(SUser), "user", true);
-			IXWSDataAccess.sharedInstance ().syncronizeEntity (typeof(SUserEvent), "user_event", true);
-			IXWSDataAccess.sharedInstance ().syncronizeEntity (typeof(SChat), "chat", true);
+			IXWSDataAccess.sharedInstance ().synchronizeEntity (typeof(SUser), "user", true);
+			IXWSDataAccess.sharedInstance ().synchronizeEntity (typeof(SUserEvent), "user_event", true);
+			IXWSDataAccess.sharedInstance ().synchronizeEntity (typeof(SChat), "chat", true);
 			this.fetchChatRows ();
 			return true;
 		}

@@ -227,8 +227,8 @@ namespace Zallabex
         /// </summary>
         public bool updatePollData()
         {
-            IXWSDataAccess.sharedInstance().syncronizeEntity(typeof(SPoll), "poll", true);
-            IXWSDataAccess.sharedInstance().syncronizeEntity(typeof(SPollQuestion), "poll_question", true);
+            IXWSDataAccess.sharedInstance().synchronizeEntity(typeof(SPoll), "poll", true);
+            IXWSDataAccess.sharedInstance().synchronizeEntity(typeof(SPollQuestion), "poll_question", true);
             return true;
         }
     }

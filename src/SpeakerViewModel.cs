@@ -103,7 +103,7 @@ namespace Zallabex
 
 		public Boolean updateSpeakerData()
 		{
-			IXWSDataAccess.sharedInstance().syncronizeEntity(typeof(SSpeaker), "speaker", true);
+			IXWSDataAccess.sharedInstance().synchronizeEntity(typeof(SSpeaker), "speaker", true);
 			return true;
 		}
 

@@ -43,7 +43,7 @@ namespace Zallabex.Droid
 			blogRow = model.getArticleAt (Intent.GetStringExtra ("blog_id"));
 			// An article announced by a push may be newer than the last sync: fetch it first.
 			if (blogRow == null) {
-				IXWSDataAccess.sharedInstance ().syncronizeEntity (typeof (SBlog), "blog", false);
+				IXWSDataAccess.sharedInstance ().synchronizeEntity (typeof (SBlog), "blog", false);
 				blogRow = model.getArticleAt (Intent.GetStringExtra ("blog_id"));
 			}
 			if (blogRow != null) {
