@@ -100,7 +100,7 @@ namespace Zallabex.Droid
                 TextView Time_ = FindViewById<TextView>(Resource.Id.Time);
                 WebView Summary_ = FindViewById<WebView>(Resource.Id.Summary);
                 TextView SummaryTitle = FindViewById<TextView>(Resource.Id.Summary2);
-                CheckBox question = FindViewById<CheckBox>(Resource.Id.Question);
+                CheckBox attendanceCheckBox = FindViewById<CheckBox>(Resource.Id.Question);
                 Button buttonQuestion = FindViewById<Button>(Resource.Id.buttonQuestion);
                 TextView SpeakerTitle = FindViewById<TextView>(Resource.Id.SpeakerTitle);
                 TextView Attendance = FindViewById<TextView>(Resource.Id.Attendance);
@@ -176,7 +176,7 @@ namespace Zallabex.Droid
 
                 if (isAttending)
                 {
-                    question.Checked = true;
+                    attendanceCheckBox.Checked = true;
                     buttonQuestion.Visibility = ViewStates.Visible;
                     Drawable buttonBackground = ResourcesCompat.GetDrawable(buttonQuestion.Resources, Resource.Drawable.green_parrallelogram, null);
                     buttonBackground.SetColorFilter(Colors.mainColor(), PorterDuff.Mode.SrcAtop);
@@ -220,19 +220,19 @@ namespace Zallabex.Droid
                 {
                     buttonQuestion.Visibility = ViewStates.Gone;
                     buttonQuestion.Enabled = false;
-                    question.Checked = false;
+                    attendanceCheckBox.Checked = false;
                 }
                 else if (isAttending && conferenceRow.asked_question == 1)
                 {
                     buttonQuestion.Enabled = false;
                     buttonQuestion.Visibility = ViewStates.Visible;
                     buttonQuestion.SetTextColor(Color.ParseColor("#88898d"));
-                    question.Checked = true;
+                    attendanceCheckBox.Checked = true;
                 }
                 else if (isAttending && conferenceRow.asked_question != 1)
                 {
 
-                    question.Checked = true;
+                    attendanceCheckBox.Checked = true;
                     if (DateTime.Now >= conferenceRow.start_time && DateTime.Now <= conferenceRow.end_time)
                     {
                         buttonQuestion.Visibility = ViewStates.Visible;
@@ -246,7 +246,7 @@ namespace Zallabex.Droid
                         buttonQuestion.SetTextColor(Color.ParseColor("#88898d"));
                     }
                 }
-                question.Click += (o, e) =>
+                attendanceCheckBox.Click += (o, e) =>
                 {
                     // Without a signed-in event status the tap opens login with "id_pant" "4" and
                     // undoes the check.
@@ -255,11 +255,11 @@ namespace Zallabex.Droid
                         Intent intent = new Intent(this, typeof(LoginActivity));
                         intent.PutExtra("id_pant", "4");
                         this.StartActivity(intent);
-                        question.Checked = false;
+                        attendanceCheckBox.Checked = false;
                     }
                     else
                     {
-                        if (question.Checked)
+                        if (attendanceCheckBox.Checked)
                         {
                             AlertDialog.Builder alert = new AlertDialog.Builder(this);
                             // Not cancelable, so the checkbox is always settled by Accept or
@@ -272,7 +272,7 @@ namespace Zallabex.Droid
                                 // the button.
                                 if (model.newConferenceAttendant(conferenceID))
                                 {
-                                    question.Checked = true;
+                                    attendanceCheckBox.Checked = true;
                                     buttonQuestion.Visibility = ViewStates.Visible;
                                     Drawable buttonBackground = ResourcesCompat.GetDrawable(buttonQuestion.Resources, Resource.Drawable.green_parrallelogram, null);
                                     buttonBackground.SetColorFilter(Colors.mainColor(), PorterDuff.Mode.SrcAtop);
@@ -287,12 +287,12 @@ namespace Zallabex.Droid
                             });
                             alert.SetNegativeButton("Cancelar", (sender_, args) =>
                             {
-                                question.Checked = false;
+                                attendanceCheckBox.Checked = false;
                                 buttonQuestion.Visibility = ViewStates.Invisible;
                             });
 
-                            Dialog dlg = alert.Create();
-                            dlg.Show();
+                            Dialog dialog = alert.Create();
+                            dialog.Show();
                         }
                         else
                         {

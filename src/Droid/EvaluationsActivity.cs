@@ -106,9 +106,9 @@ namespace Zallabex.Droid
                 model.listConferenceAtDate(DateTime.Now.ToString("yyyy-MM-dd"));
                 listAdapter = new EvaluationAdapter(this);
                 listAdapter.model = model;
-                ListView ListViewConference = (ListView)FindViewById(Resource.Id.conferenceEvaluationsList);
-                ListViewConference.Adapter = listAdapter;
-                ListViewConference.ItemClick += ConferencesEvaluationList_ItemClick;
+                ListView conferenceListView = (ListView)FindViewById(Resource.Id.conferenceEvaluationsList);
+                conferenceListView.Adapter = listAdapter;
+                conferenceListView.ItemClick += ConferencesEvaluationList_ItemClick;
             }
 
             Button btnEvaluationQuestions = (Button)FindViewById(Resource.Id.RLbtnEvaluationQuestions);

@@ -33,10 +33,10 @@ namespace Zallabex.Droid
         public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)
         {
             SSponsor sponsor = sponsorsList[position];
-            var item = holder as MainMenuImageHolder;
+            var sponsorHolder = holder as MainMenuImageHolder;
             // Makes one retry 200 ms after a failed load. The sponsor's image_name is turned into
             // a full URL by CTKernel.imageStringURL.
-            ImageService.Instance.LoadUrl(CTKernel.imageStringURL(sponsor.image_name)).Retry(1, 200).Into(item.imageView);
+            ImageService.Instance.LoadUrl(CTKernel.imageStringURL(sponsor.image_name)).Retry(1, 200).Into(sponsorHolder.imageView);
         }
         /// <summary>
         /// Raises nothing when no handler is attached.

@@ -140,8 +140,8 @@ namespace Zallabex.Droid
 					recyclerView.SetAdapter(sponsorAdapter);
 					sponsorAdapter.ItemClick += OnItemClick;
 
-					LinearLayoutManager llm = new LinearLayoutManager(this, LinearLayoutManager.Horizontal, false);
-					recyclerView.SetLayoutManager(llm);
+					LinearLayoutManager layoutManager = new LinearLayoutManager(this, LinearLayoutManager.Horizontal, false);
+					recyclerView.SetLayoutManager(layoutManager);
 
 					// Coming from the event list, the featured sponsor is shown once.
 					if (isFirstTime == 1)
@@ -199,8 +199,8 @@ namespace Zallabex.Droid
 				viewEventsBtn
 					.Click += delegate
 					{
-						Intent eventsActivity = new Intent(this, typeof(EventsActivity));
-						StartActivity(eventsActivity);
+						Intent eventsIntent = new Intent(this, typeof(EventsActivity));
+						StartActivity(eventsIntent);
 					};
 			});
 		}
@@ -259,8 +259,8 @@ namespace Zallabex.Droid
                         default:
                             // The default branch closes this menu and returns to the event list.
                             Finish();
-                            Intent eventsActivity = new Intent(this, typeof(EventsActivity));
-                            StartActivity(eventsActivity);
+                            Intent eventsIntent = new Intent(this, typeof(EventsActivity));
+                            StartActivity(eventsIntent);
                             break;
                     }
                 }
@@ -292,8 +292,8 @@ namespace Zallabex.Droid
                             break;
                         default:
                             Finish();
-                            Intent eventsActivity = new Intent(this, typeof(EventsActivity));
-                            StartActivity(eventsActivity);
+                            Intent eventsIntent = new Intent(this, typeof(EventsActivity));
+                            StartActivity(eventsIntent);
                             break;
                     }
                 }
@@ -307,8 +307,8 @@ namespace Zallabex.Droid
 			// After the base back handling, the event list is opened instead of returning to the
 			// previous screen.
 			Finish();
-			Intent eventsActivity = new Intent(this, typeof(EventsActivity));
-			StartActivity(eventsActivity);
+			Intent eventsIntent = new Intent(this, typeof(EventsActivity));
+			StartActivity(eventsIntent);
 		}
 	}
 }

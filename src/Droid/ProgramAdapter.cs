@@ -158,8 +158,8 @@ namespace Zallabex.Droid
             var heading = view.FindViewById<TextView>(Resource.Id.speaker_header_TextView);
             heading.Text = model.conferenceGroups.Keys.ToArray<string>()[groupPosition];
 
-            var label = view.FindViewById<LinearLayout>(Resource.Id.program_header_linear);
-            label.SetBackgroundColor(Zallabex.Colors.mainColor());
+            var headerLayout = view.FindViewById<LinearLayout>(Resource.Id.program_header_linear);
+            headerLayout.SetBackgroundColor(Zallabex.Colors.mainColor());
 
 
             return view;

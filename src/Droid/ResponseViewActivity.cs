@@ -38,18 +38,18 @@ namespace Zallabex.Droid
             var title = this.FindViewById<TextView>(Resource.Id.txtTitle);
             var txtMessage = this.FindViewById<TextView>(Resource.Id.content);
             var icon = this.FindViewById<ImageView>(Resource.Id.icon);
-            var btn = this.FindViewById<Button>(Resource.Id.botonAceptar);
+            var btnAccept = this.FindViewById<Button>(Resource.Id.botonAceptar);
 
             title.SetTextColor(Colors.mainColor());
 
             // The shared button drawable is tinted with the main colour via SrcAtop, keeping its
             // shape.
-            Drawable buttonDrawable = ResourcesCompat.GetDrawable(btn.Resources, Resource.Drawable.button, null);
+            Drawable buttonDrawable = ResourcesCompat.GetDrawable(btnAccept.Resources, Resource.Drawable.button, null);
             buttonDrawable.SetColorFilter(Colors.mainColor(), PorterDuff.Mode.SrcAtop);
-            btn.SetBackgroundDrawable(buttonDrawable);
+            btnAccept.SetBackgroundDrawable(buttonDrawable);
 
             // The button only finishes this screen; the intent built here is never started.
-            btn.Click += (object sender, EventArgs e) =>
+            btnAccept.Click += (object sender, EventArgs e) =>
             {
                 // create new intent
                 Intent intent = new Intent(this, typeof(ResponseViewActivity));

@@ -30,7 +30,7 @@ namespace Zallabex.Droid
         private string conferenceID = "";
         private List<SConference> conferenceRows;
 
-        private string[] conferenceList;
+        private string[] conferenceIds;
 
         // Instancias del Listview
         ListView lvConferences;
@@ -88,13 +88,13 @@ namespace Zallabex.Droid
             RunOnUiThread(() => {
 
                 // The parallel arrays share one index, cuantos, so row n of the list and
-                // conferenceList[n] describe the same conference.
+                // conferenceIds[n] describe the same conference.
                 string[] eventosActividad = new string[conferenceRows.Count];
                 string[] eventosTitulo = new string[conferenceRows.Count];
                 string[] eventosFecha = new string[conferenceRows.Count];
                 string[] eventosHora = new string[conferenceRows.Count];
                 string[] eventosSede = new string[conferenceRows.Count];
-                conferenceList = new string[conferenceRows.Count];
+                conferenceIds = new string[conferenceRows.Count];
                 int cuantos = 0;
                 foreach (SConference conference in conferenceRows.ToArray())
                 {
@@ -108,7 +108,7 @@ namespace Zallabex.Droid
                     eventosFecha[cuantos] = fecha;
                     eventosHora[cuantos] = hora;
                     eventosSede[cuantos] = conference.place;
-                    conferenceList[cuantos] = conference.id.ToString();
+                    conferenceIds[cuantos] = conference.id.ToString();
                     cuantos = cuantos + 1;
                 }
 
@@ -129,7 +129,7 @@ namespace Zallabex.Droid
                 lvConferences.ItemClick += (sender, e) =>
                 {
                     // Abre el siguiente activity, mediante un metodo  
-                    openCalendarInfo(conferenceList[e.Position-1]);
+                    openCalendarInfo(conferenceIds[e.Position-1]);
                 };
 
 

@@ -13,7 +13,7 @@ namespace Zallabex.Droid
     public class SpeakerLayoutActions : Activity
     {
         SpeakerViewModel model = new SpeakerViewModel();
-        int id;
+        int sectorId;
         SpeakerViewControllerDroid listAdapter;
         ExpandableListView expListView;
         TextView message;
@@ -26,8 +26,8 @@ namespace Zallabex.Droid
             this.speakerSwipeRefreshLayout = (Android.Support.V4.Widget.SwipeRefreshLayout)this.FindViewById(Resource.Id.speakerListRefresh);
             // -1 when the caller passed no sector; it is still handed to the model and on to the
             // speaker detail screen.
-            id = Intent.GetIntExtra("id_sector", -1);
-            loadListSpeakers(id);
+            sectorId = Intent.GetIntExtra("id_sector", -1);
+            loadListSpeakers(sectorId);
             FindViewById<RelativeLayout>(Resource.Id.menuBar).SetBackgroundColor(Colors.mainColor());
             FindViewById<ImageButton>(Resource.Id.bttnMenuBar).Click += delegate {
                 LateralMenu.sharedInstance().openDialog(this);
@@ -37,7 +37,7 @@ namespace Zallabex.Droid
             this.speakerSwipeRefreshLayout.Refresh += delegate {
                 if (model.updateSpeakerData())
                 {
-                    loadListSpeakers(id);
+                    loadListSpeakers(sectorId);
                 }
                 this.speakerSwipeRefreshLayout.Refreshing = false;
             };
@@ -77,7 +77,7 @@ namespace Zallabex.Droid
             // Group and child positions index straight into the model's groups, so the adapter
             // must list them in the same order.
             SSpeaker speaker = model.getGroupAtSection(e.GroupPosition)[e.ChildPosition];
-            openSpeakerInfo(speaker.id, this.id);
+            openSpeakerInfo(speaker.id, this.sectorId);
         }
         public override void OnBackPressed()
         {

@@ -21,7 +21,7 @@ namespace Zallabex.Droid
 		AboutViewModel model = new AboutViewModel();
 		TextView titleText,sponsorKindText;
 		ImageViewAsync sponsorImage;
-		WebView descriptionText;
+		WebView descriptionWebView;
 		Button webButton,webTransparentButton;
 
 		string sponsorID;
@@ -34,7 +34,7 @@ namespace Zallabex.Droid
 			SetContentView (Resource.Layout.SponsorDetailView);
 			titleText = FindViewById<TextView> (Resource.Id.title_text);
 			sponsorImage = FindViewById<ImageViewAsync> (Resource.Id.sponsorImageView);
-			descriptionText = FindViewById<WebView>(Resource.Id.textViewFromWebView);
+			descriptionWebView = FindViewById<WebView>(Resource.Id.textViewFromWebView);
 			webButton = FindViewById<Button> (Resource.Id.buttonToSponsorWeb);
 			sponsorKindText = FindViewById<TextView> (Resource.Id.titleType);
 			webTransparentButton = FindViewById<Button> (Resource.Id.buttonTransparent);
@@ -62,7 +62,7 @@ namespace Zallabex.Droid
 					// The description is inserted into HTML as is, so any markup in it is
 					// rendered.
 					string htmlText = "<html><body style='text-align:justify; color:#65686D'>" + sponsorRow.description +"</body></html>";
-					descriptionText.LoadData (htmlText, "text/html", "utf-8");
+					descriptionWebView.LoadData (htmlText, "text/html", "utf-8");
 					webButton.Click += WebButton_Click;
 					// Both the visible and the transparent button open the same link.
 					webTransparentButton.Click += WebButton_Click;

@@ -84,7 +84,7 @@ namespace Zallabex.Droid
             TextView welcomeTv = view.FindViewById<TextView>(Resource.Id.aboutWelcome);
             ImageViewAsync HeadImage = view.FindViewById<ImageViewAsync>(Resource.Id.aboutHeadImg);
             Button fbButton = view.FindViewById<Button>(Resource.Id.aboutFbBtn);
-            Button linkinButton = view.FindViewById<Button>(Resource.Id.aboutLinkinBtn);
+            Button linkedInButton = view.FindViewById<Button>(Resource.Id.aboutLinkinBtn);
             Button xButton = view.FindViewById<Button>(Resource.Id.aboutXBtn);
             Button webButton = view.FindViewById<Button>(Resource.Id.aboutWebBtn);
             TextView aboutText = view.FindViewById<TextView>(Resource.Id.aboutText);
@@ -126,7 +126,7 @@ namespace Zallabex.Droid
                 }
             };
 
-            linkinButton.Click += (a, c) =>
+            linkedInButton.Click += (a, c) =>
             {
                 if (this.eventRow.contact_linkedin != null && this.eventRow.contact_linkedin != "" && this.eventRow.contact_linkedin.StartsWith("http", StringComparison.Ordinal))
                 {
@@ -175,7 +175,7 @@ namespace Zallabex.Droid
             if (sponsorsList.Count > 0)
             {
                 SSponsor sponsorRow;
-                int minValue = sponsorsList[0].priority;
+                int minPriority = sponsorsList[0].priority;
                 // Reset on every load so an index from an earlier, longer list is not reused.
                 bannerIndex = 0;
                 // Linear scan for the lowest priority value. Ties keep the earliest index because
@@ -183,9 +183,9 @@ namespace Zallabex.Droid
                 // index 1.
                 for (int i = 1; i < sponsorsList.Count; i++)
                 {
-                    if (sponsorsList[i].priority < minValue)
+                    if (sponsorsList[i].priority < minPriority)
                     {
-                        minValue = sponsorsList[i].priority;
+                        minPriority = sponsorsList[i].priority;
                         bannerIndex = i;
                     }
                 }
