@@ -134,15 +134,12 @@ namespace Zallabex.Droid
         /// </summary>
         public void LoadData()
         {
-            EventAdapter eventsAdapter;
             for (int i = 0; i < model.eventRows.Count; i++)
             {
-                SEvent eventRow = model.eventRows[i];
-                this.events.Add(eventRow);
+                this.events.Add(model.eventRows[i]);
             }
             var listView = FindViewById<ListView>(Resource.Id.eventlistview);
-            eventsAdapter = new EventAdapter(this, events);
-            listView.Adapter = eventsAdapter;
+            listView.Adapter = new EventAdapter(this, events);
             // Unsubscribing first keeps one handler when a refresh loads the list again.
             listView.ItemClick -= eventsList_ItemClick;
             listView.ItemClick += eventsList_ItemClick;

@@ -26,8 +26,7 @@ namespace Zallabex.Droid
 
         public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)
         {
-            int cellLayout = Resource.Layout.LateralMenuDialogSponsorsLayout;
-            return new MainMenuImageHolder(LayoutInflater.From(parent.Context).Inflate(cellLayout, parent, false), OnClick);
+            return new MainMenuImageHolder(LayoutInflater.From(parent.Context).Inflate(Resource.Layout.LateralMenuDialogSponsorsLayout, parent, false), OnClick);
         }
 
         public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)

@@ -181,8 +181,7 @@ namespace Zallabex.Droid
                     mainMenuData.Add("Video");
                 }
 
-				MainMenuItemAdapter adapter = new MainMenuItemAdapter(this, mainMenuData);
-				menuList.Adapter = adapter;
+				menuList.Adapter = new MainMenuItemAdapter(this, mainMenuData);
 				// Each call of loadDatas adds another handler to these views, so calling it twice
 				// would start activities twice per click.
 				menuList.ItemClick += menuListView_ItemClick;
@@ -193,10 +192,9 @@ namespace Zallabex.Droid
 					LateralMenu.sharedInstance().openDialog(this);
 				};
 
-				Button viewEventsBtn = FindViewById<Button>(Resource.Id.btn_home_event_list);
-				viewEventsBtn.SetBackgroundColor(Colors.mainColor());
+				eventsButton.SetBackgroundColor(Colors.mainColor());
 
-				viewEventsBtn
+				eventsButton
 					.Click += delegate
 					{
 						Intent eventsIntent = new Intent(this, typeof(EventsActivity));

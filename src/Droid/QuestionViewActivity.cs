@@ -63,9 +63,7 @@ namespace Zallabex.Droid
                 String message = this.etQuestion.Text;
 
                 // An empty message is still passed on; submitQuestion decides.
-                var result = model.submitQuestion(conferenceRow, message);
-                
-                if (result)
+                if (model.submitQuestion(conferenceRow, message))
                 {
                     Toast.MakeText(this, "Su pregunta ha sido enviada correctamente", ToastLength.Long).Show();
                     // On success goes to the program screen; on failure stays here so the text can
