@@ -13,7 +13,7 @@ namespace Zallabex.Droid
 	{
 		private ViewPager viewPager;
 		/// <summary>
-		/// Order here is page order: index 0 is the image panel, index 1 the video panel, and
+		/// Order here is page order: index 0 is the welcome page, index 1 the sponsors page, and
 		/// OnPageSelected maps dots by these indexes.
 		/// </summary>
 		private int[] layouts = {Resource.Layout.ImageFragmentView,

@@ -122,8 +122,6 @@ namespace Zallabex.Droid
 
             };
 
-            //FINISS TOOLBAR ///////////////////////////////////////////
-
             ImageButton mMenuBtn = (ImageButton)FindViewById(Resource.Id.menu_button);
             mMenuBtn.Click += (object a, EventArgs c) => {
                 LateralMenu.sharedInstance().openDialog(this);
