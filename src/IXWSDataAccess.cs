@@ -164,9 +164,9 @@ namespace Zallabex
                     }
                 );
 
-                JsonValue row = postJSONRequest("api/notifications/add_device", parameters);
+                JsonValue response = postJSONRequest("api/notifications/add_device", parameters);
 
-                if(row == null)
+                if(response == null)
                 {
                     System.Console.WriteLine("Error registering push token");
                     return;
@@ -330,11 +330,11 @@ namespace Zallabex
                     break;
                 }
 
-                JsonValue row = postJSONRequest(path,parameters);
+                JsonValue response = postJSONRequest(path,parameters);
 
-                if (row != null && row.ContainsKey("response"))
+                if (response != null && response.ContainsKey("response"))
                 {
-                    foreach (JsonValue item in row["response"])
+                    foreach (JsonValue item in response["response"])
                     {
                         // Each entity type needs a public static processFromServer(JsonValue);
                         // without one, GetMethod returns null and the whole batch fails.

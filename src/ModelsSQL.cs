@@ -216,9 +216,9 @@ namespace Zallabex
 		{
 			// The join is keyed on this conference's id, so at most one kind is expected; an empty
 			// result returns "".
-			List<SConferenceKind> kind = IXSQLDataAccess.sharedInstance().getObjects<SConferenceKind>("SELECT * FROM SConferenceKind JOIN SConference ON SConference.kind_id = SConferenceKind.id WHERE SConference.id= ? ", id);
-			if (kind.Count > 0){
-				return kind[0].name;
+			List<SConferenceKind> kinds = IXSQLDataAccess.sharedInstance().getObjects<SConferenceKind>("SELECT * FROM SConferenceKind JOIN SConference ON SConference.kind_id = SConferenceKind.id WHERE SConference.id= ? ", id);
+			if (kinds.Count > 0){
+				return kinds[0].name;
 			}
 			return "";  
 		}	

@@ -98,20 +98,20 @@ namespace Zallabex
 		/// Builds one "?" placeholder per excluded id so the ids are bound as parameters, for
 		/// example three ids give "?, ?, ?". An empty array gives "not in ()".
 		/// </summary>
-		public List<SUser> fetchGroupChatUsers(string[] users){
+		public List<SUser> fetchGroupChatUsers(string[] userIDs){
 			List<string> queryParams = new List<string>{ IXWSDataAccess.eventID ,IXWSDataAccess.sharedInstance().userID };
-			string string_users = "";
-			for (int i = 0; i < users.Length; i++) {
-				if (i == users.Length - 1) {
-					string_users = string_users + "?";
+			string placeholders = "";
+			for (int i = 0; i < userIDs.Length; i++) {
+				if (i == userIDs.Length - 1) {
+					placeholders = placeholders + "?";
 				} else {
-					string_users = string_users + "?, ";
+					placeholders = placeholders + "?, ";
 				}
-				queryParams.Add (users [i]);
+				queryParams.Add (userIDs [i]);
 			}
 
 			return IXSQLDataAccess.sharedInstance ().getObjects<SUser> (
-				"SELECT a.id, a.first_name, a.last_name, a.image_name FROM suser as a LEFT JOIN suserevent as ae ON a.id = ae.user_id WHERE ae.event_id = ? AND a.id != ? AND a.id not in ("+string_users+") ORDER BY a.id ASC",
+				"SELECT a.id, a.first_name, a.last_name, a.image_name FROM suser as a LEFT JOIN suserevent as ae ON a.id = ae.user_id WHERE ae.event_id = ? AND a.id != ? AND a.id not in ("+placeholders+") ORDER BY a.id ASC",
 				queryParams.ToArray ());
 		}
 
@@ -242,13 +242,13 @@ namespace Zallabex
 		/// </summary>
 		public string startChatWithUsers(List<SUser> users, string title, string clientID){
 			try{
-				List<int> usersIDs = new List<int>();
+				List<int> userIDs = new List<int>();
 				foreach(SUser user in users){
-					usersIDs.Add(user.id);
+					userIDs.Add(user.id);
 				}
 
 				Dictionary<string, object> jsonObject = new Dictionary<string, object> {
-					{"users", usersIDs},
+					{"users", userIDs},
 					{"title",title},
 					{"client_id",clientID}
 				};
@@ -388,11 +388,11 @@ namespace Zallabex
 				if (response != null) {
 					if (response.ContainsKey ("result")) {			
 						if (response ["result"] != null) {
-							System.Json.JsonValue res = response["result"];
-							if ((bool)res) {
+							System.Json.JsonValue result = response["result"];
+							if ((bool)result) {
 								IXSQLDataAccess.sharedInstance().deleteObjectAt<SChat>(chatID);
 							}
-							return (bool)res;
+							return (bool)result;
 						}
 					}
 				}
@@ -503,8 +503,8 @@ namespace Zallabex
 			var response = IXWSDataAccess.sharedInstance ().postJSONRequest ("api/chat/update_group/", jsonDataString);
 			if(response != null){
 				if(response.ContainsKey ("result")){
-					bool resultBase = (bool) response ["result"];
-					if (resultBase == true) {
+					bool result = (bool) response ["result"];
+					if (result == true) {
 						localChat.updateFromLocal (groupData);
 						return true;
 					}

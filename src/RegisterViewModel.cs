@@ -109,25 +109,25 @@ namespace Zallabex
 
             string parameters = "{\"metadata\":"+metadata+"}";
 
-            JsonValue row = IXWSDataAccess.sharedInstance().postJSONRequest("api/attendants/add_metadata/", parameters);
+            JsonValue response = IXWSDataAccess.sharedInstance().postJSONRequest("api/attendants/add_metadata/", parameters);
 
-            if(row != null)
+            if(response != null)
             {
                 // If "status" is absent or not numeric this cast throws, and nothing in this
                 // method catches it.
-                if((int)row["status"] == 1)
+                if((int)response["status"] == 1)
                 {
-                    if(row.ContainsKey("event_status"))
+                    if(response.ContainsKey("event_status"))
                     {
                         // Storing the status also reloads the cached login state through
                         // loadMetadata.
-                        IXWSDataAccess.sharedInstance().setLoggedUserStatus((int)row["event_status"]);
+                        IXWSDataAccess.sharedInstance().setLoggedUserStatus((int)response["event_status"]);
                     }
                     return null;
                 }
-                else if(row.ContainsKey("message"))
+                else if(response.ContainsKey("message"))
                 {
-                    return (string)row["message"];
+                    return (string)response["message"];
                 }
             }
             return "Se produjo un error, intente de nuevo";
@@ -147,22 +147,22 @@ namespace Zallabex
                 }
             );
 
-            JsonValue row = IXWSDataAccess.sharedInstance().postJSONRequest("api/payments/complete", parameters);
+            JsonValue response = IXWSDataAccess.sharedInstance().postJSONRequest("api/payments/complete", parameters);
 
-            if(row != null)
+            if(response != null)
             {
-                if(row.ContainsKey("event_status"))
+                if(response.ContainsKey("event_status"))
                 {
-                    IXWSDataAccess.sharedInstance().setLoggedUserStatus((int)row["event_status"]);
+                    IXWSDataAccess.sharedInstance().setLoggedUserStatus((int)response["event_status"]);
                 }
 
-                if((int)row["status"] == 1)
+                if((int)response["status"] == 1)
                 {
                     return null;
                 }
-                else if(row.ContainsKey("message"))
+                else if(response.ContainsKey("message"))
                 {
-                    return (string)row["message"];
+                    return (string)response["message"];
                 }
             }
             return "Error al guardar metadata";
@@ -178,20 +178,20 @@ namespace Zallabex
             string client_id = IXWSDataAccess.clientID;
             string parameters = "{\"username\":" + jsonString(username) + ", \"password\":" + jsonString(password) + ", \"event_id\":" + jsonString(event_id) + ", \"client_id\":" + jsonString(client_id) + ", \"extras\":"+extras+", \"metadata\":"+metadata+"}";
 
-            JsonValue row = IXWSDataAccess.sharedInstance().postJSONRequest("api/login/register/", parameters);
+            JsonValue response = IXWSDataAccess.sharedInstance().postJSONRequest("api/login/register/", parameters);
 
-            if(row != null)
+            if(response != null)
             {
-                if((int)row["status"] == 1)
+                if((int)response["status"] == 1)
                 {
                     // On success the response carries the api_key and user info that persist the
                     // session and start the user sync.
-                    IXWSDataAccess.sharedInstance().loadUserFromserver(row);
+                    IXWSDataAccess.sharedInstance().loadUserFromserver(response);
                     return null;
                 }
-                else if(row.ContainsKey("message"))
+                else if(response.ContainsKey("message"))
                 {
-                    return (string)row["message"];  
+                    return (string)response["message"];  
                 }
             }
 

@@ -35,12 +35,12 @@ namespace Zallabex
 		{
 			speakerGroups = null;
 			speakerGroups = new Dictionary<string, List<SSpeaker>>();
-			var eventID = new String[]{IXWSDataAccess.eventID};
+			var queryParams = new String[]{IXWSDataAccess.eventID};
 			List<SSpeaker> speakerRows;
 
 			if (sector < 0)
 			{
-				speakerRows = IXSQLDataAccess.sharedInstance().getObjects<SSpeaker>("SELECT * FROM SSpeaker WHERE hidden = 0 AND event_id = ? ORDER BY name ASC", eventID);
+				speakerRows = IXSQLDataAccess.sharedInstance().getObjects<SSpeaker>("SELECT * FROM SSpeaker WHERE hidden = 0 AND event_id = ? ORDER BY name ASC", queryParams);
 			}
 			else
 			{
@@ -55,17 +55,17 @@ namespace Zallabex
 					if ((row).name.Length > 1){
 						var initial = row.name.Substring(0, 1);
 
-						List<SSpeaker> sectionGroups;
+						List<SSpeaker> speakerList;
 						if (speakerGroups.ContainsKey(initial))
 						{
-							sectionGroups = speakerGroups[initial];
+							speakerList = speakerGroups[initial];
 						}
 						else
 						{
-							sectionGroups = new List<SSpeaker>();
-							speakerGroups.Add(initial, sectionGroups);
+							speakerList = new List<SSpeaker>();
+							speakerGroups.Add(initial, speakerList);
 						}
-						sectionGroups.Add(row);
+						speakerList.Add(row);
 					}
 
 				}
