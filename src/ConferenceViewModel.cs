@@ -29,7 +29,7 @@ namespace Zallabex
 		/// Rebuilds conferenceGroups from scratch on every call. A null dateString lists every talk
 		/// of the event. Returns false only when the query yields no list.
 		/// </summary>
-		public bool listConferenceAtSector(string dateString){
+		public bool listConferenceAtDate(string dateString){
 			conferenceGroups = null;
 			conferenceGroups = new Dictionary<string,List<SConference>> ();
 			List<SConference> conferences;

@@ -112,7 +112,7 @@ namespace Zallabex
         /// A row without "api_key" is ignored. Otherwise the id, key and status are persisted
         /// before loadMetadata reads them back.
         /// </summary>
-        public void loadUserFromserver(JsonValue userRow)
+        public void loadUserFromServer(JsonValue userRow)
         {
             if(userRow != null && userRow.ContainsKey("api_key"))
             {

@@ -20,7 +20,7 @@ namespace Zallabex
 		});
 		public EventHandler chatQueryFetch = ((sender, e) => {
 		});
-		public Dictionary<string,List<SChat>> userGroups;
+		public Dictionary<string,List<SChat>> chatGroups;
 
 		//Datos del perfil actual
 		public string chatID { get;set;}
@@ -145,11 +145,11 @@ namespace Zallabex
 				}
 				groups.Add ("chat", chatConvs);
 			}
-			userGroups = null;
-			userGroups = groups;
+			chatGroups = null;
+			chatGroups = groups;
 			// This can run on the sync thread started by threadedListChatUsers, so
 			// membersQueryFetch handlers may be called off the UI thread.
-			if (userGroups.Count () > 0) {
+			if (chatGroups.Count () > 0) {
 				membersQueryFetch(this,EventArgs.Empty);
 			}
 		}
@@ -162,9 +162,9 @@ namespace Zallabex
 		}
 
 		public List<SChat> getChatGroupAtSection(int section){
-			if (userGroups.Keys.Count > section) {
-				string groupKey = userGroups.Keys.ToArray () [section];
-				return userGroups [groupKey];	
+			if (chatGroups.Keys.Count > section) {
+				string groupKey = chatGroups.Keys.ToArray () [section];
+				return chatGroups [groupKey];	
 			}
 			return null;
 		}

@@ -43,7 +43,7 @@ namespace Zallabex
 			}
 			else
 			{
-				IXWSDataAccess.sharedInstance().loadUserFromserver(loginResult);
+				IXWSDataAccess.sharedInstance().loadUserFromServer(loginResult);
 			}
 
 			if (loginResult!=null && loginResult.ContainsKey("status")){
@@ -140,7 +140,7 @@ namespace Zallabex
 				{
 					if (loginResult.ContainsKey("result"))
 					{
-						IXWSDataAccess.sharedInstance().loadUserFromserver(loginResult["result"]);	
+						IXWSDataAccess.sharedInstance().loadUserFromServer(loginResult["result"]);	
 						// event_status is read only when the reply holds a result.
 						actionResult["event_status"] = loginResult["result"]["info"]["event_status"];
 					}

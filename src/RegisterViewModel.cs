@@ -186,7 +186,7 @@ namespace Zallabex
                 {
                     // On success the response carries the api_key and user info that persist the
                     // session and start the user sync.
-                    IXWSDataAccess.sharedInstance().loadUserFromserver(response);
+                    IXWSDataAccess.sharedInstance().loadUserFromServer(response);
                     return null;
                 }
                 else if(response.ContainsKey("message"))

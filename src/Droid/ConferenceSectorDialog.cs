@@ -23,7 +23,7 @@ namespace Zallabex.Droid
             context = _context;
             conferenceGroups = _conferenceGroups;
 
-            model.listConferenceAtSector(null);
+            model.listConferenceAtDate(null);
         }
 
         public override int Count => conferenceGroups.Count;

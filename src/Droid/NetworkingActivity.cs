@@ -103,7 +103,7 @@ namespace Zallabex.Droid
                     listAdapter.model = model;
                     expListView.SetAdapter(listAdapter);
 
-                    for (int i = 0; i < model.userGroups.Count; i++)
+                    for (int i = 0; i < model.chatGroups.Count; i++)
                     {
                         expListView.ExpandGroup(i);
                     }

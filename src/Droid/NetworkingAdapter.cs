@@ -16,7 +16,7 @@ using Java.Lang;
 namespace Zallabex.Droid
 {
     /// <summary>
-    /// Expandable list of chat sections taken from model.userGroups. Section order is the
+    /// Expandable list of chat sections taken from model.chatGroups. Section order is the
     /// dictionary's key order, and rows come from getChatGroupAtSection. The model must be assigned
     /// before the list is attached.
     /// </summary>
@@ -30,7 +30,7 @@ namespace Zallabex.Droid
             Context = _context;
         }
 
-        public override int GroupCount => model.userGroups.Count;
+        public override int GroupCount => model.chatGroups.Count;
 
         public override bool HasStableIds => true;
 
@@ -46,8 +46,8 @@ namespace Zallabex.Droid
 
         public override int GetChildrenCount(int groupPosition)
         {
-            // A null userGroups gives an empty section instead of throwing.
-            if (model.userGroups == null)
+            // A null chatGroups gives an empty section instead of throwing.
+            if (model.chatGroups == null)
             {
                 return 0;
             }
@@ -151,7 +151,7 @@ namespace Zallabex.Droid
             // The key is found by position in key order. Headers match the rows only while
             // GroupCount and getChatGroupAtSection use the same order. A key other than "chat" or
             // "group" keeps whatever title the view already had.
-            string sectionKey = model.userGroups.Keys.ToArray()[groupPosition];
+            string sectionKey = model.chatGroups.Keys.ToArray()[groupPosition];
             if (sectionKey == "chat")
             {
                 view.FindViewById<TextView>(Resource.Id.txtTitle).Text = "Últimas Conversaciones";

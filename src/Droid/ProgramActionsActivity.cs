@@ -66,11 +66,11 @@ namespace Zallabex.Droid
         }
 
         /// <summary>
-        /// id is passed straight to listConferenceAtSector. Both callers here pass null.
+        /// id is passed straight to listConferenceAtDate. Both callers here pass null.
         /// </summary>
         public void loadConferenceList(string id)
         {
-            model.listConferenceAtSector(id);
+            model.listConferenceAtDate(id);
 
             expListView = FindViewById<ExpandableListView>(Resource.Id.expandableProgram);
             listAdapter = new ProgramAdapter(this);
