@@ -127,7 +127,7 @@ namespace Zallabex
                         // fetches everything again after tables were rebuilt.
                         string dateString = CTKernel.stringFromTimestamp(new DateTime(2000, 1, 1, 1, 0, 0, DateTimeKind.Utc));
                         CTKernel.setDefaults("LAST_UPDATE_PRODUCT_KEY", dateString, false);
-                        CTKernel.setDefaults("LAST_UPDATE_USERS_KEY", dateString, false);
+                        CTKernel.setDefaults(IXWSDataAccess.LAST_UPDATE_USERS_KEY, dateString, false);
 
                         // Each table is dropped and recreated only when its stored version
                         // differs, so its cached rows are lost but other tables keep theirs.
@@ -334,7 +334,7 @@ namespace Zallabex
 
 
                 string dateString = CTKernel.stringFromTimestamp(new DateTime(2000, 1, 1, 1, 0, 0, DateTimeKind.Utc));
-                CTKernel.setDefaults("LAST_UPDATE_EVENT_KEY", dateString, false);
+                CTKernel.setDefaults(IXWSDataAccess.LAST_UPDATE_EVENT_KEY, dateString, false);
             }
         }
         /// <summary>
