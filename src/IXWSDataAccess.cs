@@ -151,9 +151,7 @@ namespace Zallabex
                 deviceEventID = eventID;
                 this.deviceToken = pushToken;
 
-                string parameters="";
-
-                parameters = CTKernel.jsonSerialize(
+                string parameters = CTKernel.jsonSerialize(
                     new Dictionary<string,Object>()
                     {
                         {"token", pushToken},
@@ -180,11 +178,10 @@ namespace Zallabex
 
         public void synchronizeEventsCatalog()
         {
-            Thread trd = new Thread(() => 
+            new Thread(() => 
             {
                synchronizeThreadedEventsCatalog(false);
-            });
-            trd.Start();
+            }).Start();
         }
 
         /// <summary>
@@ -228,11 +225,10 @@ namespace Zallabex
 
         public void synchronizeEventCatalog()
         {
-            Thread trd = new Thread(() => 
+            new Thread(() => 
             {
                 synchronizeThreadedEventCatalog();
-            });
-            trd.Start();
+            }).Start();
         }
 
         /// <summary>
@@ -295,9 +291,7 @@ namespace Zallabex
                 // formats may differ in offset.
                 string requestSyncDate = CTKernel.stringFromTimestamp(DateTime.Now);
 
-                string parameters="";
-
-                parameters = CTKernel.jsonSerialize(
+                string parameters = CTKernel.jsonSerialize(
                     new Dictionary<string,Object>()
                     {
                         {"last_update", last_update},
@@ -396,11 +390,10 @@ namespace Zallabex
         {
             System.Console.WriteLine("synchronizeUsersCatalog");
 
-            Thread trd = new Thread(() => 
+            new Thread(() => 
             {
                 synchronizeThreadedUsers();
-            });
-            trd.Start();
+            }).Start();
         }
 
         void synchronizeThreadedUsers()
@@ -557,7 +550,7 @@ namespace Zallabex
         string getResults(HttpWebRequest req)
         {
             try{
-                WebResponse webRes = req.GetResponse();
+                req.GetResponse();
 
                 // GetResponse is called a second time; the stream read here comes from that call.
                 StreamReader reader=new StreamReader(req.GetResponse().GetResponseStream());
@@ -584,7 +577,7 @@ namespace Zallabex
         {
             StreamReader reader=null;
             try{
-                WebResponse webRes = req.GetResponse();
+                req.GetResponse();
 
                 reader=new StreamReader(req.GetResponse().GetResponseStream());
                 // The whole body must be a single JSON value.

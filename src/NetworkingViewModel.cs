@@ -353,9 +353,8 @@ namespace Zallabex
 
 		public bool addMember(SUser user, string chatID, string clientID){
 		  	try{
-				int userID = user.id;
 				Dictionary<string, object> jsonObject = new Dictionary<string, object> { 
-					{ "user_id", userID } ,
+					{ "user_id", user.id } ,
 					{"chat_id",chatID},
 					{ "client_id", clientID }
 				};
@@ -444,8 +443,7 @@ namespace Zallabex
 				if (response != null) {
 					if (response.ContainsKey ("result") && (bool)response ["result"]) {
 						
-						System.Json.JsonValue result = response ["response"];
-						ChatMessage messageRow = new ChatMessage (result);
+						ChatMessage messageRow = new ChatMessage (response ["response"]);
 						// Skips the message if polling already added it under the same id.
 						if (chatMessages.Where (existing => existing.id == messageRow.id ).Count() == 0) {
 							chatMessages.Add (messageRow);
@@ -469,8 +467,7 @@ namespace Zallabex
 			string jsonDataString = CTKernel.jsonSerialize (jsonObject);
 			var response = IXWSDataAccess.sharedInstance ().postJSONRequest ("api/chat/messages/", jsonDataString);
 			if (response != null && response.ContainsKey ("result") && (bool)response ["result"]) {
-				System.Json.JsonValue result = response ["response"];
-				processMessages (result);
+				processMessages (response ["response"]);
 			}else{
 				chatQueryFetch (this,EventArgs.Empty);
 			}

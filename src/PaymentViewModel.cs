@@ -53,11 +53,9 @@ namespace Zallabex
 
 		public  List<SPaymentMethod> getAllPaymentMethods(){
 
-			string[] parameters = new string[] {IXWSDataAccess.eventID};
-
 			// event_id 0 marks methods shared by all events, so they are listed along with this
 			// event's own.
-			return IXSQLDataAccess.sharedInstance ().getObjects<SPaymentMethod> ("select * from SPaymentMethod WHERE event_id = ? or event_id = 0", parameters);
+			return IXSQLDataAccess.sharedInstance ().getObjects<SPaymentMethod> ("select * from SPaymentMethod WHERE event_id = ? or event_id = 0", new string[] {IXWSDataAccess.eventID});
 		}
 
 

@@ -174,9 +174,7 @@ namespace Zallabex
         /// </summary>
         public string registerAtendant(String username, String password, string extras, string metadata)
         {
-            string event_id = IXWSDataAccess.eventID;
-            string client_id = IXWSDataAccess.clientID;
-            string parameters = "{\"username\":" + jsonString(username) + ", \"password\":" + jsonString(password) + ", \"event_id\":" + jsonString(event_id) + ", \"client_id\":" + jsonString(client_id) + ", \"extras\":"+extras+", \"metadata\":"+metadata+"}";
+            string parameters = "{\"username\":" + jsonString(username) + ", \"password\":" + jsonString(password) + ", \"event_id\":" + jsonString(IXWSDataAccess.eventID) + ", \"client_id\":" + jsonString(IXWSDataAccess.clientID) + ", \"extras\":"+extras+", \"metadata\":"+metadata+"}";
 
             JsonValue response = IXWSDataAccess.sharedInstance().postJSONRequest("api/login/register/", parameters);
 
