@@ -74,11 +74,11 @@ namespace Zallabex
 
 		public static Boolean newFromServer(JsonValue row)
 		{
-			SSector sectorObj = new SSector();
-			sectorObj.id = int.Parse(row["id"]);
-			sectorObj.name = row["name"];
-			sectorObj.event_id = int.Parse(row["event_id"]);
-			return IXSQLDataAccess.sharedInstance().addNewObject(sectorObj);
+			SSector sector = new SSector();
+			sector.id = int.Parse(row["id"]);
+			sector.name = row["name"];
+			sector.event_id = int.Parse(row["event_id"]);
+			return IXSQLDataAccess.sharedInstance().addNewObject(sector);
 		}
 
 		/// <summary>
@@ -266,11 +266,11 @@ namespace Zallabex
 		/// </summary>
 		public static Boolean newFromServer(JsonValue row)
 		{
-			SConferenceKind conferenceKindObj = new SConferenceKind();
-			conferenceKindObj.id = int.Parse(row["id"]);
-			conferenceKindObj.name = row["kind_name"];
-			conferenceKindObj.event_id = int.Parse(row["event_id"]);
-			return IXSQLDataAccess.sharedInstance().addNewObject(conferenceKindObj);
+			SConferenceKind conferenceKind = new SConferenceKind();
+			conferenceKind.id = int.Parse(row["id"]);
+			conferenceKind.name = row["kind_name"];
+			conferenceKind.event_id = int.Parse(row["event_id"]);
+			return IXSQLDataAccess.sharedInstance().addNewObject(conferenceKind);
 		}
 
 		public Boolean updateFromServer(JsonValue row)

@@ -24,15 +24,15 @@ namespace Zallabex
 		public static void processFromServer(JsonValue row)
 		{
 			try{
-				SBlog b = IXSQLDataAccess.sharedInstance ().getObjectAt<SBlog> ((string)row ["id"]);
+				SBlog blog = IXSQLDataAccess.sharedInstance ().getObjectAt<SBlog> ((string)row ["id"]);
 				int status = int.Parse ((string)row ["status"]);
 
-				if (b == null && status == 1) {
+				if (blog == null && status == 1) {
 					newFromServer (row);
-				} else if (b != null && status == 1) {
-					b.updateFromServer (row);
-				}else if(b != null && status != 1){
-					b.deleteFromServer<SBlog>(b.id.ToString());
+				} else if (blog != null && status == 1) {
+					blog.updateFromServer (row);
+				}else if(blog != null && status != 1){
+					blog.deleteFromServer<SBlog>(blog.id.ToString());
 				}
 			}catch(Exception ex){
 				Console.WriteLine (string.Format("Exception occurred(processFromServer:SBlog) {0} {1}", ex.Message, ex.InnerException));
@@ -41,16 +41,16 @@ namespace Zallabex
 
 		public static bool newFromServer(JsonValue row)
 		{
-			SBlog b = new SBlog ();
-			b.id = int.Parse ((string)row ["id"]);
-			b.title = (string)row ["title"];
-			b.article = (string)row ["article"];
-			b.web_url = (string)row ["web_url"];
-			b.author = (string)row ["author"];
-			b.image_name = (string)row ["image_name"];
-			b.event_id = int.Parse ((string)row ["event_id"]);
+			SBlog blog = new SBlog ();
+			blog.id = int.Parse ((string)row ["id"]);
+			blog.title = (string)row ["title"];
+			blog.article = (string)row ["article"];
+			blog.web_url = (string)row ["web_url"];
+			blog.author = (string)row ["author"];
+			blog.image_name = (string)row ["image_name"];
+			blog.event_id = int.Parse ((string)row ["event_id"]);
 
-			return IXSQLDataAccess.sharedInstance ().addNewObject (b);
+			return IXSQLDataAccess.sharedInstance ().addNewObject (blog);
 		}
 
 		/// <summary>

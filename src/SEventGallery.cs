@@ -21,15 +21,15 @@ namespace Zallabex
 		public static void processFromServer(JsonValue row)
 		{
 			try{
-				SEventGallery g = IXSQLDataAccess.sharedInstance ().getObjectAt<SEventGallery> ((string)row ["id"]);
+				SEventGallery gallery = IXSQLDataAccess.sharedInstance ().getObjectAt<SEventGallery> ((string)row ["id"]);
 				int status = int.Parse ((string)row ["status"]);
 
-				if (g == null && status == 1) {
+				if (gallery == null && status == 1) {
 					newFromServer (row);
-				} else if (g != null && status == 1) {
-					g.updateFromServer (row);
-				}else if (g != null && status != 1) {
-					g.deleteFromServer<SEventGallery>(g.id.ToString());
+				} else if (gallery != null && status == 1) {
+					gallery.updateFromServer (row);
+				}else if (gallery != null && status != 1) {
+					gallery.deleteFromServer<SEventGallery>(gallery.id.ToString());
 				}
 			}catch(Exception ex){
 				Console.WriteLine (string.Format("Exception occurred(processFromServer:SEventGallery) {0} {1}", ex.Message, ex.InnerException));
@@ -38,26 +38,26 @@ namespace Zallabex
 
 		public static bool newFromServer(JsonValue row)
 		{
-			SEventGallery g = new SEventGallery ();
-			g.id = int.Parse ((string)row ["id"]);
-			g.gallery_name = (string)row ["gallery_name"];
+			SEventGallery gallery = new SEventGallery ();
+			gallery.id = int.Parse ((string)row ["id"]);
+			gallery.gallery_name = (string)row ["gallery_name"];
 
 			// image_name, url and video_url may be missing in the row; missing ones stay null
 			// instead of failing the cast.
 			if (row.ContainsKey ("image_name") && row ["image_name"] != null) {
-				g.image_name = (string)row ["image_name"];
+				gallery.image_name = (string)row ["image_name"];
 			}
 
 			if (row.ContainsKey ("url") && row ["url"] != null) {
-				g.url = (string)row ["url"];
+				gallery.url = (string)row ["url"];
 			}
 
 			if (row.ContainsKey ("video_url") && row ["video_url"] != null) {
-				g.video_url = (string)row ["video_url"];
+				gallery.video_url = (string)row ["video_url"];
 			}
-			g.event_id = int.Parse ((string)row ["event_id"]);
+			gallery.event_id = int.Parse ((string)row ["event_id"]);
 
-			return IXSQLDataAccess.sharedInstance ().addNewObject (g);
+			return IXSQLDataAccess.sharedInstance ().addNewObject (gallery);
 		}
 
 		public bool updateFromServer(JsonValue row)

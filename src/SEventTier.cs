@@ -27,15 +27,15 @@ namespace Zallabex
 		public static void processFromServer(JsonValue row)
 		{
 			try{
-				SEventTier t = IXSQLDataAccess.sharedInstance ().getObjectAt<SEventTier> ((string)row ["id"]);
+				SEventTier tier = IXSQLDataAccess.sharedInstance ().getObjectAt<SEventTier> ((string)row ["id"]);
 				int status = int.Parse ((string)row ["status"]);
 
-				if (t == null && status == 1) {
+				if (tier == null && status == 1) {
 					newFromServer (row);
-				} else if (t != null && status == 1) {
-					t.updateFromServer (row);
-				}else if (t != null && status != 1){
-					t.deleteFromServer<SEventTier>(t.id.ToString());
+				} else if (tier != null && status == 1) {
+					tier.updateFromServer (row);
+				}else if (tier != null && status != 1){
+					tier.deleteFromServer<SEventTier>(tier.id.ToString());
 				}
 			}catch(Exception ex){
 				Console.WriteLine (string.Format("Exception occurred(processFromServer:SEventTier) {0} {1}", ex.Message, ex.InnerException));
@@ -44,23 +44,23 @@ namespace Zallabex
 
 		public static bool newFromServer(JsonValue row)
 		{
-			SEventTier t = new SEventTier ();
+			SEventTier tier = new SEventTier ();
 
-			t.id = int.Parse ((string)row ["id"]);
+			tier.id = int.Parse ((string)row ["id"]);
 			// InvariantCulture keeps "12.50" read as twelve and a half whatever the device locale,
 			// since a comma-decimal locale would misread the dot.
-			t.price = decimal.Parse ((string)row ["price"], CultureInfo.InvariantCulture);
-			t.valid_for = int.Parse ((string)row ["valid_for"]);
+			tier.price = decimal.Parse ((string)row ["price"], CultureInfo.InvariantCulture);
+			tier.valid_for = int.Parse ((string)row ["valid_for"]);
 			// Server dates carry no zone; " +0000" makes them UTC.
-			t.start_date = CTKernel.timestampFromString(((string)row ["start_date"])+" +0000");
-			t.end_date = CTKernel.timestampFromString(((string)row ["end_date"])+" +0000");
-			t.tier_name = (string)row ["tier_name"];
-			t.description = (string)row ["description"];
-			t.image_name = (string)row ["image_name"];
-			t.event_id = int.Parse ((string)row ["event_id"]);
+			tier.start_date = CTKernel.timestampFromString(((string)row ["start_date"])+" +0000");
+			tier.end_date = CTKernel.timestampFromString(((string)row ["end_date"])+" +0000");
+			tier.tier_name = (string)row ["tier_name"];
+			tier.description = (string)row ["description"];
+			tier.image_name = (string)row ["image_name"];
+			tier.event_id = int.Parse ((string)row ["event_id"]);
 
 
-			return IXSQLDataAccess.sharedInstance ().addNewObject (t);
+			return IXSQLDataAccess.sharedInstance ().addNewObject (tier);
 		}
 
 		/// <summary>

@@ -23,15 +23,15 @@ namespace Zallabex
         public static void processFromServer(JsonValue row)
 		{
 			try{
-				SPollQuestion q = IXSQLDataAccess.sharedInstance ().getObjectAt<SPollQuestion> ((string)row ["id"]);
+				SPollQuestion pollQuestion = IXSQLDataAccess.sharedInstance ().getObjectAt<SPollQuestion> ((string)row ["id"]);
 				int status = int.Parse ((string)row ["status"]);
 
-				if (q == null && status == 1) {
+				if (pollQuestion == null && status == 1) {
 					newFromServer (row);
-				} else if (q != null && status == 1) {
-					q.updateFromServer (row);
-				}else if (q != null && status != 1) {
-					q.deleteFromServer<SPollQuestion>(q.id.ToString());
+				} else if (pollQuestion != null && status == 1) {
+					pollQuestion.updateFromServer (row);
+				}else if (pollQuestion != null && status != 1) {
+					pollQuestion.deleteFromServer<SPollQuestion>(pollQuestion.id.ToString());
 				}
 			}catch(Exception ex){
 				Console.WriteLine (string.Format("Exception occurred(processFromServer:SPollQuestion) {0} {1}", ex.Message, ex.InnerException));
@@ -40,17 +40,17 @@ namespace Zallabex
 
 		public static bool newFromServer(JsonValue row)
 		{
-			SPollQuestion q = new SPollQuestion ();
-			q.id = int.Parse ((string)row ["id"]);
-			q.poll_id = int.Parse ((string)row ["poll_id"]);
-			q.question = (string)row ["question"];
-			q.options = (string)row ["options"];
-			q.kind_id = int.Parse ((string)row ["kind_id"]);
-			q.event_id = int.Parse ((string)row ["event_id"]);
+			SPollQuestion pollQuestion = new SPollQuestion ();
+			pollQuestion.id = int.Parse ((string)row ["id"]);
+			pollQuestion.poll_id = int.Parse ((string)row ["poll_id"]);
+			pollQuestion.question = (string)row ["question"];
+			pollQuestion.options = (string)row ["options"];
+			pollQuestion.kind_id = int.Parse ((string)row ["kind_id"]);
+			pollQuestion.event_id = int.Parse ((string)row ["event_id"]);
             // options and validation are stored as raw strings, exactly as the server sends them.
-            q.validation = (string)row ["validation"];
+            pollQuestion.validation = (string)row ["validation"];
 
-            return IXSQLDataAccess.sharedInstance ().addNewObject (q);
+            return IXSQLDataAccess.sharedInstance ().addNewObject (pollQuestion);
 		}
 
 		/// <summary>
