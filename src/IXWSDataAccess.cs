@@ -112,7 +112,7 @@ namespace Zallabex
         /// A row without "api_key" is ignored. Otherwise the id, key and status are persisted
         /// before loadMetadata reads them back.
         /// </summary>
-        public void loadUserFromserver(JsonValue userRow)
+        public void loadUserFromServer(JsonValue userRow)
         {
             if(userRow != null && userRow.ContainsKey("api_key"))
             {
@@ -151,9 +151,7 @@ namespace Zallabex
                 deviceEventID = eventID;
                 this.deviceToken = pushToken;
 
-                string parameters="";
-
-                parameters = CTKernel.jsonSerialize(
+                string parameters = CTKernel.jsonSerialize(
                     new Dictionary<string,Object>()
                     {
                         {"token", pushToken},
@@ -164,9 +162,9 @@ namespace Zallabex
                     }
                 );
 
-                JsonValue row = postJSONRequest("api/notifications/add_device", parameters);
+                JsonValue response = postJSONRequest("api/notifications/add_device", parameters);
 
-                if(row == null)
+                if(response == null)
                 {
                     System.Console.WriteLine("Error registering push token");
                     return;
@@ -180,11 +178,10 @@ namespace Zallabex
 
         public void synchronizeEventsCatalog()
         {
-            Thread trd = new Thread(() => 
+            new Thread(() => 
             {
                synchronizeThreadedEventsCatalog(false);
-            });
-            trd.Start();
+            }).Start();
         }
 
         /// <summary>
@@ -228,11 +225,10 @@ namespace Zallabex
 
         public void synchronizeEventCatalog()
         {
-            Thread trd = new Thread(() => 
+            new Thread(() => 
             {
                 synchronizeThreadedEventCatalog();
-            });
-            trd.Start();
+            }).Start();
         }
 
         /// <summary>
@@ -295,9 +291,7 @@ namespace Zallabex
                 // formats may differ in offset.
                 string requestSyncDate = CTKernel.stringFromTimestamp(DateTime.Now);
 
-                string parameters="";
-
-                parameters = CTKernel.jsonSerialize(
+                string parameters = CTKernel.jsonSerialize(
                     new Dictionary<string,Object>()
                     {
                         {"last_update", last_update},
@@ -330,11 +324,11 @@ namespace Zallabex
                     break;
                 }
 
-                JsonValue row = postJSONRequest(path,parameters);
+                JsonValue response = postJSONRequest(path,parameters);
 
-                if (row != null && row.ContainsKey("response"))
+                if (response != null && response.ContainsKey("response"))
                 {
-                    foreach (JsonValue item in row["response"])
+                    foreach (JsonValue item in response["response"])
                     {
                         // Each entity type needs a public static processFromServer(JsonValue);
                         // without one, GetMethod returns null and the whole batch fails.
@@ -396,11 +390,10 @@ namespace Zallabex
         {
             System.Console.WriteLine("synchronizeUsersCatalog");
 
-            Thread trd = new Thread(() => 
+            new Thread(() => 
             {
                 synchronizeThreadedUsers();
-            });
-            trd.Start();
+            }).Start();
         }
 
         void synchronizeThreadedUsers()
@@ -557,7 +550,7 @@ namespace Zallabex
         string getResults(HttpWebRequest req)
         {
             try{
-                WebResponse webRes = req.GetResponse();
+                req.GetResponse();
 
                 // GetResponse is called a second time; the stream read here comes from that call.
                 StreamReader reader=new StreamReader(req.GetResponse().GetResponseStream());
@@ -584,7 +577,7 @@ namespace Zallabex
         {
             StreamReader reader=null;
             try{
-                WebResponse webRes = req.GetResponse();
+                req.GetResponse();
 
                 reader=new StreamReader(req.GetResponse().GetResponseStream());
                 // The whole body must be a single JSON value.
