@@ -21,7 +21,7 @@ namespace Zallabex.Droid
 	{
 		MediaViewModel model = new MediaViewModel();
 		private ListView mediaList;
-		private List<SMedia> mediaItem;
+		private List<SMedia> mediaRows;
 		private SwipeRefreshLayout mediaSwipeRefreshLayout;
 		protected override void OnCreate(Bundle savedInstanceState)
 		{
@@ -43,12 +43,12 @@ namespace Zallabex.Droid
 			// The list is built once from listMedia; an empty result shows the empty-list text and
 			// attaches no adapter or click handler.
 			model.listMedia();
-			mediaItem = model.mediaRows;
-			if (mediaItem.Count > 0)
+			mediaRows = model.mediaRows;
+			if (mediaRows.Count > 0)
 			{
 
 				emptyListTextView.Visibility = ViewStates.Gone;
-                MediaAdapter adapter = new MediaAdapter(this, mediaItem);
+                MediaAdapter adapter = new MediaAdapter(this, mediaRows);
                 mediaList.Adapter = adapter;
                 mediaList.ItemClick += MediaList_ItemClick;
 			}
@@ -66,8 +66,8 @@ namespace Zallabex.Droid
 					model.listMedia();
 				}
 
-				mediaItem = model.mediaRows;
-				mediaList.Adapter = new MediaAdapter(this, mediaItem);
+				mediaRows = model.mediaRows;
+				mediaList.Adapter = new MediaAdapter(this, mediaRows);
 				// Stopping the spinner here means the refresh is synchronous on the UI thread.
 				mediaSwipeRefreshLayout.Refreshing = false;
 			};
@@ -75,9 +75,9 @@ namespace Zallabex.Droid
             
 		private void MediaList_ItemClick(object sender, AdapterView.ItemClickEventArgs e)
 		{
-			// Position indexes mediaItem, the list the adapter shows (a refresh gives the adapter
+			// Position indexes mediaRows, the list the adapter shows (a refresh gives the adapter
 			// the reloaded list).
-			SMedia mediaRow = mediaItem[e.Position];
+			SMedia mediaRow = mediaRows[e.Position];
 			// Only URLs starting with "http" are opened; anything else, however short, is ignored.
 			if ((mediaRow.video_url != null) && (mediaRow.video_url != "") && mediaRow.video_url.StartsWith("http", StringComparison.Ordinal))
 			{

@@ -31,7 +31,7 @@ namespace Zallabex.Droid
         {
             base.OnCreate(savedInstanceState);
             SetContentView(Resource.Layout.multiple_selection_layout);
-            ListView questionsList = FindViewById<ListView>(Resource.Id.Listview);
+            ListView optionsList = FindViewById<ListView>(Resource.Id.Listview);
             Button mcontinuarBtn = FindViewById<Button>(Resource.Id.continuarBtn);
             mcontinuarBtn.SetBackgroundColor(Colors.mainColor());
 
@@ -50,8 +50,8 @@ namespace Zallabex.Droid
             // None, an empty segment, such as from a trailing "--", becomes an empty row.
             optionsName = options.Split(delimiterChars, System.StringSplitOptions.None).ToList();
             ArrayAdapter<string> optionsAdapter = new ArrayAdapter<string>(this, Resource.Layout.multiple_selection_row, optionsName);
-            questionsList.ChoiceMode = ChoiceMode.Multiple;
-            questionsList.Adapter = optionsAdapter;
+            optionsList.ChoiceMode = ChoiceMode.Multiple;
+            optionsList.Adapter = optionsAdapter;
             Dictionary<int, string> answersDict;
 
             // The sender extra decides which answer dictionary is used to restore earlier choices;
@@ -82,7 +82,7 @@ namespace Zallabex.Droid
                 {
                     if (storedAnswers.Contains(optionsName[i]))
                     {
-                        questionsList.SetItemChecked(i, true);
+                        optionsList.SetItemChecked(i, true);
                     }
                 }
             }
@@ -90,7 +90,7 @@ namespace Zallabex.Droid
             // Poll and evaluation senders save through SaveAnswers and all others through
             // SaveAnswersData, so the save path must match the dictionary chosen above.
             mcontinuarBtn.Click += (object a, System.EventArgs c) => {
-                string json = SimpleJson.SerializeObject(getSelectedRows(questionsList.CheckedItemPositions));
+                string json = SimpleJson.SerializeObject(getSelectedRows(optionsList.CheckedItemPositions));
                 if (sender == "PollQuestions")
                 {
                     model.SaveAnswers(questionPosition, json);
