@@ -49,7 +49,6 @@ namespace Zallabex.Droid
             RelativeLayout conferenceLabelLayout = FindViewById<RelativeLayout>(Resource.Id.conferenceLabelLayout);
             TextView conferenceTitle = FindViewById<TextView>(Resource.Id.conferenceNameTextView);
             TextView speakerName = FindViewById<TextView>(Resource.Id.timeTextView);
-            ListView contentlist = FindViewById<ListView>(Resource.Id.descriptionList);
             Button sendButton = FindViewById<Button>(Resource.Id.sendButton);
             contentlayout = FindViewById<LinearLayout>(Resource.Id.contentLinearLayout);
             conferenceTitle.SetTextColor(Colors.mainColor());
@@ -244,7 +243,6 @@ namespace Zallabex.Droid
         public void AddRows()
         {
             String question = "";
-            int kindId;
             String questionID;
 
             View currentRow = LayoutInflater.From(this).Inflate(Resource.Layout.secondPaswordRow, null, true);
@@ -253,7 +251,6 @@ namespace Zallabex.Droid
             {
                 SPollQuestion item = questions[i];
                 question = item.question;
-                kindId = item.kind_id;
                 questionID = item.id.ToString();
 
                 if (item.kind_id == 2 || item.kind_id == 5 || item.kind_id == 8)
