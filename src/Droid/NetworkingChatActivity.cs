@@ -59,7 +59,6 @@ namespace Zallabex.Droid
             model.getChatGroupMembers(chatID);
 
             var toolbar = (RelativeLayout)FindViewById(Resource.Id.toolbar);
-            var sendButton = (Button)FindViewById(Resource.Id.imbSendMessageChat);
 
             var chatUser = (RelativeLayout)FindViewById(Resource.Id.chatUser);
             chatName = (TextView)FindViewById(Resource.Id.chatName);
@@ -67,7 +66,7 @@ namespace Zallabex.Droid
             userName = (TextView)FindViewById(Resource.Id.userName);
 
             toolbar.SetBackgroundColor(Colors.mainColor());
-            sendButton.SetTextColor(Colors.mainColor());
+            imbSendMessageChat.SetTextColor(Colors.mainColor());
 
             // Empty input only clears the box. A sent message clears it; when the chat is not
             // connected a notice is shown and the typed message stays.

@@ -29,7 +29,6 @@ namespace Zallabex.Droid
 			base.OnCreate(savedInstanceState);
 			SetContentView(Resource.Layout.NewChat);
 			usersList = FindViewById<ListView>(Resource.Id.usersListView);
-			Button sendButton = FindViewById<Button>(Resource.Id.newChatSendButton);
 
 			this.sendButton = (Button)FindViewById(Resource.Id.newChatSendButton);
 

@@ -34,7 +34,6 @@ namespace Zallabex.Droid
             chatID = Intent.GetStringExtra("chat_id");
 
             usersList = this.FindViewById<ListView>(Resource.Id.usersList);
-            var finishButton = this.FindViewById<Button>(Resource.Id.createButton);
             sendButton = FindViewById<Button>(Resource.Id.createButton);
             var headerBar = this.FindViewById<RelativeLayout>(Resource.Id.MenuBar);
 
@@ -79,18 +78,18 @@ namespace Zallabex.Droid
                     // more.
                     if (selectedUsers.Count() <= 1)
                     {
-                        finishButton.Text = "Agregar miembro";
+                        sendButton.Text = "Agregar miembro";
                     }
                     else
                     {
-                        finishButton.Text = "Agregar miembros";
+                        sendButton.Text = "Agregar miembros";
                     }
 
                 }
                 catch (Exception) { }
             };
 
-            finishButton.Click += (sender, e) =>
+            sendButton.Click += (sender, e) =>
             {
                 // Holds the result of the addMember calls. In the multi-user branch it stays true
                 // only when every call succeeded, so one failed addition picks the error toast.

@@ -106,7 +106,6 @@ namespace Zallabex.Droid
             tvCountry.SetTextColor(Colors.mainColor());
             tvMail.SetTextColor(Colors.mainColor());
             tvPhone.SetTextColor(Colors.mainColor());
-            btnLogOut = (Button)FindViewById(Resource.Id.btnLogOut);
 
             // Only status 1 counts as signed in. "id_pant" "1" makes login open this profile again
             // on success. The rest of this method still runs after Finish.
