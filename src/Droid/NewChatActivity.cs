@@ -49,9 +49,9 @@ namespace Zallabex.Droid
 			{
 				usersNames.Add(user.first_name + " " + user.last_name);
 			}
-			ArrayAdapter<string> users = new ArrayAdapter<string>(this, Android.Resource.Layout.SimpleListItemMultipleChoice, usersNames);
+			ArrayAdapter<string> adapter = new ArrayAdapter<string>(this, Android.Resource.Layout.SimpleListItemMultipleChoice, usersNames);
 			usersList.ChoiceMode = ChoiceMode.Multiple;
-			usersList.Adapter = users;
+			usersList.Adapter = adapter;
 			usersList.ItemClick += (sender, e) =>
 			{
 				try

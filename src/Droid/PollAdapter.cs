@@ -44,13 +44,13 @@ namespace Zallabex.Droid
 			}
 
 			TextView labelView = row.FindViewById <TextView> (Resource.Id.titleText);
-			TextView nombreView = row.FindViewById <TextView> (Resource.Id.bodyText);
+			TextView bodyView = row.FindViewById <TextView> (Resource.Id.bodyText);
 
 			labelView.SetTextColor (Colors.mainColor ());
 
 			// Position 0 shows as "Encuesta 1".
 			labelView.Text = "Encuesta "+(position + 1);
-			nombreView.Text = this.nItems[position];
+			bodyView.Text = this.nItems[position];
 
 			return row;
 

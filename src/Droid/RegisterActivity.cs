@@ -995,15 +995,15 @@ namespace Zallabex.Droid
             eventNameTextView.Text = nItems[position].name;
             eventDateTextView.Text = nItems[position].start_date.ToString("d MMMM yyyy");
 
-            string imageName = CTKernel.imageStringURL(nItems[position].event_image_name);
+            string imageURL = CTKernel.imageStringURL(nItems[position].event_image_name);
             // The image is loaded only when a URL is produced. Otherwise a bundled logo is shown,
             // fitted rather than cropped.
-            if (!string.IsNullOrEmpty(imageName))
+            if (!string.IsNullOrEmpty(imageURL))
             {
                 eventImageView.SetScaleType(ImageView.ScaleType.CenterCrop);
                 // The load is retried up to 3 times, 200 ms apart, and uses both memory and disk
                 // caches.
-                ImageService.Instance.LoadUrl(imageName).Retry(3, 200).WithCache(FFImageLoading.Cache.CacheType.All).Into(eventImageView);
+                ImageService.Instance.LoadUrl(imageURL).Retry(3, 200).WithCache(FFImageLoading.Cache.CacheType.All).Into(eventImageView);
 
             }
             else
