@@ -82,7 +82,7 @@ namespace Zallabex.Droid
             {
                 photoImageView.Visibility = Android.Views.ViewStates.Visible;
                 txtMessage.Visibility = Android.Views.ViewStates.Visible;
-                // Only kind 1 rows fill the position line, with the same two-space prefix as the
+                // Only KindChat rows fill the position line, with the same two-space prefix as the
                 // description; other kinds empty it.
                 if (chat.kind == (int)SChat.kindType.KindChat)
                 {
@@ -98,7 +98,7 @@ namespace Zallabex.Droid
 
 
                 string imageURL;
-                // Kind 3 chats build their image URL through the chat-image builder. All other
+                // KindGroup chats build their image URL through the chat-image builder. All other
                 // kinds use the user-image builder.
                 if (chat.kind == (int)SChat.kindType.KindGroup)
                 {

@@ -154,7 +154,7 @@ namespace Zallabex.Droid
                 if (result == null)
                 {
                     // When eventStatus is 1 the user goes straight to the response screen with
-                    // code 6. Any other status goes to payment.
+                    // ACCESS_CREATED. Any other status goes to payment.
                     if (IXWSDataAccess.sharedInstance().eventStatus == 1)
                     {
                         Intent responseView = new Intent(this, typeof(ResponseViewActivity));
