@@ -42,12 +42,12 @@ namespace Zallabex.Droid
 			mailButton.Click += delegate {
 				// The message/rfc822 type limits the chooser to mail apps; the subject is left
 				// empty.
-				Intent email = new Intent(Intent.ActionSend);
-				email.PutExtra(Android.Content.Intent.ExtraEmail, new string[]{"example@mail"});
-				email.PutExtra(Android.Content.Intent.ExtraCc, new string[]{"Contacto "});
-				email.PutExtra(Android.Content.Intent.ExtraSubject, "");
-				email.SetType("message/rfc822");
-				StartActivity(email);
+				Intent emailIntent = new Intent(Intent.ActionSend);
+				emailIntent.PutExtra(Android.Content.Intent.ExtraEmail, new string[]{"example@mail"});
+				emailIntent.PutExtra(Android.Content.Intent.ExtraCc, new string[]{"Contacto "});
+				emailIntent.PutExtra(Android.Content.Intent.ExtraSubject, "");
+				emailIntent.SetType("message/rfc822");
+				StartActivity(emailIntent);
 			};
 		}
 	}

@@ -119,7 +119,7 @@ namespace Zallabex.Droid
             }
             forgotPassword.Click += (sender, e) =>
             {
-                int messageInt = 0;
+                int forgotResult = 0;
                 string message = "";
                 string email = etEmail.Text;
                 string jsonMessage = null;
@@ -132,11 +132,11 @@ namespace Zallabex.Droid
                 {
                     if (registerModel.validateEmail(email))
                     {
-                        messageInt = model.forgotPassword(email, ref jsonMessage);
+                        forgotResult = model.forgotPassword(email, ref jsonMessage);
                         // A server message takes priority over the numeric result.
                         if (jsonMessage != null)
                             message = jsonMessage;
-                        else if (messageInt == 1)
+                        else if (forgotResult == 1)
                             message = "Se ha enviado email de recuperación exitosamente.";
                         else
                         {

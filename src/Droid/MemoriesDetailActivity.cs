@@ -42,7 +42,7 @@ namespace Zallabex.Droid
         /// <summary>
         /// A no-op action. Posting it on scroll performs no work.
         /// </summary>
-        Action scrollToMidle = () => { };
+        Action scrollToMiddle = () => { };
         TextView message;
 
         protected override void OnCreate(Bundle savedInstanceState)
@@ -108,9 +108,9 @@ namespace Zallabex.Droid
             
             adapter.ItemClick += OnItemClick;
             if (scrollDelayHandler == null) { scrollDelayHandler = new Handler(); }
-            scrollDelayHandler.RemoveCallbacks(scrollToMidle);
+            scrollDelayHandler.RemoveCallbacks(scrollToMiddle);
             // Posts the action on every scroll event with a 4 ms delay.
-            recyclerview.ScrollChange += (sender, e) => { scrollDelayHandler.PostDelayed(scrollToMidle, 4); };
+            recyclerview.ScrollChange += (sender, e) => { scrollDelayHandler.PostDelayed(scrollToMiddle, 4); };
             if (eventGallery.url != null && eventGallery.url != "")
                 highlightsButton.Visibility = ViewStates.Visible;
             else highlightsButton.Visibility = ViewStates.Gone;

@@ -120,8 +120,8 @@ namespace Zallabex.Droid
 					Toast.MakeText(this, "Perfil actualizado", ToastLength.Long).Show();
 					// On success the profile screen is reopened and this edit screen closed, so
 					// back does not return here.
-					Android.Content.Intent profile = new Android.Content.Intent (this, typeof (ProfileActivity));
-					StartActivity (profile);
+					Android.Content.Intent profileIntent = new Android.Content.Intent (this, typeof (ProfileActivity));
+					StartActivity (profileIntent);
 					Finish();
 				}
 			};
@@ -220,8 +220,8 @@ namespace Zallabex.Droid
 			// profile view.
 			base.OnBackPressed ();
 			Finish();
-			Android.Content.Intent profile = new Android.Content.Intent (this, typeof (ProfileActivity));
-			StartActivity (profile);
+			Android.Content.Intent profileIntent = new Android.Content.Intent (this, typeof (ProfileActivity));
+			StartActivity (profileIntent);
 		}
 
 		/// <summary>

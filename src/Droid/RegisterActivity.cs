@@ -157,17 +157,17 @@ namespace Zallabex.Droid
                     // ACCESS_CREATED. Any other status goes to payment.
                     if (IXWSDataAccess.sharedInstance().eventStatus == 1)
                     {
-                        Intent responseView = new Intent(this, typeof(ResponseViewActivity));
-                        responseView.PutExtra("controllerResponse", (int)CController.ACCESS_CREATED);
+                        Intent responseIntent = new Intent(this, typeof(ResponseViewActivity));
+                        responseIntent.PutExtra("controllerResponse", (int)CController.ACCESS_CREATED);
                         this.Finish();
-                        this.StartActivity(responseView);
+                        this.StartActivity(responseIntent);
                     }
                     else
                     {
 
-                        Intent paymentView = new Intent(this, typeof(PaymentFormActivity));
+                        Intent paymentIntent = new Intent(this, typeof(PaymentFormActivity));
 
-                        this.StartActivity(paymentView);
+                        this.StartActivity(paymentIntent);
                         this.Finish();
 
                     }
@@ -175,10 +175,10 @@ namespace Zallabex.Droid
                 else
                 {
                     pollModel.ResetInstance();
-                    Intent responseView = new Intent(this, typeof(ResponseViewActivity));
-                    responseView.PutExtra("controllerResponse", 0);
-                    responseView.PutExtra("message", result);
-                    this.StartActivity(responseView);
+                    Intent responseIntent = new Intent(this, typeof(ResponseViewActivity));
+                    responseIntent.PutExtra("controllerResponse", 0);
+                    responseIntent.PutExtra("message", result);
+                    this.StartActivity(responseIntent);
                     this.Finish();
                 }
             }
@@ -634,11 +634,11 @@ namespace Zallabex.Droid
                 // comes back from the picker.
                 pollModel.SaveScrollData(section, position);
 
-                Intent multipleView = new Intent(this, typeof(MultipleSelectionActivity));
-                multipleView.PutExtra("question_id", question_id);
-                multipleView.PutExtra("question_position", position);
+                Intent selectionIntent = new Intent(this, typeof(MultipleSelectionActivity));
+                selectionIntent.PutExtra("question_id", question_id);
+                selectionIntent.PutExtra("question_position", position);
 
-                this.StartActivity(multipleView);
+                this.StartActivity(selectionIntent);
 
             };
         }
@@ -681,11 +681,11 @@ namespace Zallabex.Droid
 
                 pollModel.SaveScrollData(section, position);
 
-                Intent multipleView = new Intent(this, typeof(MultipleOptionListActivity));
-                multipleView.PutExtra("question_id", question_id);
-                multipleView.PutExtra("question_position", position);
+                Intent optionsIntent = new Intent(this, typeof(MultipleOptionListActivity));
+                optionsIntent.PutExtra("question_id", question_id);
+                optionsIntent.PutExtra("question_position", position);
 
-                this.StartActivity(multipleView);
+                this.StartActivity(optionsIntent);
 
             };
         }
