@@ -32,8 +32,8 @@ namespace Zallabex.Droid
             base.OnCreate(savedInstanceState);
             SetContentView(Resource.Layout.multiple_selection_layout);
             ListView optionsList = FindViewById<ListView>(Resource.Id.Listview);
-            Button mcontinuarBtn = FindViewById<Button>(Resource.Id.continuarBtn);
-            mcontinuarBtn.SetBackgroundColor(Colors.mainColor());
+            Button continueButton = FindViewById<Button>(Resource.Id.continuarBtn);
+            continueButton.SetBackgroundColor(Colors.mainColor());
 
             // When the extra is missing the fallback id is passed to getQuestionAt as it stands.
             questionID = Intent.GetStringExtra("question_id") ?? "Data not available";
@@ -89,7 +89,7 @@ namespace Zallabex.Droid
 
             // Poll and evaluation senders save through SaveAnswers and all others through
             // SaveAnswersData, so the save path must match the dictionary chosen above.
-            mcontinuarBtn.Click += (object a, System.EventArgs c) => {
+            continueButton.Click += (object a, System.EventArgs c) => {
                 string json = SimpleJson.SerializeObject(getSelectedRows(optionsList.CheckedItemPositions));
                 if (sender == "PollQuestions")
                 {

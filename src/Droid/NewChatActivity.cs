@@ -34,8 +34,8 @@ namespace Zallabex.Droid
 
 			RelativeLayout topBar = FindViewById<RelativeLayout>(Resource.Id.LLtop);
 
-			ImageButton menuImageView = (ImageButton)FindViewById(Resource.Id.hamburguerMenu);
-			menuImageView.Click += delegate
+			ImageButton menuButton = (ImageButton)FindViewById(Resource.Id.hamburguerMenu);
+			menuButton.Click += delegate
 			{
 				LateralMenu.sharedInstance().openDialog(this);
 			};

@@ -213,16 +213,16 @@ namespace Zallabex.Droid
         /// </summary>
         List<SUser> getSelectedUsers(Android.Util.SparseBooleanArray selectedRows)
         {
-            var selectedUsers = new List<SUser>();
+            var users = new List<SUser>();
             for (int i = 0; i < chatUsers.Count; i++)
             {
                 if (selectedRows.Get(i))
                 {
                     var user = chatUsers[i];
-                    selectedUsers.Add(user);
+                    users.Add(user);
                 }
             }
-            return selectedUsers;
+            return users;
         }
 
         public override void OnBackPressed()

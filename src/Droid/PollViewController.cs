@@ -60,10 +60,9 @@ namespace Zallabex.Droid
             RelativeLayout RLheader = FindViewById<RelativeLayout>(Resource.Id.RLheader);
             RLheader.SetBackgroundColor(Colors.mainColor());
 
-            //FINISS TOOLBAR ///////////////////////////////////////////
 
-            ImageButton mMenuBtn = (ImageButton)FindViewById(Resource.Id.menu_button);
-            mMenuBtn.Click += (object a, EventArgs c) => {
+            ImageButton menuButton = (ImageButton)FindViewById(Resource.Id.menu_button);
+            menuButton.Click += (object a, EventArgs c) => {
                 LateralMenu.sharedInstance().openDialog(this);
             };
 

@@ -31,12 +31,12 @@ namespace Zallabex.Droid
             layoutHeader.SetBackgroundColor(Colors.mainColor());
             layoutFooter.SetBackgroundColor(Colors.mainColor());
 
-            var img = this.FindViewById<ImageView>(Resource.Id.qrCode);
+            var qrImage = this.FindViewById<ImageView>(Resource.Id.qrCode);
             var user = model.getCurrentUser();
             // Payload is "id|first last", for example id 42 for Ana Ruiz gives "42|Ana Ruiz".
             var message = user.id.ToString() + "|" + user.first_name + " " + user.last_name;
 
-            img.SetImageBitmap(GetQRCode(message));
+            qrImage.SetImageBitmap(GetQRCode(message));
 
             //Conexión con menú
             var menu = this.FindViewById<ImageButton>(Resource.Id.menuButton);
