@@ -161,8 +161,7 @@ namespace Zallabex.Droid
 			{
 				if (selectedRows.Get(i))
 				{
-					SUser user = chatUsers[i];
-					users.Add(user);
+					users.Add(chatUsers[i]);
 				}
 			}
 			return users;

@@ -218,8 +218,7 @@ namespace Zallabex.Droid
             {
                 if (selectedRows.Get(i))
                 {
-                    var user = chatUsers[i];
-                    users.Add(user);
+                    users.Add(chatUsers[i]);
                 }
             }
             return users;

@@ -103,8 +103,7 @@ namespace Zallabex.Droid
             {
                 // Question index is position minus the 9 fixed rows; position 12 maps to question
                 // 3.
-                int questionPosition = position - 9;
-                var question = questions[questionPosition];
+                var question = questions[position - 9];
                 if (question.kind_id == 2 || question.kind_id == 5 || question.kind_id == 8)
                 {
                     row = LayoutInflater.From(nContext).Inflate(Resource.Layout.polls_multiple_option_row, null);
