@@ -23,11 +23,11 @@ namespace Zallabex.Droid
     public class NetworkingAdapter : BaseExpandableListAdapter
     {
         public NetworkingViewModel model;
-        Activity Context;
+        Activity context;
 
         public NetworkingAdapter(Activity _context)
         {
-            Context = _context;
+            context = _context;
         }
 
         public override int GroupCount => model.userGroups.Count;
@@ -61,7 +61,7 @@ namespace Zallabex.Droid
 
             if (view == null)
             {
-                view = Context.LayoutInflater.Inflate(Resource.Layout.ExpandableListCellRow, null);
+                view = context.LayoutInflater.Inflate(Resource.Layout.ExpandableListCellRow, null);
             }
             TextView txtTitle = (TextView)view.FindViewById(Resource.Id.txtTitle);
             ImageViewAsync photoImageView = view.FindViewById<ImageViewAsync>(Resource.Id.imgPhoto);
@@ -141,7 +141,7 @@ namespace Zallabex.Droid
 
             if (view == null)
             {
-                view = Context.LayoutInflater.Inflate(Resource.Layout.ExpandableListGroup, null);
+                view = context.LayoutInflater.Inflate(Resource.Layout.ExpandableListGroup, null);
             }
 
             LinearLayout linearLayout = view.FindViewById<LinearLayout>(Resource.Id.linearLayout);

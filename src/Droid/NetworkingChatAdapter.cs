@@ -19,13 +19,13 @@ namespace Zallabex.Droid
     /// </summary>
     public class NetworkingChatAdapter : BaseAdapter
     {
-        Android.App.Activity Context;
+        Android.App.Activity context;
         public NetworkingViewModel model = NetworkingViewModel.sharedInstance();
 
 
         public NetworkingChatAdapter(Android.App.Activity _context)
         {
-            Context = _context;
+            context = _context;
         }
 
         /// <summary>
@@ -56,12 +56,12 @@ namespace Zallabex.Droid
 
                 if (view == null)
                 {
-                    view = Context.LayoutInflater.Inflate(Resource.Layout.ChatMessageLeftLayout, parent, false);
+                    view = context.LayoutInflater.Inflate(Resource.Layout.ChatMessageLeftLayout, parent, false);
                 }
 
                 else if (!view.Equals(Resource.Layout.ChatMessageLeftLayout))
                 {
-                    view = Context.LayoutInflater.Inflate(Resource.Layout.ChatMessageLeftLayout, parent, false);
+                    view = context.LayoutInflater.Inflate(Resource.Layout.ChatMessageLeftLayout, parent, false);
                 }
 
                 TextView chatText = view.FindViewById<TextView>(Resource.Id.textMessage);
@@ -90,12 +90,12 @@ namespace Zallabex.Droid
             {
                 if (view == null)
                 {
-                    view = Context.LayoutInflater.Inflate(Resource.Layout.ChatMessageRightLayout, parent, false);
+                    view = context.LayoutInflater.Inflate(Resource.Layout.ChatMessageRightLayout, parent, false);
                 }
 
                 else if (!view.Equals(Resource.Layout.ChatMessageRightLayout))
                 {
-                    view = Context.LayoutInflater.Inflate(Resource.Layout.ChatMessageRightLayout, parent, false);
+                    view = context.LayoutInflater.Inflate(Resource.Layout.ChatMessageRightLayout, parent, false);
                 }
 
                 var bubbleLayout = view.FindViewById<RelativeLayout>(Resource.Id.layout);
