@@ -23,11 +23,11 @@ namespace Zallabex.Droid
     public class NetworkingAdapter : BaseExpandableListAdapter
     {
         public NetworkingViewModel model;
-        Activity Context;
+        Activity context;
 
         public NetworkingAdapter(Activity _context)
         {
-            Context = _context;
+            context = _context;
         }
 
         public override int GroupCount => model.chatGroups.Count;
@@ -61,7 +61,7 @@ namespace Zallabex.Droid
 
             if (view == null)
             {
-                view = Context.LayoutInflater.Inflate(Resource.Layout.ExpandableListCellRow, null);
+                view = context.LayoutInflater.Inflate(Resource.Layout.ExpandableListCellRow, null);
             }
             TextView txtTitle = (TextView)view.FindViewById(Resource.Id.txtTitle);
             ImageViewAsync photoImageView = view.FindViewById<ImageViewAsync>(Resource.Id.imgPhoto);
@@ -82,7 +82,7 @@ namespace Zallabex.Droid
             {
                 photoImageView.Visibility = Android.Views.ViewStates.Visible;
                 txtMessage.Visibility = Android.Views.ViewStates.Visible;
-                // Only kind 1 rows fill the position line, with the same two-space prefix as the
+                // Only KindChat rows fill the position line, with the same two-space prefix as the
                 // description; other kinds empty it.
                 if (chat.kind == (int)SChat.kindType.KindChat)
                 {
@@ -98,7 +98,7 @@ namespace Zallabex.Droid
 
 
                 string imageURL;
-                // Kind 3 chats build their image URL through the chat-image builder. All other
+                // KindGroup chats build their image URL through the chat-image builder. All other
                 // kinds use the user-image builder.
                 if (chat.kind == (int)SChat.kindType.KindGroup)
                 {
@@ -141,7 +141,7 @@ namespace Zallabex.Droid
 
             if (view == null)
             {
-                view = Context.LayoutInflater.Inflate(Resource.Layout.ExpandableListGroup, null);
+                view = context.LayoutInflater.Inflate(Resource.Layout.ExpandableListGroup, null);
             }
 
             LinearLayout linearLayout = view.FindViewById<LinearLayout>(Resource.Id.linearLayout);

@@ -29,14 +29,13 @@ namespace Zallabex.Droid
 			base.OnCreate(savedInstanceState);
 			SetContentView(Resource.Layout.NewChat);
 			usersList = FindViewById<ListView>(Resource.Id.usersListView);
-			Button sendButton = FindViewById<Button>(Resource.Id.newChatSendButton);
 
 			this.sendButton = (Button)FindViewById(Resource.Id.newChatSendButton);
 
 			RelativeLayout topBar = FindViewById<RelativeLayout>(Resource.Id.LLtop);
 
-			ImageButton menuImageView = (ImageButton)FindViewById(Resource.Id.hamburguerMenu);
-			menuImageView.Click += delegate
+			ImageButton menuButton = (ImageButton)FindViewById(Resource.Id.hamburguerMenu);
+			menuButton.Click += delegate
 			{
 				LateralMenu.sharedInstance().openDialog(this);
 			};
@@ -50,9 +49,9 @@ namespace Zallabex.Droid
 			{
 				usersNames.Add(user.first_name + " " + user.last_name);
 			}
-			ArrayAdapter<string> users = new ArrayAdapter<string>(this, Android.Resource.Layout.SimpleListItemMultipleChoice, usersNames);
+			ArrayAdapter<string> adapter = new ArrayAdapter<string>(this, Android.Resource.Layout.SimpleListItemMultipleChoice, usersNames);
 			usersList.ChoiceMode = ChoiceMode.Multiple;
-			usersList.Adapter = users;
+			usersList.Adapter = adapter;
 			usersList.ItemClick += (sender, e) =>
 			{
 				try
@@ -162,8 +161,7 @@ namespace Zallabex.Droid
 			{
 				if (selectedRows.Get(i))
 				{
-					SUser user = chatUsers[i];
-					users.Add(user);
+					users.Add(chatUsers[i]);
 				}
 			}
 			return users;
