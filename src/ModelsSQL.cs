@@ -328,15 +328,15 @@ namespace Zallabex
 		/// </summary>
 		public static Boolean newFromServer(JsonValue row)
 		{
-			SChat chatObj = new SChat();
-			chatObj.id = int.Parse(row["id"]);
-			chatObj.kind = int.Parse(row["kind"]);
-			chatObj.event_id = int.Parse(row["event_id"]);
-			if (row.ContainsKey("description")) chatObj.description = row["description"];
-			if (row.ContainsKey("position")) chatObj.position = row["position"];
-			if (row.ContainsKey("image_name")) chatObj.image_name = row["image_name"];
-			if (row.ContainsKey("title")) chatObj.title = row["title"];
-			return IXSQLDataAccess.sharedInstance().addNewObject(chatObj);
+			SChat chat = new SChat();
+			chat.id = int.Parse(row["id"]);
+			chat.kind = int.Parse(row["kind"]);
+			chat.event_id = int.Parse(row["event_id"]);
+			if (row.ContainsKey("description")) chat.description = row["description"];
+			if (row.ContainsKey("position")) chat.position = row["position"];
+			if (row.ContainsKey("image_name")) chat.image_name = row["image_name"];
+			if (row.ContainsKey("title")) chat.title = row["title"];
+			return IXSQLDataAccess.sharedInstance().addNewObject(chat);
 		}
 
 		/// <summary>
@@ -381,9 +381,9 @@ namespace Zallabex
 		/// </summary>
 		public static void updateImageGroupName(String image_name, String chatID)
 		{
-			SChat chatObj = IXWSDataAccess.sharedInstance().getCurrentChat(chatID);
-			chatObj.image_name = image_name;
-			IXSQLDataAccess.sharedInstance().updateObject(chatObj);
+			SChat chat = IXWSDataAccess.sharedInstance().getCurrentChat(chatID);
+			chat.image_name = image_name;
+			IXSQLDataAccess.sharedInstance().updateObject(chat);
 		}
 	}
 

@@ -23,15 +23,15 @@ namespace Zallabex
 		public static void processFromServer(JsonValue row)
 		{
 			try{
-				SPaymentMethod m = IXSQLDataAccess.sharedInstance ().getObjectAt<SPaymentMethod> ((string)row ["id"]);
+				SPaymentMethod paymentMethod = IXSQLDataAccess.sharedInstance ().getObjectAt<SPaymentMethod> ((string)row ["id"]);
 				int status = int.Parse ((string)row ["status"]);
 
-				if (m == null && status == 1) {
+				if (paymentMethod == null && status == 1) {
 					newFromServer (row);
-				} else if (m != null && status == 1) {
-					m.updateFromServer (row);
-				}else if (m != null && status != 1) {
-					m.deleteFromServer<SPaymentMethod>(m.id.ToString());
+				} else if (paymentMethod != null && status == 1) {
+					paymentMethod.updateFromServer (row);
+				}else if (paymentMethod != null && status != 1) {
+					paymentMethod.deleteFromServer<SPaymentMethod>(paymentMethod.id.ToString());
 				}
 			}catch(Exception ex){
 				Console.WriteLine (string.Format("Exception occurred(processFromServer:SPaymentMethod) {0} {1}", ex.Message, ex.InnerException));
@@ -40,16 +40,16 @@ namespace Zallabex
 
 		public static bool newFromServer(JsonValue row)
 		{
-			SPaymentMethod m = new SPaymentMethod ();
-			m.id = int.Parse ((string)row ["id"]);
-			m.name = (string)row ["name"];
-			m.payment_kind_id = int.Parse ((string)row ["payment_kind_id"]);
-			m.event_id = int.Parse ((string)row ["event_id"]);
-			m.api_user = (string)row ["api_user"];
+			SPaymentMethod paymentMethod = new SPaymentMethod ();
+			paymentMethod.id = int.Parse ((string)row ["id"]);
+			paymentMethod.name = (string)row ["name"];
+			paymentMethod.payment_kind_id = int.Parse ((string)row ["payment_kind_id"]);
+			paymentMethod.event_id = int.Parse ((string)row ["event_id"]);
+			paymentMethod.api_user = (string)row ["api_user"];
 			// api_user and api_password are stored locally as given by the server.
-			m.api_password = (string)row ["api_password"];
+			paymentMethod.api_password = (string)row ["api_password"];
 
-			return IXSQLDataAccess.sharedInstance ().addNewObject (m);
+			return IXSQLDataAccess.sharedInstance ().addNewObject (paymentMethod);
 		}
 
 		/// <summary>

@@ -60,7 +60,6 @@ namespace Zallabex.Droid
             RelativeLayout RLheader = FindViewById<RelativeLayout>(Resource.Id.RLheader);
             RLheader.SetBackgroundColor(Colors.mainColor());
 
-
             ImageButton menuButton = (ImageButton)FindViewById(Resource.Id.menu_button);
             menuButton.Click += (object a, EventArgs c) => {
                 LateralMenu.sharedInstance().openDialog(this);
