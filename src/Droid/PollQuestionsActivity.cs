@@ -365,27 +365,7 @@ namespace Zallabex.Droid
                 confirmEditText.Text = pollModel.extrasDictionary[position];
             }
 
-            if (pollModel.senderActivity == 1)
-            {
-                if (pollModel.generalAnswersDictionary.ContainsKey(position))
-                {
-                    answerEditText.Text = pollModel.generalAnswersDictionary[position];
-                }
-            }
-            else if (pollModel.senderActivity == 2)
-            {
-                if (pollModel.partialAnswersDictionary.ContainsKey(position))
-                {
-                    answerEditText.Text = pollModel.partialAnswersDictionary[position];
-                }
-            }
-            else if (pollModel.senderActivity == 3)
-            {
-                if (pollModel.pollAnswersDictionary.ContainsKey(position))
-                {
-                    answerEditText.Text = pollModel.pollAnswersDictionary[position];
-                }
-            }
+            restoreSavedAnswer(answerEditText, position);
 
             // Leaving the first field keeps what was typed; only the confirmation saves it.
             answerEditText.FocusChange += (sender, e) =>
@@ -434,6 +414,27 @@ namespace Zallabex.Droid
         {
             EditText answerEditText = row.FindViewById<EditText>(Resource.Id.answerEditText);
 
+            restoreSavedAnswer(answerEditText, position);
+
+            answerEditText.FocusChange += (sender, e) =>
+            {
+
+                if (!e.HasFocus)
+                {
+                    pollModel.SaveAnswers(position, answerEditText.Text);
+                }
+                else
+                {
+                    activeEditText = answerEditText;
+                }
+            };
+        }
+
+        /// <summary>
+        /// Puts the saved answer of the sender's own dictionary into the field, when there is one.
+        /// </summary>
+        private void restoreSavedAnswer(EditText answerEditText, int position)
+        {
             if (pollModel.senderActivity == 1)
             {
                 if (pollModel.generalAnswersDictionary.ContainsKey(position))
@@ -455,19 +456,6 @@ namespace Zallabex.Droid
                     answerEditText.Text = pollModel.pollAnswersDictionary[position];
                 }
             }
-
-            answerEditText.FocusChange += (sender, e) =>
-            {
-
-                if (!e.HasFocus)
-                {
-                    pollModel.SaveAnswers(position, answerEditText.Text);
-                }
-                else
-                {
-                    activeEditText = answerEditText;
-                }
-            };
         }
 
         /// <summary>
