@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Xunit;
 
@@ -175,13 +177,16 @@ namespace Zallabex.Tests
         [Fact]
         public void J26_OnlyARunningTalkIsEvaluated()
         {
+            // A talk of today that is not running at any hour of the run: the evening one before noon, else the morning one.
+            DateTime start = DateTime.Today.AddHours(DateTime.Now.Hour < 12 ? 18 : 6);
+            app.Server.Upsert("conference", new Dictionary<string, string> { ["id"] = "90", ["kind_id"] = "1", ["title"] = "Mesa de casos de éxito", ["start_time"] = start.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture), ["end_time"] = start.AddHours(1).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture), ["place"] = "Sala A", ["summary"] = "Empresas que crecieron con la cumbre.", ["event_id"] = "1" });
             OpenEventAsCarla();
             try
             {
                 string screen = SideMenu("Evaluar");
-                Assert.Contains("Panel: financiamiento para PyMEs | titulo: Panel | speakers:  | horario:", screen);
+                Assert.Contains("Mesa de casos de éxito | titulo:  | speakers:  | horario: " + start.ToString("HH:mm") + " - " + start.AddHours(1).ToString("HH:mm"), screen);
                 Assert.DoesNotContain("Clausura", screen);
-                screen = app.Run("tap conferenceEvaluationsList " + AppFixture.Row(screen, "Panel: financiamiento"));
+                screen = app.Run("tap conferenceEvaluationsList " + AppFixture.Row(screen, "Mesa de casos de éxito"));
                 Assert.Contains("activity: EvaluationsActivity", screen);
 
                 string row = AppFixture.Row(screen, RunningTalk);
@@ -199,6 +204,7 @@ namespace Zallabex.Tests
             }
             finally
             {
+                app.Server.Delete("conference", "90");
                 app.LogOut();
             }
         }
